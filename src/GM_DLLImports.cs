@@ -5,7 +5,6 @@ namespace GlobalMapper {
     using GlobalMapper.GPS;
     using GlobalMapper.Lidar;
     using GlobalMapper.Types;
-    using GlobalMapper.Utility;
     using System;
     using System.Text;
 

@@ -115,7 +115,7 @@ namespace GlobalMapper
             /// </summary>
             internal GM_LidarQueryFilter_t(GM_LidarQueryFilter_um umFilter)
             {
-                mClassFilter = umFilter.umClassFilter;
+                mClassFilter = new GM_LidarClassFilter_t(umFilter.umClassFilter);
                 mColorDist = umFilter.umColorDist;
                 mFilterFlags = umFilter.umFilterFlags;
                 mElevMaxValidM = umFilter.umElevMaxValidM;
@@ -198,7 +198,7 @@ namespace GlobalMapper
 
                 // The native side receives the struct size in umSize.
                 umFilter.umSize = Convert.ToUInt32(Marshal.SizeOf(typeof(GM_LidarQueryFilter_um)));
-                umFilter.umClassFilter = mClassFilter;
+                umFilter.umClassFilter = mClassFilter.ToUMLidarClassFilter();
                 umFilter.umColorDist = mColorDist;
                 umFilter.umFilterFlags = mFilterFlags;
                 umFilter.umElevMaxValidM = mElevMaxValidM;
@@ -298,7 +298,7 @@ namespace GlobalMapper
                 IntPtr b = Marshal.AllocCoTaskMem(Marshal.SizeOf(mClassFilter));
                 Marshal.StructureToPtr(mClassFilter, b, false);
                 GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_SetClassEnabled(b, aClass, Convert.ToByte(aEnable));
-                if (err == GM_Error_t32.NoError)
+                if (err == GM_Error_t32.Error_None)
                 {
                     mClassFilter = (GM_LidarClassFilter_t)Marshal.PtrToStructure(b, typeof(GM_LidarClassFilter_t));
                 }
@@ -583,6 +583,7 @@ namespace GlobalMapper
 
         public enum GM_LidarClassifyTypes_t32 : UInt32
         {
+            Classify_None = 0,                                //!< No classification selected
             Classify_Ground = (1 << 0),                       //!< Classify points as ground
             Classify_Buildings = (1 << 1),                       //!< Classify points as buildings
             Classify_HighVeg = (1 << 2),                       //!< Classify points as high vegetation
@@ -717,7 +718,7 @@ namespace GlobalMapper
                 Marshal.StructureToPtr(aClassFilter, b, false);
                 byte tEnable = Convert.ToByte(aEnable);
                 GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_SetClassEnabled(b, aClass, tEnable);
-                if (err == GM_Error_t32.NoError)
+                if (err == GM_Error_t32.Error_None)
                 {
                     // This writes only to the parameter copy, so the caller does not see the
                     // change.

@@ -93,7 +93,7 @@ namespace GlobalMapper
 
             // Values the engine wrote back into lParams are turned into a managed parameter set
             // only when the call reports success.
-            if (lRetVal == GM_Error_t32.Error_NoError)
+            if (lRetVal == GM_Error_t32.Error_None)
             {
                 aParams = new GM_SpatialOps_Params_t(lParams);                
             }

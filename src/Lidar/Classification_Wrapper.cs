@@ -257,6 +257,21 @@ namespace GlobalMapper.Lidar
                 }
 
                 /// <summary>
+                /// Copies the eight masks in order from the unmanaged form.
+                /// </summary>
+                internal GM_LidarClassFilter_t(GM_LidarClassFilter_um umFilter)
+                {
+                        mBitMask0 = umFilter.umBitMask0;
+                        mBitMask1 = umFilter.umBitMask1;
+                        mBitMask2 = umFilter.umBitMask2;
+                        mBitMask3 = umFilter.umBitMask3;
+                        mBitMask4 = umFilter.umBitMask4;
+                        mBitMask5 = umFilter.umBitMask5;
+                        mBitMask6 = umFilter.umBitMask6;
+                        mBitMask7 = umFilter.umBitMask7;
+                }
+
+                /// <summary>
                 /// Copies the eight masks in order into the unmanaged form. Mask N covers classes
                 /// 32*N through 32*N+31. For example, class 70 is bit 6 of mBitMask2.
                 /// </summary>

@@ -91,6 +91,7 @@ namespace GlobalMapper.Lidar
     
     public enum GM_LidarExtractType_t32 : uint
     {
+        LidarExtract_None = 0x00000,
         LidarExtract_Buildings = 0x00001,
         LidarExtract_Trees = 0x00002,
         LidarExtract_Powerlines = 0x00004,
@@ -252,83 +253,6 @@ namespace GlobalMapper.Lidar
 		[MarshalAs(UnmanagedType.U2)]
         public ushort		            mNIR;
 
-    }
-
-    /// <summary>
-    /// Sequential layout must match the native record field for field; the byte flags between
-    /// floats get alignment padding, so field order matters.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct GM_LidarQueryFilter_um {
-        /// <summary>
-        /// Set to the marshalled size of this struct before passing it, so the size check covers
-        /// the padding too.
-        /// </summary>
-        public uint umSize;    // Structure size in bytes
-
-        // LiDAR point fields to match
-        public GM_LidarClassFilter_t umClassFilter;
-        public uint umColorDist;
-        /// <summary>
-        /// Pointer to a native array whose entry count is umColorsToKeepCount; the two must agree,
-        /// and the memory must stay valid for the whole call.
-        /// </summary>
-        public IntPtr umColorsToKeep;
-        public uint umColorsToKeepCount;
-        
-        public GM_LidarFilterFlags_t32 umFilterFlags;
-
-        public float umElevMaxValidM;
-        public float umElevMinValidM;
-
-        public float umHeightMaxValidM;
-        public float umHeightMinValidM;
-        public ushort umIntensityMin;
-        public ushort umIntensityMax;
-        /// <summary>
-        /// Byte used as a boolean: zero is false, anything else is true, as are the other byte
-        /// flags in this struct.
-        /// </summary>
-        public byte umKeepFirstRetIfNoDelta;
-
-        public float umNdviMaxValid;
-        public float umNdviMinValid;
-        public byte umNdviRangeValid;
-
-        public float umNdwiMaxValid;
-        public float umNdwiMinValid;
-        public byte umNdwiRangeValid;
-        
-        /// <summary>
-        /// Native array with umPointSourceIdListCount entries; zero with a null pointer means no
-        /// list.
-        /// </summary>
-        public IntPtr umPointSourceIdList;
-        public uint umPointSourceIdListCount;
-
-        public byte umReturnHeightMaxAngle;
-        public float umReturnHeightMaxValidM;
-        public float umReturnHeightMinValidM;
-
-        // always keep the point if it has this minimum number of returns (keep it even if it does not meet the other criteria)
-        public uint umReturnHeightMinKeepAllReturnCount;
-        
-        public uint umReturnMask;
-        public double umScanAngleMax;
-        public double umScanAngleMin;
-        public byte umScanAngleValid;
-        
-        public float umDensityMax;
-        public float umDensityMin;
-        public byte umDensityRangeValid;
-		
-        public byte umInvert;
-
-        /// <summary>
-        /// Same pointer and count pairing as the source ID list.
-        /// </summary>
-        public IntPtr umSegmentIdList;
-        public uint umSegmentIdCount;
     }
 
     [StructLayout(LayoutKind.Sequential)]

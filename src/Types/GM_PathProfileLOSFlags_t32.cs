@@ -8,6 +8,7 @@ namespace GlobalMapper.Types
     [Flags]
     public enum GM_PathProfileLOSFlags_t32 : uint
     {
+        LOS_DEFAULT                         = 0x00,
         PathProfile_LOSValid                = 0x01,
         PathProfile_LOSIgnoreEndpoints      = 0x02,
         /// <summary>

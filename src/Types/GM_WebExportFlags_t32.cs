@@ -6,6 +6,7 @@ namespace GlobalMapper.Types
     /// </summary>
     public enum GM_WebExportFlags_t32 : uint
     {
+        DEFAULT_WEB_EXPORT = 0x00000000,
         WebExport_NoTransparency = 0x00000001,
         WebExport_DisplayResults = 0x00000002,
         WebExport_HideProgress = 0x00000004,

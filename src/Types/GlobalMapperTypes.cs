@@ -1423,6 +1423,8 @@ namespace GlobalMapper.Types
 	/// <summary> Flags that specify additional options related to loading a file </summary>
 	public enum GM_LoadFlags_t32 : uint
 	{
+		/// <summary> No flags </summary>
+		LoadFlag_None = 0x00000000,
 		/// <summary> Don't show the Loading progress dialog</summary>
 		LoadFlags_HideProgress = 0x00000001,
 		/// <summary> Don't prompt for a projection </summary>

@@ -1,0 +1,203 @@
+/*
+ * Stand-in for the native mapping engine (not the engine itself): the shared header.
+ *
+ * The real engine is a proprietary host program that cannot be had here. This stand-in exports
+ * the entry points that src/GM_DLLImports.cs calls, keeps what the caller sets and computes what
+ * the caller asks for from it, plainly. See README.md and ../../shared/ENGINE.md for its scope.
+ *
+ * Error codes mirror GM_Error_t32 (declaration order, 0 = Error_None); each struct mirrors its
+ * managed declaration field by field, with the um/m prefixes dropped.
+ */
+#ifndef GM_STANDIN_H
+#define GM_STANDIN_H
+
+#include <stddef.h>
+#include <stdint.h>
+
+typedef enum {
+    Error_None, Error_InvalidLayer, Error_InvalidParam, Error_LoadError, Error_MultipleLayers,
+    Error_CollarSetup, Error_DrawError, Error_ExportError, Error_NothingToExport,
+    Error_InvalidFormat, Error_RectifyError, Error_NotSupported, Error_NotRegistered,
+    Error_NoDataAtLocation, Error_OutOfMemory, Error_Projection, Error_NoProjectionSet,
+    Error_ViewShedCalc, Error_OperationCanceled, Error_OnlineConnect, Error_OnlineUnknownSource,
+    Error_GenerateContours, Error_NotRasterLayer, Error_InvalidPackage, Error_InvalidFeatureIndex,
+    Error_InvalidDrawStyle, Error_InvalidSymbolName, Error_SymbolAlreadyCreated, Error_MissingFile,
+    Error_GPSDataNotValid, Error_GPSAlreadyTracking, Error_VolumeCalcFailed, Error_InvalidHoleIndex,
+    Error_InvalidMapIndex, Error_3DNotOpen, Error_3DLibraryNotFound, Error_3DLibraryBadInterface,
+    Error_3DCreateError, Error_3DSetViewError, Error_NothingFound, Error_SearchError,
+    Error_LowMemory, Error_NotElevationLayer, Error_FileAlreadyInCatalog, Error_TypeAlreadyExists,
+    Error_DatumAlreadyExists, Error_UnknownEllipsoid, Error_GridError, Error_InvalidShaderName,
+    Error_SymbolNotCustom, Error_MGRSParseError, Error_CreateBufferError, Error_CopyrightedData,
+    Error_BrushAlreadyCreated, Error_BrushError, Error_EllipsoidAlreadyExists, Error_CombineError,
+    Error_SkippedEmpty, Error_NoFeatureElev, Error_ArcGISNotLicensed,
+    Error_NotSupportedIn64BitBuild, Error_UnableToConnectToDB, Error_Unspecified, Error_Script,
+    Error_InvalidLidarPointIdx, Error_NothingChanged, Error_NotPaletteLayer, Error_NotImageLayer,
+    Error_InvalidBand, Error_NoElevationLayersLoaded, Error_NoVectorLayersLoaded, Error_COAST,
+    Error_NoCOASTModelParmsLoaded, Error_RegistryOpFailed, Error_InvalidCodePage,
+    Error_InvalidLidarQuery, Error_LidarPointInQuery, Error_LidarPointNotInQuery, Error_GenAreas,
+    Error_DownloadFailed, Error_ExportFileAlreadyExists, Error_DeleteFailed,
+    Error_DatabaseCreationFailed, Error_SpatialOperationsError, Error_LidarOpFailed,
+    Error_NoChangesFound, Error_PixelsToPoints, Error_NonEditable, Error_HoleNotInParent,
+    Error_InvalidLayerName, Error_PositionOutOfBounds, Error_FileError, Error_NoLidarLayersLoaded,
+    Error_NumCodes, Error_NotImplemented = 65535
+} GM_Error_t32;
+
+#define EXPORT __attribute__((visibility("default")))
+#define SIZE_CHECK(type, size) _Static_assert(sizeof(type) == (size), #type " size")
+
+/* ---- structs that cross the boundary ---- */
+
+typedef struct { double X, Y; } GM_Point_t;
+typedef struct { double MinX, MinY, MaxX, MaxY; } GM_Rectangle_t;
+typedef struct { int32_t Left, Right, Top, Bottom; } GM_PixelRect_t;
+typedef struct { double PixelX, PixelY, GroundX, GroundY; } GM_GroundControlPoint_t;
+typedef struct { const char *Name; const char *Val; } GM_AttrValue_t;
+
+typedef struct { int16_t Attr; double Value; } GM_ProjAttrValue_t;
+typedef struct {
+    int16_t ProjSys, Datum, Unit;
+    uint32_t NumAttrs;
+    GM_ProjAttrValue_t Attr[16];
+} GM_Projection_t;
+SIZE_CHECK(GM_Projection_t, 272);
+
+enum { PRJ_GEO = 0, PRJ_UTM = 1 };
+enum { PRJ_UNIT_RADIANS = 0, PRJ_UNIT_US_FEET = 1, PRJ_UNIT_METERS = 2, PRJ_UNIT_ARC_DEGREES = 4 };
+enum { DATUM_WGS_84 = 23 };
+
+typedef struct {
+    const char *Description;
+    GM_Rectangle_t NativeRect, GlobalRect;
+    uint32_t PixelWidth, PixelHeight;
+    GM_Projection_t NativeProj;
+    const GM_GroundControlPoint_t *ControlPoints;
+    uint32_t NumGCPs;
+    float MinElevation, MaxElevation;
+    uint32_t NumAreas, NumLines, NumPoints;
+    double PixelSizeX, PixelSizeY;
+    uint8_t HasRasterData, Enabled, HasVectorData, UsedDefaultPos;
+    const char *Filename, *ArchiveFilename, *TypeName;
+    uint32_t GlobalPixelWidth, GlobalPixelHeight;
+    const GM_AttrValue_t *MetadataList;
+    uint32_t MetadataListSize, NumBands;
+    const char *ExtraLoadFlags;
+    const uint32_t *Palette;
+    uint32_t PaletteSize;
+    void *UserData;
+    uint8_t ElevUnits, BandValType;
+    uint16_t BandBitDepth;
+    uint32_t RasterTypeFlags;
+    const char *UserText;
+    uint64_t NumLidarPoints;
+    void *ParentLayer;
+    GM_Rectangle_t DfltViewGlobal;
+    int32_t CodePage;
+    const char *GroupName;
+    uint8_t UsedDefaultProj;
+    uint32_t LayerFlags, NumMeshes;
+} GM_LayerInfo_t;
+SIZE_CHECK(GM_LayerInfo_t, 584);
+
+enum { VAL_U8 = 0, VAL_F32 = 8 };
+enum { RasterType_Image = 1, RasterType_ElevGrid = 2 };
+
+typedef struct {
+    uint8_t ImportType, CoordDelim, CoordOrder, IncludeCoordAttrs, ColumnHeadersInFirstRow,
+        IncludeElevCoords, ColumnsToSkip, Reserved;
+    const char *CoordLinePrefix;
+    uint16_t AreaType, LineType, PointType;
+    uint8_t IgnoreZeroElevations, FillToBounds;
+    double OffsetX, OffsetY, OffsetZ, ScaleX, ScaleY, ScaleZ, NoDataDistanceFactor;
+    const uint8_t *BreakOnColumnIdx;
+    uint8_t CoordFormat;
+} GM_AsciiFormatInfo_t;
+SIZE_CHECK(GM_AsciiFormatInfo_t, 96);
+
+enum { AsciiImport_PointOnly = 0, AsciiImport_Vector = 1, AsciiImport_Elevation = 2,
+       AsciiImport_LidarPointCloud = 3, AsciiImport_Area = 5 };
+enum { AsciiDelim_AutoDetect, AsciiDelim_Comma, AsciiDelim_Whitespace, AsciiDelim_Semicolon,
+       AsciiDelim_Tab };
+
+typedef struct {
+    void *LayerHandle;
+    uint64_t PointIdx;
+    uint32_t Flags;
+    GM_Point_t Pos;
+    float ElevMeters;
+    uint16_t Intensity;
+    uint8_t Class, RetNum, RetCount, UserData, ScannerChannel;
+    float ScanAngle;
+    double GpsTime;
+    uint16_t SourceId, Red, Green, Blue, NIR;
+} GM_LidarPoint_t;
+SIZE_CHECK(GM_LidarPoint_t, 80);
+
+/* ---- the layer object (a layer handle is a pointer to one) ---- */
+
+enum { FT_AREA = 0, FT_LINE = 1, FT_POINT = 2, FT_COUNT = 3 };     /* GM_FeatureClassType_t8 */
+enum { KIND_VECTOR, KIND_RASTER, KIND_GRID, KIND_LIDAR, KIND_CATALOG };
+
+typedef struct {
+    int NumPoints;
+    GM_Point_t *Points;
+    float *Elevs;                       /* NULL, or one per point */
+} Ring;
+
+typedef struct {
+    char *Name, *Desc;
+    uint16_t Class;
+    Ring Outer;
+    int NumHoles;
+    Ring *Holes;
+    int NumAttrs;
+    GM_AttrValue_t *Attrs;              /* strings owned by the feature */
+    int Deleted;
+} Feature;
+
+typedef struct Layer {
+    int Closed;                         /* closed layers stay allocated, so a stale handle is safe */
+    int Kind;
+    char *Desc, *Filename, *TypeName, *UserText;
+    void *UserData;
+    int Enabled, CodePage;
+    uint8_t ElevUnits;
+    GM_Projection_t Proj;
+    /* vector features, one list per GM_FeatureClassType_t8 */
+    Feature *Feat[FT_COUNT];
+    int NumFeat[FT_COUNT];
+    /* grid: Width x Height cells, row 0 at the top; ground = GeoTransform applied to (col, row) */
+    int Width, Height;
+    double GeoTransform[6];             /* X = g0 + g1*col + g2*row, Y = g3 + g4*col + g5*row */
+    float *Values;                      /* elevation grids */
+    uint32_t *Colors;                   /* image rasters, ABGR */
+    float NoData;
+    /* lidar */
+    GM_LidarPoint_t *Lidar;
+    uint64_t NumLidar;
+    /* placement by control points */
+    GM_GroundControlPoint_t *GCPs;
+    uint32_t NumGCPs;
+    GM_LayerInfo_t Info;                /* filled by GM_GetLayerInfo, valid until the next call */
+} Layer;
+
+/* layer.c */
+Layer *layer_new(int aKind, const char *aFilename);
+Layer *layer_get(void *aHandle);        /* NULL unless a live layer */
+Feature *layer_add_feature(Layer *aLayer, int aType);
+void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect);
+int layer_affine_fit(const GM_GroundControlPoint_t *aGCPs, uint32_t aCount, double aOut[6]);
+void layer_apply_affine(Layer *aLayer, const double aFit[6]);
+
+GM_Error_t32 GM_CloseLayer(void *aLayer);
+
+/* load.c */
+GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aFormat,
+                       const GM_Projection_t *aProj, Layer **aLayer);
+
+/* core.c */
+extern GM_Projection_t gCurProj;
+void gm_log(int aLevel, const char *aMsg);
+char *gm_strdup(const char *aStr);
+void *gm_grow(void *aPtr, size_t aCount, size_t aElemSize);
+
+#endif
