@@ -34,12 +34,6 @@ void *gm_grow(void *aPtr, size_t aCount, size_t aElemSize)
     return realloc(aPtr, (aCount ? aCount : 1) * aElemSize);
 }
 
-void gm_log(int aLevel, const char *aMsg)
-{
-    static const char *kLevels[] = { "critical", "error", "warning", "status", "debug" };
-    fprintf(stderr, "[engine %s] %s\n", aLevel >= 0 && aLevel < 5 ? kLevels[aLevel] : "log", aMsg);
-}
-
 /* ---- J01 licence and registration ---- */
 
 EXPORT uint8_t GM_IsRegistered(void)
@@ -162,12 +156,14 @@ EXPORT void GM_RestoreDefaultSettings(void)
     free(sSettingsPath);
     sRegistryKey = sSettingsPath = NULL;
     sMemoryLimit = 0;
+    options_reset();
 }
 
+/* Log levels run from Log_Critical (0) to Log_Debug (4). */
 EXPORT GM_Error_t32 GM_LogMessage(uint8_t aLevel, const char *aMessage)
 {
-    if (aMessage == NULL)
+    if (aMessage == NULL || aLevel > 4)
         return Error_InvalidParam;
-    gm_log(aLevel, aMessage);
+    notify_message(aMessage);
     return Error_None;
 }

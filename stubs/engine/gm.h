@@ -132,6 +132,43 @@ typedef struct {
 } GM_LidarPoint_t;
 SIZE_CHECK(GM_LidarPoint_t, 80);
 
+typedef struct {
+    uint32_t Color;                     /* ABGR */
+    const char *Name;
+    uint8_t Padding[72];
+} GM_PaletteEntry_t;
+SIZE_CHECK(GM_PaletteEntry_t, 88);
+
+typedef struct {
+    uint32_t Size;
+    uint8_t ContrastMode, AutoClipCollar, ColorIntensity, SamplingMethod, TextureMap, BlendMode;
+    uint16_t Translucency;
+    uint8_t Transparent;
+    uint32_t TransparentColor;
+    uint8_t TransparentColorDist;
+    int8_t RedAdjustPercent, GreenAdjustPercent, BlueAdjustPercent;
+    uint8_t BandLayoutValid, BandIdxRed, BandIdxGreen, BandIdxBlue;
+    double ContrastNumStdDev;
+    uint8_t ContrastShared, ColorGradeValid, ColorGrade[12];
+    float ColorGradeSaturation;
+    uint32_t *TransparentColorList;
+    uint32_t TransparentColorListSize;
+} GM_RasterDisplayOptions_t;
+SIZE_CHECK(GM_RasterDisplayOptions_t, 80);
+
+typedef struct {
+    float Offset;
+    double Scale;
+    uint8_t ClampVals, MinValid;
+    float MinElev;
+    uint8_t MaxValid;
+    float MaxElev;
+    uint8_t VoidValid, ElevUnits;
+    float VoidElev;
+    const char *LayerShader;
+} GM_ElevationOverrides_t;
+SIZE_CHECK(GM_ElevationOverrides_t, 48);
+
 /* ---- the layer object (a layer handle is a pointer to one) ---- */
 
 enum { FT_AREA = 0, FT_LINE = 1, FT_POINT = 2, FT_COUNT = 3 };     /* GM_FeatureClassType_t8 */
@@ -160,7 +197,13 @@ typedef struct Layer {
     char *Desc, *Filename, *TypeName, *UserText;
     void *UserData;
     int Enabled, CodePage;
-    uint8_t ElevUnits;
+    uint8_t ElevUnits, HeightUnits;
+    char *ElevAttr, *HeightAttr, *LabelAttr;
+    uint32_t *Palette;                  /* ABGR, with a name per entry */
+    char **PaletteNames;
+    uint32_t NumPalette;
+    GM_RasterDisplayOptions_t RasterOpts;   /* its colour list is the layer's own copy */
+    GM_ElevationOverrides_t ElevOverrides;  /* its shader name is the layer's own copy */
     GM_Projection_t Proj;
     /* vector features, one list per GM_FeatureClassType_t8 */
     Feature *Feat[FT_COUNT];
@@ -183,20 +226,40 @@ typedef struct Layer {
 /* layer.c */
 Layer *layer_new(int aKind, const char *aFilename);
 Layer *layer_get(void *aHandle);        /* NULL unless a live layer */
+void layer_close(Layer *aLayer);
 Feature *layer_add_feature(Layer *aLayer, int aType);
 void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect);
 int layer_affine_fit(const GM_GroundControlPoint_t *aGCPs, uint32_t aCount, double aOut[6]);
 void layer_apply_affine(Layer *aLayer, const double aFit[6]);
 
-GM_Error_t32 GM_CloseLayer(void *aLayer);
+void **GM_GetLoadedLayerList(uint32_t *aLayerCount);
+
+/* settings.c */
+void layer_free_palette(Layer *aLayer);
+
 
 /* load.c */
+enum { LoadFlags_HideWarnings = 0x8 };
 GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aFormat,
-                       const GM_Projection_t *aProj, Layer **aLayer);
+                       const GM_Projection_t *aProj, uint32_t aLoadFlags, Layer **aLayer);
+
+/* notify.c */
+enum { ChildLayerOp_Load = 0, ChildLayerOp_Close = 1 };
+uint32_t progress_start(const char *aStatus, int *aCanceled);
+int progress_percent(uint32_t aOperation, uint32_t aPercent);   /* non-zero: canceled */
+void progress_stop(uint32_t aOperation);
+void notify_message(const char *aMessage);
+void notify_child_layer(void *aChildLayer, uint8_t aOp, void *aParentLayer);
+
+/* options.c */
+void options_reset(void);
+
+/* script.c */
+char *read_file(const char *aFilename, long *aSize);    /* malloc'd, NUL-terminated; NULL if unreadable */
+const char *map_layout_text(void);
 
 /* core.c */
 extern GM_Projection_t gCurProj;
-void gm_log(int aLevel, const char *aMsg);
 char *gm_strdup(const char *aStr);
 void *gm_grow(void *aPtr, size_t aCount, size_t aElemSize);
 

@@ -28,6 +28,8 @@ Layer *layer_new(int aKind, const char *aFilename)
     layer->NoData = -9999.0f;
     layer->GeoTransform[1] = 1.0;
     layer->GeoTransform[5] = -1.0;
+    layer->RasterOpts.Size = sizeof(GM_RasterDisplayOptions_t);
+    layer->ElevOverrides.Scale = 1.0;
     if (aFilename != NULL) {
         const char *slash = strrchr(aFilename, '/');
         layer->Filename = gm_strdup(aFilename);
@@ -111,11 +113,9 @@ void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect)
 
 /* ---- J05 entry points ---- */
 
-EXPORT GM_Error_t32 GM_CloseLayer(void *aLayer)
+/* Frees what the layer holds and drops it from the loaded list, without notifying anyone. */
+void layer_close(Layer *layer)
 {
-    Layer *layer = layer_get(aLayer);
-    if (layer == NULL)
-        return Error_InvalidLayer;
     for (uint32_t i = 0; i < sNumOpen; i++)
         if (sOpen[i] == layer) {
             memmove(&sOpen[i], &sOpen[i + 1], (sNumOpen - i - 1) * sizeof(Layer *));
@@ -135,8 +135,23 @@ EXPORT GM_Error_t32 GM_CloseLayer(void *aLayer)
     free(layer->Colors);
     free(layer->Lidar);
     free(layer->GCPs);
+    free(layer->ElevAttr);
+    free(layer->HeightAttr);
+    free(layer->LabelAttr);
+    layer_free_palette(layer);
+    free(layer->RasterOpts.TransparentColorList);
+    free((char *)layer->ElevOverrides.LayerShader);
     memset(layer, 0, sizeof(*layer));
     layer->Closed = 1;
+}
+
+EXPORT GM_Error_t32 GM_CloseLayer(void *aLayer)
+{
+    Layer *layer = layer_get(aLayer);
+    if (layer == NULL)
+        return Error_InvalidLayer;
+    notify_child_layer(layer, ChildLayerOp_Close, NULL);
+    layer_close(layer);
     return Error_None;
 }
 
@@ -177,6 +192,8 @@ EXPORT const GM_LayerInfo_t *GM_GetLayerInfo(void *aLayer)
     info->UserText = layer->UserText;
     info->CodePage = layer->CodePage;
     info->ElevUnits = layer->ElevUnits;
+    info->Palette = layer->Palette;
+    info->PaletteSize = layer->NumPalette;
     info->NumLidarPoints = layer->NumLidar;
     float lo = FLT_MAX, hi = -FLT_MAX;
     if (layer->Width > 0 && layer->Height > 0) {
@@ -321,13 +338,12 @@ EXPORT GM_Error_t32 GM_LoadRectifiedLayer(const char *aFilename, void **aLayer, 
                                           GM_Projection_t *aProj)
 {
     Layer *layer = NULL;
-    (void)aLoadFlags;
     *aLayer = NULL;
-    GM_Error_t32 err = load_file(aFilename, NULL, NULL, &layer);
+    GM_Error_t32 err = load_file(aFilename, NULL, NULL, aLoadFlags, &layer);
     if (err == Error_None) {
         err = place_layer(layer, aGCPList, aNumGCPs, aProj);
         if (err != Error_None)
-            GM_CloseLayer(layer);
+            layer_close(layer);
         else
             *aLayer = layer;
     }

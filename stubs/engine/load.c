@@ -153,7 +153,8 @@ static GM_Error_t32 grid_from_samples(Layer *aLayer, TextState *aState)
     return Error_None;
 }
 
-static GM_Error_t32 load_text(FILE *aFile, const GM_AsciiFormatInfo_t *aFormat, int aImportType, Layer *aLayer)
+static GM_Error_t32 load_text(FILE *aFile, const GM_AsciiFormatInfo_t *aFormat, int aImportType, Layer *aLayer,
+                              uint32_t aOperation, long aFileSize, int *aSkipped)
 {
     char line[8192], header[8192] = "", *fields[MAX_FIELDS], *names[MAX_FIELDS];
     int lineNo = 0, numNames = 0, records = 0, autoZ = -1;
@@ -168,6 +169,11 @@ static GM_Error_t32 load_text(FILE *aFile, const GM_AsciiFormatInfo_t *aFormat, 
     if (aFormat && aFormat->CoordDelim < sizeof(kDelims))
         delim = kDelims[aFormat->CoordDelim];
     while (fgets(line, sizeof(line), aFile)) {
+        if (lineNo % 1000 == 999 && progress_percent(aOperation, (uint32_t)(100.0 * ftell(aFile) / aFileSize))) {
+            free(state.Xs);
+            free(state.Zs);
+            return Error_OperationCanceled;
+        }
         line[strcspn(line, "\r\n")] = '\0';
         int blank = strspn(line, " \t") == strlen(line);
         if (blank) {
@@ -192,8 +198,10 @@ static GM_Error_t32 load_text(FILE *aFile, const GM_AsciiFormatInfo_t *aFormat, 
             numNames = n;
             continue;
         }
-        if (n < skip + 2 || !parse_number(fields[skip + yFirst], &x) || !parse_number(fields[skip + !yFirst], &y))
+        if (n < skip + 2 || !parse_number(fields[skip + yFirst], &x) || !parse_number(fields[skip + !yFirst], &y)) {
+            (*aSkipped)++;
             continue;
+        }
         if (autoZ < 0) {
             double probe;
             autoZ = aFormat ? aFormat->IncludeElevCoords
@@ -295,7 +303,7 @@ static GM_Error_t32 load_ascii_grid(FILE *aFile, Layer *aLayer)
 }
 
 GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aFormat,
-                       const GM_Projection_t *aProj, Layer **aLayer)
+                       const GM_Projection_t *aProj, uint32_t aLoadFlags, Layer **aLayer)
 {
     *aLayer = NULL;
     if (aFilename == NULL || aFilename[0] == '\0')
@@ -323,12 +331,29 @@ GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aForma
         layer->Proj = *aProj;
     layer->TypeName = gm_strdup(isGrid ? "Esri ASCII Grid"
                                 : layer->Kind == KIND_LIDAR ? "Lidar Point Cloud (Text)" : "Delimited Text");
-    GM_Error_t32 err = isGrid ? load_ascii_grid(file, layer) : load_text(file, aFormat, importType, layer);
+    char status[300];
+    int canceled, skipped = 0;
+    snprintf(status, sizeof(status), "Loading %s", layer->Desc);
+    uint32_t op = progress_start(status, &canceled);
+    fseek(file, 0, SEEK_END);
+    long size = ftell(file);
+    rewind(file);
+    GM_Error_t32 err = canceled ? Error_OperationCanceled
+                     : isGrid ? load_ascii_grid(file, layer)
+                     : load_text(file, aFormat, importType, layer, op, size > 0 ? size : 1, &skipped);
     fclose(file);
+    if (err == Error_None && progress_percent(op, 100))
+        err = Error_OperationCanceled;
+    progress_stop(op);
     if (err != Error_None) {
-        GM_CloseLayer(layer);
+        layer_close(layer);
         return err;
     }
+    if (skipped > 0 && !(aLoadFlags & LoadFlags_HideWarnings)) {
+        snprintf(status, sizeof(status), "Skipped %d lines of %s that hold no coordinates", skipped, layer->Desc);
+        notify_message(status);
+    }
+    notify_child_layer(layer, ChildLayerOp_Load, NULL);
     *aLayer = layer;
     return Error_None;
 }
@@ -337,8 +362,7 @@ GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aForma
 
 EXPORT GM_Error_t32 GM_LoadLayer(const char *aFilename, void **aLayer, uint32_t aLoadFlags)
 {
-    (void)aLoadFlags;
-    return load_file(aFilename, NULL, NULL, (Layer **)aLayer);
+    return load_file(aFilename, NULL, NULL, aLoadFlags, (Layer **)aLayer);
 }
 
 EXPORT GM_Error_t32 GM_LoadGenericAsciiTextLayer(const char *aFilename, void **aLayer, uint32_t aLoadFlags,
@@ -346,8 +370,7 @@ EXPORT GM_Error_t32 GM_LoadGenericAsciiTextLayer(const char *aFilename, void **a
 {
     static const GM_AsciiFormatInfo_t kDefault = { 0, 0, 0, 0, 0, 0, 0, 0, NULL, 0, 0, 0, 0, 0,
                                                    0, 0, 0, 1, 1, 1, 0, NULL, 0 };
-    (void)aLoadFlags;
-    return load_file(aFilename, aFormatInfo ? aFormatInfo : &kDefault, aProj, (Layer **)aLayer);
+    return load_file(aFilename, aFormatInfo ? aFormatInfo : &kDefault, aProj, aLoadFlags, (Layer **)aLayer);
 }
 
 EXPORT GM_Error_t32 GM_LoadLayerListEx(const char *aFilename, void ***aLayerList, uint32_t *aNumLoadedLayers,
@@ -355,8 +378,8 @@ EXPORT GM_Error_t32 GM_LoadLayerListEx(const char *aFilename, void ***aLayerList
 {
     static void *sLoaded[1];
     Layer *layer = NULL;
-    (void)aLoadFlags; (void)aExtraLoadOptions;
-    GM_Error_t32 err = load_file(aFilename, NULL, NULL, &layer);
+    (void)aExtraLoadOptions;
+    GM_Error_t32 err = load_file(aFilename, NULL, NULL, aLoadFlags, &layer);
     sLoaded[0] = layer;
     *aLayerList = sLoaded;
     *aNumLoadedLayers = layer ? 1 : 0;
