@@ -330,7 +330,7 @@ namespace GlobalMapper {
         /// collector may collect it while the engine still holds its pointer.
         /// </summary>
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern void GM_SetQueryProjectionCallback(GM_QueryProjectionCallbackDef aCallbackFunc);
+        public static extern void GM_SetQueryProjectionCallback(UM_QueryProjectionCallbackDef aCallbackFunc);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_SetProjectionEx(IntPtr aProj, IntPtr aLatLonRect, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]

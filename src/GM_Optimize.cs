@@ -108,4 +108,9 @@ namespace GlobalMapper
     /// Native callback for child layer operations. The layers and user data arrive as raw pointers.
     /// </summary>
     internal delegate void UM_ChildLayerOpCallbackFunc(IntPtr aChildLayer, GM_ChildLayerOp_t8 aChildLayerOp, IntPtr aParentLayer, IntPtr aUserData, IntPtr aReserved);
+
+    /// <summary>
+    /// Native callback asking for a projection. The projection goes back as the native structure.
+    /// </summary>
+    internal delegate byte UM_QueryProjectionCallbackDef(out GM_Projection_um aProj, GM_Point_t aInitialPos, out GM_ElevUnits_t8 aElevUnits);
 }

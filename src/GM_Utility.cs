@@ -2910,11 +2910,27 @@ namespace GlobalMapper
         // This function sets the current callback to override the behavior of the next projection
         // related call in the SDK.  This lets you override the datum transformation step or even
         // completely overwrite the conversion from ground to lat and lon outputs.
+        private static GM_QueryProjectionCallbackDef sQueryProjectionCallbackFunc;
+        private static UM_QueryProjectionCallbackDef sUmQueryProjectionCallbackFunc;
+
+        /// <summary>
+        /// Trampoline the SDK calls: it asks the registered managed callback and hands its
+        /// projection back as the native structure.
+        /// </summary>
+        private static byte UmQueryProjectionCallbackFunc(out GM_Projection_um aProj, GM_Point_t aInitialPos, out GM_ElevUnits_t8 aElevUnits)
+        {
+            byte result = sQueryProjectionCallbackFunc(out GM_Projection_t proj, aInitialPos, out aElevUnits);
+            aProj = (proj == null) ? new GM_Projection_um() : proj.ToUMProj();
+            return result;
+        }
+
         public static void SetQueryProjectionCallback(
             GM_QueryProjectionCallbackDef aCallbackFunc      // The callback that should be called next, set this to null to remove the callback
         )
         {
-            GM_DLLImports.GM_SetQueryProjectionCallback(aCallbackFunc);
+            sQueryProjectionCallbackFunc = aCallbackFunc;
+            sUmQueryProjectionCallbackFunc = (aCallbackFunc == null) ? null : new UM_QueryProjectionCallbackDef(UmQueryProjectionCallbackFunc);
+            GM_DLLImports.GM_SetQueryProjectionCallback(sUmQueryProjectionCallbackFunc);
         }
         // This function gets the current projection.
         public static GM_Error_t32 GetProjection(out GM_Projection_t aProj)

@@ -52,6 +52,7 @@ typedef struct { double MinX, MinY, MaxX, MaxY; } GM_Rectangle_t;
 typedef struct { int32_t Left, Right, Top, Bottom; } GM_PixelRect_t;
 typedef struct { double PixelX, PixelY, GroundX, GroundY; } GM_GroundControlPoint_t;
 typedef struct { const char *Name; const char *Val; } GM_AttrValue_t;
+typedef struct { int32_t Val; const char *Name; } GM_ValName_t;
 
 typedef struct { int16_t Attr; double Value; } GM_ProjAttrValue_t;
 typedef struct {
@@ -239,7 +240,7 @@ void layer_free_palette(Layer *aLayer);
 
 
 /* load.c */
-enum { LoadFlags_HideWarnings = 0x8 };
+enum { LoadFlags_NoProjPrompt = 0x2, LoadFlags_HideWarnings = 0x8, LoadFlags_HideAllPrompts = 0x40 };
 GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aFormat,
                        const GM_Projection_t *aProj, uint32_t aLoadFlags, Layer **aLayer);
 
@@ -257,6 +258,25 @@ void options_reset(void);
 /* script.c */
 char *read_file(const char *aFilename, long *aSize);    /* malloc'd, NUL-terminated; NULL if unreadable */
 const char *map_layout_text(void);
+
+/* proj.c: projections (NULL = geographic WGS 84 degrees) */
+GM_Error_t32 proj_check(const GM_Projection_t *aProj);
+int proj_equal(const GM_Projection_t *aA, const GM_Projection_t *aB);
+int proj_is_geographic(const GM_Projection_t *aProj);
+double proj_meters_per_unit(const GM_Projection_t *aProj);
+GM_Error_t32 proj_to_wgs84(const GM_Projection_t *aProj, double aX, double aY, double *aLon, double *aLat, double *aH);
+GM_Error_t32 proj_from_wgs84(const GM_Projection_t *aProj, double aLon, double aLat, double aH, double *aX, double *aY);
+GM_Error_t32 proj_convert(const GM_Projection_t *aFrom, const GM_Projection_t *aTo, double *aX, double *aY);
+GM_Error_t32 proj_convert_rect(const GM_Projection_t *aFrom, const GM_Projection_t *aTo, const GM_Rectangle_t *aIn,
+                               GM_Rectangle_t *aOut);
+GM_Error_t32 rect_size_meters(const GM_Rectangle_t *aRect, double *aWidth, double *aHeight);
+int proj_datum_wkt(int16_t aCode, const char **aName, const char **aEllipsoid, double *aA, double *aB);
+int proj_datum_by_name(const char *aName);
+int proj_datum_list(GM_ValName_t *aList, int aMax);
+
+/* wkt.c */
+GM_Error_t32 GM_LoadProjectionFile(const char *aFilename, GM_Projection_t *aProj);
+int query_projection(GM_Point_t aInitialPos, GM_Projection_t *aProj, uint8_t *aElevUnits);
 
 /* core.c */
 extern GM_Projection_t gCurProj;

@@ -176,8 +176,9 @@ EXPORT const GM_LayerInfo_t *GM_GetLayerInfo(void *aLayer)
     memset(info, 0, sizeof(*info));
     info->Description = layer->Desc;
     layer_bounds(layer, &info->NativeRect);
-    info->GlobalRect = info->NativeRect;
-    info->DfltViewGlobal = info->NativeRect;
+    if (proj_convert_rect(&layer->Proj, &gCurProj, &info->NativeRect, &info->GlobalRect) != Error_None)
+        info->GlobalRect = info->NativeRect;
+    info->DfltViewGlobal = info->GlobalRect;
     info->NativeProj = layer->Proj;
     info->ControlPoints = layer->GCPs;
     info->NumGCPs = layer->NumGCPs;

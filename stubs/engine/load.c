@@ -302,6 +302,25 @@ static GM_Error_t32 load_ascii_grid(FILE *aFile, Layer *aLayer)
     return Error_None;
 }
 
+/*
+ * A file that names no projection takes the one in a .prj file beside it, else the answer of the
+ * query-projection callback (unless the flags forbid prompts), else the current projection.
+ */
+static void place_unprojected(Layer *aLayer, const char *aFilename, uint32_t aLoadFlags)
+{
+    char prj[4096];
+    GM_Rectangle_t bounds;
+    size_t ext = strlen(extension(aFilename));
+    snprintf(prj, sizeof(prj), "%.*s.prj", (int)(strlen(aFilename) - (ext ? ext + 1 : 0)), aFilename);
+    if (GM_LoadProjectionFile(prj, &aLayer->Proj) == Error_None)
+        return;
+    aLayer->Proj = gCurProj;
+    layer_bounds(aLayer, &bounds);
+    GM_Point_t centre = { (bounds.MinX + bounds.MaxX) / 2, (bounds.MinY + bounds.MaxY) / 2 };
+    if (!(aLoadFlags & (LoadFlags_NoProjPrompt | LoadFlags_HideAllPrompts)))
+        query_projection(centre, &aLayer->Proj, &aLayer->ElevUnits);
+}
+
 GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aFormat,
                        const GM_Projection_t *aProj, uint32_t aLoadFlags, Layer **aLayer)
 {
@@ -327,8 +346,6 @@ GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aForma
     }
     Layer *layer = layer_new(isGrid || importType == AsciiImport_Elevation ? KIND_GRID
                              : importType == AsciiImport_LidarPointCloud ? KIND_LIDAR : KIND_VECTOR, aFilename);
-    if (aProj != NULL)
-        layer->Proj = *aProj;
     layer->TypeName = gm_strdup(isGrid ? "Esri ASCII Grid"
                                 : layer->Kind == KIND_LIDAR ? "Lidar Point Cloud (Text)" : "Delimited Text");
     char status[300];
@@ -349,6 +366,10 @@ GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aForma
         layer_close(layer);
         return err;
     }
+    if (aProj != NULL)
+        layer->Proj = *aProj;
+    else
+        place_unprojected(layer, aFilename, aLoadFlags);
     if (skipped > 0 && !(aLoadFlags & LoadFlags_HideWarnings)) {
         snprintf(status, sizeof(status), "Skipped %d lines of %s that hold no coordinates", skipped, layer->Desc);
         notify_message(status);
