@@ -5,7 +5,6 @@
  * The stand-in stays unregistered: GM_IsRegistered answers 0 and every call that would take a
  * key or unlock code refuses with Error_NotRegistered. No key, file or setting changes that.
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <dirent.h>

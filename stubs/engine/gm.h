@@ -11,6 +11,9 @@
 #ifndef GM_STANDIN_H
 #define GM_STANDIN_H
 
+#ifndef _GNU_SOURCE
+#define _GNU_SOURCE                     /* strdup, strcasestr, realpath, timegm, M_PI... */
+#endif
 #include <stddef.h>
 #include <stdint.h>
 
@@ -170,15 +173,114 @@ typedef struct {
 } GM_ElevationOverrides_t;
 SIZE_CHECK(GM_ElevationOverrides_t, 48);
 
+typedef struct {
+    const char *FaceName;
+    uint32_t Color;
+    uint16_t Weight;
+    uint8_t PointSize, Italicize, Underline, Strikeout, Charset, BgMode;
+    float FixedHgt;
+    uint8_t Placement, Halo, Reserved2, Reserved3;
+    float Angle;
+} GM_FontDef_t;
+SIZE_CHECK(GM_FontDef_t, 32);
+
+typedef struct {
+    const uint16_t *SymbolName;         /* UTF-16 */
+    GM_FontDef_t Font;
+    uint8_t DrawLabel, DrawLabelAlways;
+    uint16_t Rotation;
+    float Scale;
+} GM_PointStyle_t;
+SIZE_CHECK(GM_PointStyle_t, 48);
+
+typedef struct {
+    uint16_t PenStyle, PenWidth;
+    uint32_t PenColor;
+    uint8_t DrawLabel, DrawLabelAlways, DrawLabelOnLine, ExtraStyleData;
+    GM_FontDef_t Font;
+    int32_t LabelSegment;
+    float FixedWidthMeters;
+    uint16_t BgPenWidth;
+    uint32_t BgPenColor;
+} GM_LineStyle_t;
+SIZE_CHECK(GM_LineStyle_t, 64);
+
+typedef struct {
+    uint16_t BorderPenStyle, BorderPenWidth;
+    uint32_t BorderPenColor, BrushColor;
+    uint16_t BrushStyle;
+    uint8_t DrawLabel, DrawLabelAlways;
+    GM_FontDef_t Font;
+} GM_AreaStyle_t;
+SIZE_CHECK(GM_AreaStyle_t, 48);
+
+typedef struct {
+    const char *Name, *Desc;
+    uint16_t Class;
+    const GM_AttrValue_t *AttrList;
+    uint16_t NumAttrs;
+} GM_VectorFeature_t;
+SIZE_CHECK(GM_VectorFeature_t, 40);
+
+typedef struct {
+    GM_VectorFeature_t FeatureInfo;
+    GM_Point_t Pos;
+    GM_PointStyle_t PointStyle;
+} GM_PointFeature_t;
+SIZE_CHECK(GM_PointFeature_t, 104);
+
+typedef struct {
+    GM_VectorFeature_t FeatureInfo;
+    GM_Point_t *PointList;
+    uint32_t NumPoints;
+    GM_LineStyle_t LineStyle;
+    float *VertexElevList;
+} GM_LineFeature_t;
+SIZE_CHECK(GM_LineFeature_t, 128);
+
+typedef struct {
+    GM_Point_t *Points;
+    uint32_t NumPoints;
+    float *VertexElevList;
+} GM_HoleInArea_t;
+
+typedef struct {
+    GM_VectorFeature_t FeatureInfo;
+    GM_Point_t *PointList;
+    uint32_t NumPoints;
+    GM_HoleInArea_t *HoleList;
+    uint32_t NumHoles;
+    GM_AreaStyle_t AreaStyle;
+    float *VertexElevList;
+} GM_AreaFeature_t;
+SIZE_CHECK(GM_AreaFeature_t, 128);
+
+typedef struct {
+    void *Layer;
+    uint8_t FeatureClassType;
+    uint32_t FeatureIndex, Distance;
+} GM_FoundFeature_t;
+typedef struct {
+    GM_FoundFeature_t *FeatureList;
+    uint64_t FeatureCount;
+} GM_FoundFeatureResults_t;
+
+typedef union {
+    GM_PointStyle_t Point;
+    GM_LineStyle_t Line;
+    GM_AreaStyle_t Area;
+} Style;
+
 /* ---- the layer object (a layer handle is a pointer to one) ---- */
 
-enum { FT_AREA = 0, FT_LINE = 1, FT_POINT = 2, FT_COUNT = 3 };     /* GM_FeatureClassType_t8 */
+enum { FT_AREA = 0, FT_LINE = 1, FT_POINT = 2, FT_COUNT = 3, FT_LIDAR = 4 };  /* GM_FeatureClassType_t8 */
 enum { KIND_VECTOR, KIND_RASTER, KIND_GRID, KIND_LIDAR, KIND_CATALOG };
 
 typedef struct {
     int NumPoints;
     GM_Point_t *Points;
     float *Elevs;                       /* NULL, or one per point */
+    int Deleted;                        /* holes only */
 } Ring;
 
 typedef struct {
@@ -190,6 +292,7 @@ typedef struct {
     int NumAttrs;
     GM_AttrValue_t *Attrs;              /* strings owned by the feature */
     int Deleted;
+    Style Style;                        /* by the feature's type; strings owned by the feature */
 } Feature;
 
 typedef struct Layer {
@@ -235,6 +338,32 @@ void layer_apply_affine(Layer *aLayer, const double aFit[6]);
 
 void **GM_GetLoadedLayerList(uint32_t *aLayerCount);
 
+/* features.c */
+void feature_free(int aType, Feature *aFeature);
+void style_copy(int aType, Style *aDst, const void *aSrc);
+void style_free(int aType, Style *aStyle);
+Feature *layer_feature(Layer *aLayer, int aType, uint32_t aIndex);   /* NULL when out of range */
+
+void *GM_CreateCustomVectorLayer(const char *aDescription, const GM_Projection_t *aProj);
+int point_in_ring(const GM_Point_t *aPoints, int aCount, double aX, double aY);
+double elev_unit_meters(uint8_t aUnits);
+GM_Error_t32 feature_elevation(const Layer *aLayer, const Feature *aFeature, float *aElev);
+
+/* view.c */
+typedef struct {
+    GM_Rectangle_t World;               /* current projection */
+    GM_PixelRect_t Pixels;              /* inclusive */
+    double Orientation;                 /* degrees clockwise */
+} View;
+extern View gLastView;
+extern int gHaveLastView;
+int view_make(const GM_Rectangle_t *aWorld, const GM_PixelRect_t *aPixels, double aOrientation, View *aView);
+void view_to_pixel(const View *aView, double aGroundX, double aGroundY, double *aPixelX, double *aPixelY);
+void view_to_ground(const View *aView, double aPixelX, double aPixelY, double *aGroundX, double *aGroundY);
+
+/* styles.c */
+void class_style(int aType, uint16_t aClass, Style *aStyle);         /* not copied: do not free */
+
 /* settings.c */
 void layer_free_palette(Layer *aLayer);
 
@@ -258,6 +387,8 @@ void options_reset(void);
 /* script.c */
 char *read_file(const char *aFilename, long *aSize);    /* malloc'd, NUL-terminated; NULL if unreadable */
 const char *map_layout_text(void);
+
+GM_Error_t32 GM_CalcDistance(double aFromX, double aFromY, double aToX, double aToY, uint8_t aLatLon, double *aDist);
 
 /* proj.c: projections (NULL = geographic WGS 84 degrees) */
 GM_Error_t32 proj_check(const GM_Projection_t *aProj);

@@ -6,7 +6,6 @@
  * Layer itself, marked closed, so a handle closed before (the wrapper may close one twice) is
  * still safe to look at.
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <float.h>
@@ -58,27 +57,6 @@ Feature *layer_add_feature(Layer *aLayer, int aType)
     return feature;
 }
 
-static void ring_free(Ring *aRing)
-{
-    free(aRing->Points);
-    free(aRing->Elevs);
-}
-
-static void feature_free(Feature *aFeature)
-{
-    free(aFeature->Name);
-    free(aFeature->Desc);
-    ring_free(&aFeature->Outer);
-    for (int i = 0; i < aFeature->NumHoles; i++)
-        ring_free(&aFeature->Holes[i]);
-    free(aFeature->Holes);
-    for (int i = 0; i < aFeature->NumAttrs; i++) {
-        free((char *)aFeature->Attrs[i].Name);
-        free((char *)aFeature->Attrs[i].Val);
-    }
-    free(aFeature->Attrs);
-}
-
 static void grow_rect(GM_Rectangle_t *aRect, double aX, double aY)
 {
     if (aX < aRect->MinX) aRect->MinX = aX;
@@ -124,7 +102,7 @@ void layer_close(Layer *layer)
         }
     for (int t = 0; t < FT_COUNT; t++) {
         for (int i = 0; i < layer->NumFeat[t]; i++)
-            feature_free(&layer->Feat[t][i]);
+            feature_free(t, &layer->Feat[t][i]);
         free(layer->Feat[t]);
     }
     free(layer->Desc);

@@ -9,7 +9,6 @@
  *               cellsize, NODATA_value, then rows north to south): an elevation grid
  * Any other extension answers Error_NotSupported; a missing file, Error_LoadError.
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <ctype.h>

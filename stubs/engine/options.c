@@ -9,7 +9,6 @@
  * block (taken as a byte option's new value by its first byte, as a text, or as a projection),
  * and answers the previous value in the same form.
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <stdlib.h>

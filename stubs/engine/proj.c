@@ -10,7 +10,6 @@
  * parameters (deltas in metres, rotations in arc seconds, scale in parts per million).
  * Anything else answers Error_Projection.
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <ctype.h>

@@ -11,7 +11,6 @@
  * Error_NotSupported (a LOAD that fails, with the load's error) and is reported through the
  * message callback; the layers loaded before it stay loaded and are returned.
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <stdio.h>

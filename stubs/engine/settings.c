@@ -5,7 +5,6 @@
  * raster display options and elevation overrides; the other files use the rest (elevation
  * attribute and overrides when elevations are read, the palette when drawing).
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <stdlib.h>

@@ -8,7 +8,6 @@
  * zones 1 to 23). The projection dialog stand-in answers the initial projection. The
  * query-projection callback is asked when a file that names no projection loads.
  */
-#define _GNU_SOURCE
 #include "gm.h"
 
 #include <math.h>
