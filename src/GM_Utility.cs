@@ -899,7 +899,7 @@ namespace GlobalMapper
         {
             if (aLayer != null)
             {
-                return GM_DLLImports.GM_ConvertCoordLayerGroundToPixel(aLayer.Handle, aPixelX, aPixelY, out aGroundX, out aGroundY);
+                return GM_DLLImports.GM_ConvertCoordLayerPixelToGround(aLayer.Handle, aPixelX, aPixelY, out aGroundX, out aGroundY);
             }
             else
             {

@@ -156,6 +156,8 @@ EXPORT void GM_RestoreDefaultSettings(void)
     sRegistryKey = sSettingsPath = NULL;
     sMemoryLimit = 0;
     options_reset();
+    shade_reset();
+    draw_reset();
 }
 
 /* Log levels run from Log_Critical (0) to Log_Debug (4). */

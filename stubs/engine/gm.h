@@ -361,6 +361,42 @@ int view_make(const GM_Rectangle_t *aWorld, const GM_PixelRect_t *aPixels, doubl
 void view_to_pixel(const View *aView, double aGroundX, double aGroundY, double *aPixelX, double *aPixelY);
 void view_to_ground(const View *aView, double aPixelX, double aPixelY, double *aGroundX, double *aGroundY);
 
+/* draw.c */
+typedef struct {
+    int Width, Height;
+    uint32_t *Pixels;                   /* ABGR, row by row */
+    View View;
+    Layer **Layers;
+    uint32_t NumLayers;
+} Canvas;
+void draw_reset(void);
+GM_Error_t32 canvas_begin(Canvas *aCanvas, void **aLayerList, uint32_t aLayerCount, uint32_t aFlags,
+                          const GM_Rectangle_t *aWorldBounds, int aLeft, int aTop, int aWidth, int aHeight);
+void draw_layers(Canvas *aCanvas, Layer **aLayers, uint32_t aCount, uint32_t aFlags);
+GM_Error_t32 canvas_to_dc(Canvas *aCanvas, void *aDC);
+void canvas_end(Canvas *aCanvas);
+
+/* grid.c */
+int grid_locate(const Layer *aLayer, double aX, double aY, double *aCol, double *aRow);
+int grid_value(const Layer *aLayer, int aCol, int aRow, float *aValue);
+int grid_range(const Layer *aLayer, float *aLow, float *aHigh);
+
+/* shade.c */
+typedef struct {
+    uint32_t Size;
+    const char *ShaderName;
+    float AmbientLight, VertExag, LightAltitude, LightAzimuth;
+    uint8_t HillShading, WaterEnabled, WaterAlpha, WaterColorRed, WaterColorGrn, WaterColorBlue, Reserved0, Reserved1;
+    float WaterLevel;
+    uint8_t ShadeDarkness, ShadeHighlight, SlopeAlgorithm, LightBlendingAlgorithm;
+    uint32_t LightNumSources;
+} GM_VerticalDisplayOptions_t;
+SIZE_CHECK(GM_VerticalDisplayOptions_t, 56);
+extern GM_VerticalDisplayOptions_t gVertOpts;
+void shade_reset(void);
+uint32_t shade_color(double aValue, double aLow, double aHigh);
+uint32_t shade_relief(uint32_t aColor, double aValue, double aDzDx, double aDzDy);
+
 /* styles.c */
 void class_style(int aType, uint16_t aClass, Style *aStyle);         /* not copied: do not free */
 
