@@ -324,6 +324,7 @@ typedef struct Layer {
     /* placement by control points */
     GM_GroundControlPoint_t *GCPs;
     uint32_t NumGCPs;
+    uint32_t RasterType;                /* GM_RasterTypeFlags_t32; 0: by what the grid holds */
     GM_LayerInfo_t Info;                /* filled by GM_GetLayerInfo, valid until the next call */
 } Layer;
 
@@ -381,6 +382,10 @@ int grid_locate(const Layer *aLayer, double aX, double aY, double *aCol, double 
 int grid_value(const Layer *aLayer, int aCol, int aRow, float *aValue);
 int grid_range(const Layer *aLayer, float *aLow, float *aHigh);
 
+/* sample.c */
+int grid_interpolate(const Layer *aLayer, double aX, double aY, float *aElev);
+int elevation_at(void **aLayers, uint32_t aCount, double aX, double aY, float *aElev);
+
 /* shade.c */
 typedef struct {
     uint32_t Size;
@@ -425,6 +430,7 @@ char *read_file(const char *aFilename, long *aSize);    /* malloc'd, NUL-termina
 const char *map_layout_text(void);
 
 GM_Error_t32 GM_CalcDistance(double aFromX, double aFromY, double aToX, double aToY, uint8_t aLatLon, double *aDist);
+GM_Error_t32 GM_CalcBearing(double aFromX, double aFromY, double aToX, double aToY, uint8_t aFlags, double *aBearing);
 
 /* proj.c: projections (NULL = geographic WGS 84 degrees) */
 GM_Error_t32 proj_check(const GM_Projection_t *aProj);

@@ -184,7 +184,7 @@ EXPORT const GM_LayerInfo_t *GM_GetLayerInfo(void *aLayer)
         info->NumBands = layer->Values ? 1 : 3;
         info->BandValType = layer->Values ? VAL_F32 : VAL_U8;
         info->BandBitDepth = layer->Values ? 32 : 8;
-        info->RasterTypeFlags = layer->Values ? RasterType_ElevGrid : RasterType_Image;
+        info->RasterTypeFlags = layer->RasterType ? layer->RasterType : layer->Values ? RasterType_ElevGrid : RasterType_Image;
         for (long i = 0; layer->Values && i < (long)layer->Width * layer->Height; i++)
             if (layer->Values[i] != layer->NoData) {
                 if (layer->Values[i] < lo) lo = layer->Values[i];
