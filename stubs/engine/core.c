@@ -158,6 +158,7 @@ EXPORT void GM_RestoreDefaultSettings(void)
     options_reset();
     shade_reset();
     draw_reset();
+    styles_reset();
 }
 
 /* Log levels run from Log_Critical (0) to Log_Debug (4). */

@@ -88,8 +88,12 @@ static void segment(Canvas *aCanvas, GM_Point_t aA, GM_Point_t aB, double aWidth
     }
 }
 
-/* Fills the rings (outer and holes) by the even-odd rule, one scan line per pixel row. */
-static void fill(Canvas *aCanvas, GM_Point_t **aRings, const int *aCounts, int aNumRings, uint32_t aColor)
+/*
+ * Fills the rings (outer and holes) by the even-odd rule, one scan line per pixel row, in one
+ * colour or tiled with a pattern.
+ */
+static void fill(Canvas *aCanvas, GM_Point_t **aRings, const int *aCounts, int aNumRings, uint32_t aColor,
+                 const uint32_t *aPattern, int aPatternWidth, int aPatternHeight)
 {
     double xs[4096];
     for (int y = 0; y < aCanvas->Height; y++) {
@@ -108,7 +112,7 @@ static void fill(Canvas *aCanvas, GM_Point_t **aRings, const int *aCounts, int a
             }
         for (int i = 0; i + 1 < n; i += 2)
             for (int x = (int)ceil(xs[i]); x <= (int)floor(xs[i + 1]); x++)
-                plot(aCanvas, x, y, aColor);
+                plot(aCanvas, x, y, aPattern ? aPattern[(y % aPatternHeight) * aPatternWidth + (x < 0 ? 0 : x) % aPatternWidth] : aColor);
     }
 }
 
@@ -194,7 +198,7 @@ static void draw_vectors(Canvas *aCanvas, const Layer *aLayer, uint32_t aFlags)
     double scale = sVectorDrawScale;
     for (int i = 0; !(aFlags & DrawFlags_HideAreas) && i < aLayer->NumFeat[FT_AREA]; i++) {
         const Feature *f = &aLayer->Feat[FT_AREA][i];
-        if (f->Deleted)
+        if (f->Deleted || !class_enabled(FT_AREA, f->Class))
             continue;
         GM_Point_t *rings[256];
         int counts[256], n = 0;
@@ -206,8 +210,10 @@ static void draw_vectors(Canvas *aCanvas, const Layer *aLayer, uint32_t aFlags)
                 counts[n++] = f->Holes[h].NumPoints;
             }
         const GM_AreaStyle_t *s = &f->Style.Area;
+        int pw = 0, ph = 0;
+        const uint32_t *pattern = brush_image(s->BrushStyle, &pw, &ph);
         if (s->BrushStyle != BRUSH_NULL)
-            fill(aCanvas, rings, counts, n, s->BrushColor);
+            fill(aCanvas, rings, counts, n, s->BrushColor, pw > 0 && ph > 0 ? pattern : NULL, pw, ph);
         for (int r = 0; r < n; r++) {
             for (int p = 0; s->BorderPenStyle != PEN_NULL && p < counts[r]; p++)
                 segment(aCanvas, rings[r][p], rings[r][(p + 1) % counts[r]], s->BorderPenWidth * scale, s->BorderPenColor);
@@ -217,7 +223,7 @@ static void draw_vectors(Canvas *aCanvas, const Layer *aLayer, uint32_t aFlags)
     for (int i = 0; !(aFlags & DrawFlags_HideLines) && i < aLayer->NumFeat[FT_LINE]; i++) {
         const Feature *f = &aLayer->Feat[FT_LINE][i];
         const GM_LineStyle_t *s = &f->Style.Line;
-        if (f->Deleted || s->PenStyle == PEN_NULL)
+        if (f->Deleted || s->PenStyle == PEN_NULL || !class_enabled(FT_LINE, f->Class))
             continue;
         GM_Point_t *ring = ring_canvas(aCanvas, aLayer, &f->Outer);
         for (int p = 0; p + 1 < f->Outer.NumPoints; p++)
@@ -226,11 +232,21 @@ static void draw_vectors(Canvas *aCanvas, const Layer *aLayer, uint32_t aFlags)
     }
     for (int i = 0; !(aFlags & DrawFlags_HidePoints) && i < aLayer->NumFeat[FT_POINT]; i++) {
         const Feature *f = &aLayer->Feat[FT_POINT][i];
-        if (f->Deleted)
+        if (f->Deleted || !class_enabled(FT_POINT, f->Class))
             continue;
         GM_Point_t at = to_canvas(aCanvas, aLayer, f->Outer.Points[0]);
         float size = f->Style.Point.Scale > 0 ? f->Style.Point.Scale : 1;
-        dot(aCanvas, at.X, at.Y, 3 * size * scale, f->Style.Point.Font.Color | 0xFF000000u);
+        int sw = 0, sh = 0;
+        const uint32_t *symbol = symbol_image(f->Style.Point.SymbolName, &sw, &sh);
+        int dw = (int)lround(sw * size * scale), dh = (int)lround(sh * size * scale);
+        for (int y = 0; symbol && y < dh; y++)
+            for (int x = 0; x < dw; x++) {
+                uint32_t c = symbol[(y * sh / dh) * sw + x * sw / dw];
+                if (c >> 24)
+                    plot(aCanvas, (int)lround(at.X) - dw / 2 + x, (int)lround(at.Y) - dh / 2 + y, c);
+            }
+        if (symbol == NULL)
+            dot(aCanvas, at.X, at.Y, 3 * size * scale, f->Style.Point.Font.Color | 0xFF000000u);
     }
     float low = FLT_MAX, high = -FLT_MAX;
     for (uint64_t i = 0; i < aLayer->NumLidar; i++) {

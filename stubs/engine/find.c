@@ -104,7 +104,7 @@ EXPORT GM_Error_t32 GM_FindNearestFeatures(const GM_Point_t *aPixelSearchPt, voi
             return Error_InvalidLayer;
         for (int t = 0; t < FT_COUNT; t++)
             for (int i = 0; wants(aFindFlags, t) && i < layer->NumFeat[t]; i++) {
-                if (layer->Feat[t][i].Deleted)
+                if (layer->Feat[t][i].Deleted || !class_enabled(t, layer->Feat[t][i].Class))
                     continue;
                 double d = feature_distance(&view, layer, t, &layer->Feat[t][i], aPixelSearchPt->X, aPixelSearchPt->Y);
                 if (d > aMaxDistPixels)
@@ -183,7 +183,7 @@ EXPORT GM_Error_t32 GM_FindFeaturesInArea(void **aLayerList, uint32_t aLayerCoun
         for (int t = 0; t < FT_COUNT; t++)
             for (int i = 0; wants(aFindFlags, t) && i < layer->NumFeat[t]; i++) {
                 Feature *f = &layer->Feat[t][i];
-                if (f->Deleted || !ring_meets(f->Outer.Points, f->Outer.NumPoints, t == FT_AREA, area, n))
+                if (f->Deleted || !class_enabled(t, f->Class) || !ring_meets(f->Outer.Points, f->Outer.NumPoints, t == FT_AREA, area, n))
                     continue;
                 aResults->FeatureList = gm_grow(aResults->FeatureList, aResults->FeatureCount + 1, sizeof(GM_FoundFeature_t));
                 aResults->FeatureList[aResults->FeatureCount++] = (GM_FoundFeature_t){ layer, (uint8_t)t, (uint32_t)i, 0 };

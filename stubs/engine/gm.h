@@ -404,6 +404,10 @@ uint32_t shade_relief(uint32_t aColor, double aValue, double aDzDx, double aDzDy
 
 /* styles.c */
 void class_style(int aType, uint16_t aClass, Style *aStyle);         /* not copied: do not free */
+int class_enabled(int aType, uint16_t aClass);
+void styles_reset(void);
+const uint32_t *brush_image(uint16_t aCode, int *aWidth, int *aHeight);
+const uint32_t *symbol_image(const uint16_t *aName, int *aWidth, int *aHeight);
 
 /* settings.c */
 void layer_free_palette(Layer *aLayer);
