@@ -415,7 +415,7 @@ namespace GlobalMapper
 
             IntPtr roughnessGridParamsPointer = IntPtr.Zero;
             roughnessGridParamsPointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_ExportOptsGeoPackage_t)));
-            Marshal.StructureToPtr(roughnessGridParams, roughnessGridParamsPointer, false);
+            Marshal.StructureToPtr(aFlags, roughnessGridParamsPointer, false);
 
             GM_Error_t32 res = GM_DLLImports.GM_ExportGeoPackage(aFilename, layerListPointer, layerListCount, worldBoundsPointer, roughnessGridParamsPointer);
 

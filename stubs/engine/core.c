@@ -159,6 +159,8 @@ EXPORT void GM_RestoreDefaultSettings(void)
     shade_reset();
     draw_reset();
     styles_reset();
+    script_reset();
+    GM_SetExportCropAreas(NULL, 0, NULL);
 }
 
 /* Log levels run from Log_Critical (0) to Log_Debug (4). */

@@ -25,6 +25,17 @@ int GdipCreateBitmapFromScan0(int aWidth, int aHeight, int aStride, int aFormat,
 int GdipDrawImageRectI(GpGraphics *aGraphics, GpImage *aImage, int aX, int aY, int aWidth, int aHeight);
 int GdipDisposeImage(GpImage *aImage);
 #define PixelFormat32bppARGB 0x26200A
+typedef struct { uint32_t Version; void *DebugEventCallback; int32_t SuppressBackgroundThread, SuppressExternalCodecs; } GdiplusStartupInput;
+int GdiplusStartup(uintptr_t *aToken, const GdiplusStartupInput *aInput, void *aOutput);
+
+/* Starts libgdiplus once, for a caller that has not used System.Drawing yet. */
+void gdiplus_start(void)
+{
+    static uintptr_t sToken;
+    static const GdiplusStartupInput kInput = { 1, NULL, 0, 0 };
+    if (sToken == 0)
+        GdiplusStartup(&sToken, &kInput, NULL);
+}
 
 enum { DrawFlags_EraseBackground = 0x100, DrawFlags_HideAreas = 0x200, DrawFlags_HideLines = 0x400,
        DrawFlags_HidePoints = 0x800, DrawFlags_DontMaintainAspectRatio = 0x4000 };
@@ -345,6 +356,7 @@ GM_Error_t32 canvas_to_dc(Canvas *aCanvas, void *aDC)
     GpImage *bitmap = NULL;
     long n = (long)aCanvas->Width * aCanvas->Height;
     uint32_t *argb = malloc(sizeof(uint32_t) * (size_t)n);
+    gdiplus_start();
     for (long i = 0; i < n; i++) {
         uint32_t c = aCanvas->Pixels[i];
         argb[i] = (c & 0xFF00FF00u) | (c & 0xFF) << 16 | (c >> 16 & 0xFF);

@@ -371,11 +371,19 @@ typedef struct {
     uint32_t NumLayers;
 } Canvas;
 void draw_reset(void);
+void gdiplus_start(void);
+uint32_t GM_GetBackgroundColor(void);
 GM_Error_t32 canvas_begin(Canvas *aCanvas, void **aLayerList, uint32_t aLayerCount, uint32_t aFlags,
                           const GM_Rectangle_t *aWorldBounds, int aLeft, int aTop, int aWidth, int aHeight);
 void draw_layers(Canvas *aCanvas, Layer **aLayers, uint32_t aCount, uint32_t aFlags);
 GM_Error_t32 canvas_to_dc(Canvas *aCanvas, void *aDC);
 void canvas_end(Canvas *aCanvas);
+
+/* export.c */
+int in_crop(double aX, double aY);      /* inside the export crop areas (or none set) */
+GM_Error_t32 GM_SetExportCropAreas(const GM_AreaFeature_t *aAreaList, uint32_t aNumAreas, const GM_Projection_t *aAreaProj);
+GM_Error_t32 write_image(const char *aFilename, int aFormat, const uint32_t *aPixels, int aWidth, int aHeight);
+int layers_bounds(void **aLayerList, uint32_t aLayerCount, GM_Rectangle_t *aOut);
 
 /* grid.c */
 int grid_locate(const Layer *aLayer, double aX, double aY, double *aCol, double *aRow);
@@ -432,6 +440,7 @@ void options_reset(void);
 /* script.c */
 char *read_file(const char *aFilename, long *aSize);    /* malloc'd, NUL-terminated; NULL if unreadable */
 const char *map_layout_text(void);
+void script_reset(void);
 
 GM_Error_t32 GM_CalcDistance(double aFromX, double aFromY, double aToX, double aToY, uint8_t aLatLon, double *aDist);
 GM_Error_t32 GM_CalcBearing(double aFromX, double aFromY, double aToX, double aToY, uint8_t aFlags, double *aBearing);
@@ -453,6 +462,8 @@ int proj_datum_list(GM_ValName_t *aList, int aMax);
 
 /* wkt.c */
 GM_Error_t32 GM_LoadProjectionFile(const char *aFilename, GM_Projection_t *aProj);
+GM_Error_t32 GM_SaveProjectionToFile(const char *aFilename, const GM_Projection_t *aProj, uint32_t aReserved);
+GM_Error_t32 GM_SaveProjectionToString(const GM_Projection_t *aProj, char *aStrBuf, uint32_t aBufSize, uint32_t aReserved);
 int query_projection(GM_Point_t aInitialPos, GM_Projection_t *aProj, uint8_t *aElevUnits);
 
 /* core.c */

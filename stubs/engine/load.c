@@ -6,7 +6,8 @@
  *   .txt .csv   delimited text, one record per line: x,y[,z][,attributes...]
  *   .xyz        the same, loaded as lidar points
  *   .asc        Esri ASCII grid (ncols, nrows, xllcorner|xllcenter, yllcorner|yllcenter,
- *               cellsize, NODATA_value, then rows north to south): an elevation grid
+ *               cellsize (or dx and dy), NODATA_value, then rows north to south): an
+ *               elevation grid
  * Any other extension answers Error_NotSupported; a missing file, Error_LoadError.
  */
 #include "gm.h"
@@ -265,7 +266,7 @@ static GM_Error_t32 load_text(FILE *aFile, const GM_AsciiFormatInfo_t *aFormat, 
 static GM_Error_t32 load_ascii_grid(FILE *aFile, Layer *aLayer)
 {
     char key[64];
-    double value, x0 = 0, y0 = 0, cell = 0;
+    double value, x0 = 0, y0 = 0, cell = 0, cellY = 0;
     int width = 0, height = 0, centre = 0;
     long pos = ftell(aFile);
     while (fscanf(aFile, "%63s", key) == 1 && !parse_number(key, &value)) {
@@ -277,16 +278,18 @@ static GM_Error_t32 load_ascii_grid(FILE *aFile, Layer *aLayer)
         else if (strcasecmp(key, "yllcorner") == 0) y0 = value;
         else if (strcasecmp(key, "xllcenter") == 0) { x0 = value; centre = 1; }
         else if (strcasecmp(key, "yllcenter") == 0) { y0 = value; centre = 1; }
-        else if (strcasecmp(key, "cellsize") == 0) cell = value;
+        else if (strcasecmp(key, "cellsize") == 0) cell = cellY = value;
+        else if (strcasecmp(key, "dx") == 0) cell = value;
+        else if (strcasecmp(key, "dy") == 0) cellY = value;
         else if (strcasecmp(key, "nodata_value") == 0) aLayer->NoData = (float)value;
         pos = ftell(aFile);
     }
-    if (width <= 0 || height <= 0 || cell <= 0)
+    if (width <= 0 || height <= 0 || cell <= 0 || cellY <= 0)
         return Error_LoadError;
     fseek(aFile, pos, SEEK_SET);
     if (centre) {
         x0 -= cell / 2;
-        y0 -= cell / 2;
+        y0 -= cellY / 2;
     }
     aLayer->Width = width;
     aLayer->Height = height;
@@ -296,7 +299,7 @@ static GM_Error_t32 load_ascii_grid(FILE *aFile, Layer *aLayer)
             return Error_LoadError;
         aLayer->Values[i] = (float)value;
     }
-    double g[6] = { x0, cell, 0, y0 + cell * height, 0, -cell };
+    double g[6] = { x0, cell, 0, y0 + cellY * height, 0, -cellY };
     memcpy(aLayer->GeoTransform, g, sizeof(g));
     return Error_None;
 }

@@ -40,6 +40,12 @@ const char *map_layout_text(void)
     return sMapLayout;
 }
 
+void script_reset(void)
+{
+    free(sMapLayout);
+    sMapLayout = NULL;
+}
+
 EXPORT GM_Error_t32 GM_RunScript(const char *aFilenameOrText, void ***aLayerList, uint32_t *aNumLoadedLayers,
                                  uint32_t aLoadFlags, void *aReserved)
 {

@@ -162,6 +162,7 @@ static GM_Error_t32 read_image(const char *aFilename, Image *aImage)
         n++;
     }
     wide[n] = 0;
+    gdiplus_start();
     if (GdipCreateBitmapFromFile(wide, &bitmap) != 0 || bitmap == NULL)
         return Error_LoadError;
     GdipGetImageWidth(bitmap, &w);
