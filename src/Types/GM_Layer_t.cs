@@ -1169,7 +1169,7 @@ public class GM_Layer_t : IDisposable
         IntPtr pixelNewPtr = IntPtr.Zero;
         if (aPixelRect != null)
         {
-            GM_Rectangle_um aPixelRectUM = aPixelRect.ToUMRectangle();
+            GM_PixelRect_um aPixelRectUM = new GM_PixelRect_t { mLeft = (int)aPixelRect.mMinX, mRight = (int)aPixelRect.mMaxX, mTop = (int)aPixelRect.mMinY, mBottom = (int)aPixelRect.mMaxY }.ToUMPixelRect();
             pixelNewPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aPixelRectUM));
             Marshal.StructureToPtr(aPixelRectUM, pixelNewPtr, false);
         }

@@ -278,6 +278,11 @@ void draw_layers(Canvas *aCanvas, Layer **aLayers, uint32_t aCount, uint32_t aFl
     for (uint32_t i = 0; i < aCount; i++) {
         if (!aLayers[i]->Enabled)
             continue;
+        for (uint32_t m = 0; aLayers[i]->Kind == KIND_CATALOG && m < aLayers[i]->NumMaps; m++) {
+            Layer *map = catalog_map(aLayers[i], m);
+            if (map && !aLayers[i]->Maps[m].Disabled)
+                draw_layers(aCanvas, &map, 1, aFlags);
+        }
         if (aLayers[i]->Width > 0)
             draw_grid(aCanvas, aLayers[i]);
         draw_vectors(aCanvas, aLayers[i], aFlags);

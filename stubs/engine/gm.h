@@ -295,6 +295,13 @@ typedef struct {
     Style Style;                        /* by the feature's type; strings owned by the feature */
 } Feature;
 
+typedef struct CatalogMap {
+    char *Filename;                     /* loaded on first use; NULL for a map given as a layer */
+    struct Layer *Map;
+    int Owned, Disabled, HasProj;
+    GM_Projection_t Proj;               /* set for the map by GM_MapCatalogSetMapOption */
+} CatalogMap;
+
 typedef struct Layer {
     int Closed;                         /* closed layers stay allocated, so a stale handle is safe */
     int Kind;
@@ -325,6 +332,14 @@ typedef struct Layer {
     GM_GroundControlPoint_t *GCPs;
     uint32_t NumGCPs;
     uint32_t RasterType;                /* GM_RasterTypeFlags_t32; 0: by what the grid holds */
+    /* map catalogs */
+    CatalogMap *Maps;
+    uint32_t NumMaps;
+    uint8_t DisplayType, HideBounds;
+    double DisplayValue, DisplayValue2;
+    /* online layers */
+    char *Source;
+    int Zoom;
     GM_LayerInfo_t Info;                /* filled by GM_GetLayerInfo, valid until the next call */
 } Layer;
 
@@ -332,12 +347,14 @@ typedef struct Layer {
 Layer *layer_new(int aKind, const char *aFilename);
 Layer *layer_get(void *aHandle);        /* NULL unless a live layer */
 void layer_close(Layer *aLayer);
+void layer_hide(Layer *aLayer);         /* owned by a package or catalog: not in the loaded-layer list */
 Feature *layer_add_feature(Layer *aLayer, int aType);
 void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect);
 int layer_affine_fit(const GM_GroundControlPoint_t *aGCPs, uint32_t aCount, double aOut[6]);
 void layer_apply_affine(Layer *aLayer, const double aFit[6]);
 
 void **GM_GetLoadedLayerList(uint32_t *aLayerCount);
+const GM_LayerInfo_t *GM_GetLayerInfo(void *aLayer);
 
 /* features.c */
 void feature_free(int aType, Feature *aFeature);
@@ -376,6 +393,9 @@ uint32_t GM_GetBackgroundColor(void);
 GM_Error_t32 canvas_begin(Canvas *aCanvas, void **aLayerList, uint32_t aLayerCount, uint32_t aFlags,
                           const GM_Rectangle_t *aWorldBounds, int aLeft, int aTop, int aWidth, int aHeight);
 void draw_layers(Canvas *aCanvas, Layer **aLayers, uint32_t aCount, uint32_t aFlags);
+GM_Error_t32 GM_DrawLayerList(void *aDC, void **aLayerList, int32_t aLayerCount, uint32_t aDrawFlags,
+                              const GM_Rectangle_t *aWorldBounds, int32_t aLeftPixel, int32_t aTopPixel,
+                              int32_t aPixelWidth, int32_t aPixelHeight);
 GM_Error_t32 canvas_to_dc(Canvas *aCanvas, void *aDC);
 void canvas_end(Canvas *aCanvas);
 
@@ -417,6 +437,10 @@ void styles_reset(void);
 const uint32_t *brush_image(uint16_t aCode, int *aWidth, int *aHeight);
 const uint32_t *symbol_image(const uint16_t *aName, int *aWidth, int *aHeight);
 
+/* catalog.c */
+Layer *catalog_map(Layer *aCatalog, uint32_t aIndex);   /* loads the map on first use; NULL if it cannot */
+GM_Error_t32 catalog_load(const char *aFilename, Layer **aLayer);
+
 /* settings.c */
 void layer_free_palette(Layer *aLayer);
 
@@ -436,6 +460,7 @@ void notify_child_layer(void *aChildLayer, uint8_t aOp, void *aParentLayer);
 
 /* options.c */
 void options_reset(void);
+const void *GM_GetMiscOption(uint32_t aOpt, void *aReserved);
 
 /* script.c */
 char *read_file(const char *aFilename, long *aSize);    /* malloc'd, NUL-terminated; NULL if unreadable */

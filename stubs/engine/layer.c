@@ -69,6 +69,17 @@ static void grow_rect(GM_Rectangle_t *aRect, double aX, double aY)
 void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect)
 {
     GM_Rectangle_t r = { DBL_MAX, DBL_MAX, -DBL_MAX, -DBL_MAX };
+    for (uint32_t i = 0; aLayer->Kind == KIND_CATALOG && i < aLayer->NumMaps; i++) {
+        GM_Rectangle_t map, in;
+        Layer *m = catalog_map(aLayer, i);
+        if (m == NULL || aLayer->Maps[i].Disabled)
+            continue;
+        layer_bounds(m, &map);
+        if (proj_convert_rect(&m->Proj, &aLayer->Proj, &map, &in) == Error_None) {
+            grow_rect(&r, in.MinX, in.MinY);
+            grow_rect(&r, in.MaxX, in.MaxY);
+        }
+    }
     for (int t = 0; t < FT_COUNT; t++)
         for (int i = 0; i < aLayer->NumFeat[t]; i++) {
             Feature *f = &aLayer->Feat[t][i];
@@ -91,15 +102,27 @@ void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect)
 
 /* ---- J05 entry points ---- */
 
+void layer_hide(Layer *aLayer)
+{
+    for (uint32_t i = 0; i < sNumOpen; i++)
+        if (sOpen[i] == aLayer) {
+            memmove(&sOpen[i], &sOpen[i + 1], (sNumOpen - i - 1) * sizeof(Layer *));
+            sNumOpen--;
+            return;
+        }
+}
+
 /* Frees what the layer holds and drops it from the loaded list, without notifying anyone. */
 void layer_close(Layer *layer)
 {
-    for (uint32_t i = 0; i < sNumOpen; i++)
-        if (sOpen[i] == layer) {
-            memmove(&sOpen[i], &sOpen[i + 1], (sNumOpen - i - 1) * sizeof(Layer *));
-            sNumOpen--;
-            break;
-        }
+    layer_hide(layer);
+    for (uint32_t i = 0; i < layer->NumMaps; i++) {
+        if (layer->Maps[i].Owned && layer_get(layer->Maps[i].Map))
+            layer_close(layer->Maps[i].Map);
+        free(layer->Maps[i].Filename);
+    }
+    free(layer->Maps);
+    free(layer->Source);
     for (int t = 0; t < FT_COUNT; t++) {
         for (int i = 0; i < layer->NumFeat[t]; i++)
             feature_free(t, &layer->Feat[t][i]);

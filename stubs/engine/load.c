@@ -5,6 +5,7 @@
  * Formats read (plain forms that stand in for the engine's many):
  *   .txt .csv   delimited text, one record per line: x,y[,z][,attributes...]
  *   .xyz        the same, loaded as lidar points
+ *   .gmc        a map catalog saved by GM_MapCatalogSave (catalog.c)
  *   .asc        Esri ASCII grid (ncols, nrows, xllcorner|xllcenter, yllcorner|yllcenter,
  *               cellsize (or dx and dy), NODATA_value, then rows north to south): an
  *               elevation grid
@@ -25,9 +26,10 @@
 #define MAX_FIELDS 64
 
 static const char *kFilter =
-    "All Supported Files (*.txt;*.csv;*.xyz;*.asc)|*.txt;*.csv;*.xyz;*.asc|"
+    "All Supported Files (*.txt;*.csv;*.xyz;*.asc;*.gmc)|*.txt;*.csv;*.xyz;*.asc;*.gmc|"
     "Delimited Text Files (*.txt;*.csv;*.xyz)|*.txt;*.csv;*.xyz|"
-    "Esri ASCII Grid Files (*.asc)|*.asc|";
+    "Esri ASCII Grid Files (*.asc)|*.asc|"
+    "Map Catalogs (*.gmc)|*.gmc|";
 
 static const char *extension(const char *aFilename)
 {
@@ -330,6 +332,12 @@ GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aForma
     if (aFilename == NULL || aFilename[0] == '\0')
         return Error_InvalidParam;
     const char *ext = extension(aFilename);
+    if (aFormat == NULL && strcasecmp(ext, "gmc") == 0) {
+        GM_Error_t32 err = catalog_load(aFilename, aLayer);
+        if (err == Error_None)
+            notify_child_layer(*aLayer, ChildLayerOp_Load, NULL);
+        return err;
+    }
     int isText = aFormat != NULL || strcasecmp(ext, "txt") == 0 || strcasecmp(ext, "csv") == 0
               || strcasecmp(ext, "xyz") == 0;
     int isGrid = aFormat == NULL && strcasecmp(ext, "asc") == 0;
