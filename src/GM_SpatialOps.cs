@@ -91,11 +91,11 @@ namespace GlobalMapper
             // call returns.
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialOperation(aOperation, aLayer1.Handle, aLayer2.Handle, ref lParams);
 
-            // Values the engine wrote back into lParams are turned into a managed parameter set
-            // only when the call reports success.
+            // Values the engine wrote back into lParams are handed back through aParams only when
+            // the call reports success.
             if (lRetVal == GM_Error_t32.Error_None)
             {
-                aParams = new GM_SpatialOps_Params_t(lParams);                
+                aParams.GetOutputs(lParams);
             }
 
             // The name buffer is freed on every path, success or error, once the native call has
@@ -140,6 +140,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialUnion(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -177,6 +178,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialUnionSingle(aLayer.Handle, ref lParams);            
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -216,6 +218,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialIntersection(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -254,6 +257,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialDifference(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -291,6 +295,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialSymmetricDifference(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -349,6 +354,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialPredicate(aPredicate, aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -390,6 +396,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialIntersects(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -430,6 +437,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialOverlaps(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -470,6 +478,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialTouches(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -510,6 +519,7 @@ namespace GlobalMapper
             if (aParams != null)
             {
                 GM_SpatialOps_Params_um lParams = aParams.ToUMSpatialOpsParams();
+                lParams.umResultLayerName = Marshal.StringToHGlobalAnsi(aParams.mResultLayerName);
                 lSpatParams = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_SpatialOps_Params_um)));
                 Marshal.StructureToPtr(lParams, lSpatParams, false);                
             }            
@@ -522,6 +532,9 @@ namespace GlobalMapper
             // condition.
             if (aParams != null)
             {                
+                GM_SpatialOps_Params_um lParams = (GM_SpatialOps_Params_um)Marshal.PtrToStructure(lSpatParams, typeof(GM_SpatialOps_Params_um));
+                aParams.GetOutputs(lParams);
+                Marshal.FreeHGlobal(lParams.umResultLayerName);
                 Marshal.FreeCoTaskMem(lSpatParams);                
             }
 
@@ -553,6 +566,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);            
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialEquals(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -593,6 +607,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialWithin(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -633,6 +648,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);            
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialDisjoint(aLayer1.Handle, aLayer2.Handle, ref lParams);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -684,6 +700,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);            
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialRelate(aLayer1.Handle, aLayer2.Handle, ref lParams, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -718,6 +735,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);            
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialTransform(aTransform, aLayer.Handle, ref lParams, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -751,6 +769,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialMBR(aLayer.Handle, ref lParams, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -783,6 +802,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialCentroid(aLayer.Handle, ref lParams, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -815,6 +835,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialCenter(aLayer.Handle, ref lParams, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -848,6 +869,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialCircle(aLayer.Handle, ref lParams, aDistance, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -881,6 +903,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialBuffer(aLayer.Handle, ref lParams, aDistance, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -914,6 +937,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialConvexHull(aLayer.Handle, ref lParams, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -959,6 +983,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialConcaveHull(aLayer.Handle, ref lParams, aSmoothing, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {
@@ -992,6 +1017,7 @@ namespace GlobalMapper
             Marshal.StructureToPtr(lParams, lSpatParams, false);
 
             GM_Error_t32 lRetVal = GM_DLLImports.GM_SpatialDissolve(aLayer.Handle, ref lParams, aGrouping, aStr);
+            aParams.GetOutputs(lParams);
 
             if (lParams.umResultLayerName != IntPtr.Zero)
             {

@@ -91,6 +91,13 @@ namespace GlobalMapper
             mResultFeatures = new Types.GM_FoundFeatureResults_t(new Types.GM_FoundFeatureResults_um());
         }
 
+        //take back the results the engine wrote into the unmanaged form
+        internal void GetOutputs(GM_SpatialOps_Params_um aParamsUm)
+        {
+            mResultFeatures = new Types.GM_FoundFeatureResults_t(aParamsUm.umResultFeatures);
+            mResultLayer = aParamsUm.umResultLayer;
+        }
+
         //convert to unmanaged form recognizable by Global Mapper
         internal GM_SpatialOps_Params_um ToUMSpatialOpsParams()
         {

@@ -363,6 +363,8 @@ void style_free(int aType, Style *aStyle);
 Feature *layer_feature(Layer *aLayer, int aType, uint32_t aIndex);   /* NULL when out of range */
 
 void *GM_CreateCustomVectorLayer(const char *aDescription, const GM_Projection_t *aProj);
+void *GM_CreateVectorLayerFromFindResults(const char *aDescription, const GM_Projection_t *aProj,
+                                          const GM_FoundFeatureResults_t *aResultList);
 int point_in_ring(const GM_Point_t *aPoints, int aCount, double aX, double aY);
 double elev_unit_meters(uint8_t aUnits);
 GM_Error_t32 feature_elevation(const Layer *aLayer, const Feature *aFeature, float *aElev);
