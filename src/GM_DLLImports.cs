@@ -705,14 +705,14 @@ namespace GlobalMapper {
         /// parameters in this class are single bytes.
         /// </summary>
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern GM_Error_t32 GM_LidarClassFilter_EnableGroups(out GM_LidarClassFilter_t aClassFilter,
+        public static extern GM_Error_t32 GM_LidarClassFilter_EnableGroups([In, Out] GM_LidarClassFilter_t aClassFilter,
             GM_LidarClassGroup_t16 aGroupMask, bool aMatchAny);
         /// <summary>
         /// aEnableAll is marshaled as a 4-byte BOOL, unlike the byte flags used elsewhere in this
         /// class.
         /// </summary>
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern GM_Error_t32 GM_LidarClassFilter_Init(out GM_LidarClassFilter_t aClassFilter, bool aEnableAll);
+        public static extern GM_Error_t32 GM_LidarClassFilter_Init([In, Out] GM_LidarClassFilter_t aClassFilter, bool aEnableAll);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern byte GM_LidarClassFilter_IsClassEnabled(IntPtr aClassFilter, GM_LidarClass_t8 aClass);
         [DllImport("GlobalMapperInterface.dll")]

@@ -476,14 +476,14 @@ namespace GlobalMapper
             /// <param name="aClassFilter">the class filter</param>
             public static GM_Error_t32 GetLidarClassFilter(GM_LidarClassFilter_t aClassFilter)
             {
-                // aClassFilter is only read here to fill the buffer. Nothing from the native call
-                // is copied back into it.
                 IntPtr b = IntPtr.Zero;
                 GM_LidarClassFilter_um umClassFilter = aClassFilter.ToUMLidarClassFilter();
                 b = Marshal.AllocCoTaskMem(Marshal.SizeOf(umClassFilter));
                 Marshal.StructureToPtr(umClassFilter, b, false);
 
-                return (GM_Error_t32)GM_DLLImports.GM_GetLidarClassFilter(b);
+                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_GetLidarClassFilter(b);
+                Marshal.PtrToStructure(b, aClassFilter);
+                return err;
             }
 
             /// <summary>Set the customized color, name, and classgroup for the specified
@@ -681,12 +681,11 @@ namespace GlobalMapper
         public class GM_LidarFilter_t
         {
             /// <summary>
-            /// aClassFilter is passed by value. The result written by the native out parameter goes
-            /// to a local copy, so the caller's argument is not updated.
+            /// The native side writes into the caller's filter.
             /// </summary>
             public static GM_Error_t32 LidarClassFilter_EnableGroups(GM_LidarClassFilter_t aClassFilter, GM_LidarClassGroup_t16 aGroupMask, Boolean aMatchAny)
             {
-                return (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_EnableGroups(out aClassFilter, aGroupMask, aMatchAny);
+                return (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_EnableGroups(aClassFilter, aGroupMask, aMatchAny);
             }
 
             /// <summary>On return, all classes are disabled, or all are enabled, depending on aEnableAll.</summary>
@@ -695,9 +694,7 @@ namespace GlobalMapper
             /// <returns>GM_Error_t32.NoError if the operation was successful</returns>
             public static GM_Error_t32 LidarClassFilter_Init(GM_LidarClassFilter_t aClassFilter, Boolean aEnableAll)
             {
-                // As with EnableGroups, the initialised filter stays local, and the caller's
-                // argument does not change.
-                return (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_Init(out aClassFilter, aEnableAll);
+                return (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_Init(aClassFilter, aEnableAll);
             }
 
             public static Boolean LidarClassFilter_IsClassEnabled(GM_LidarClassFilter_t aClassFilter, GM_LidarClass_t8 aClass)
@@ -720,9 +717,7 @@ namespace GlobalMapper
                 GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_SetClassEnabled(b, aClass, tEnable);
                 if (err == GM_Error_t32.Error_None)
                 {
-                    // This writes only to the parameter copy, so the caller does not see the
-                    // change.
-                    aClassFilter = (GM_LidarClassFilter_t)Marshal.PtrToStructure(b, typeof(GM_LidarClassFilter_t));
+                    Marshal.PtrToStructure(b, aClassFilter);
                 }
                 Marshal.FreeCoTaskMem(b);
                 return err;

@@ -206,6 +206,7 @@ namespace GlobalMapper.Lidar
         /// Returns the GM_LidarClassifyVal_t values in bit mask format.  Each member of the class corresponds to a 32-bit
         /// block that contain one or more GM_LidarClassifyVal_t items.
         /// </summary> 
+        [StructLayout(LayoutKind.Sequential)]
         public class GM_LidarClassFilter_t
         {
                 /// <summary>

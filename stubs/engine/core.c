@@ -160,6 +160,7 @@ EXPORT void GM_RestoreDefaultSettings(void)
     draw_reset();
     styles_reset();
     script_reset();
+    lidar_reset();
     GM_SetExportCropAreas(NULL, 0, NULL);
 }
 

@@ -4,8 +4,9 @@
  * It renders plainly into memory: the background colour, then per layer its grid cells (by the
  * active shader, or the layer's palette for whole values, or the cells' own colours), its areas
  * (brush colour, then border), lines (pen colour and width) and points (a dot in the font
- * colour), then lidar points (shaded by elevation). Widths and sizes are scaled by the vector draw
- * scale and the picture is turned by the orientation. Without world bounds the bounds of what is
+ * colour), then lidar points of the classes the lidar class filter shows (in their colour, else
+ * shaded by elevation). Widths and sizes are scaled by the vector draw scale and the picture is
+ * turned by the orientation. Without world bounds the bounds of what is
  * drawn are used, widened to the aspect of the pixels unless DrawFlags_DontMaintainAspectRatio.
  * A device context comes from Graphics.GetHdc() under Mono and libgdiplus puts the picture on it.
  */
@@ -266,6 +267,8 @@ static void draw_vectors(Canvas *aCanvas, const Layer *aLayer, uint32_t aFlags)
     }
     for (uint64_t i = 0; !(aFlags & DrawFlags_HidePoints) && i < aLayer->NumLidar; i++) {
         const GM_LidarPoint_t *p = &aLayer->Lidar[i];
+        if (!lidar_class_shown(p->Class))
+            continue;
         GM_Point_t at = to_canvas(aCanvas, aLayer, p->Pos);
         uint32_t c = (p->Flags & 1) ? 0xFF000000u | (uint32_t)(p->Blue >> 8) << 16 | (uint32_t)(p->Green >> 8) << 8 | (p->Red >> 8)
                                     : shade_color(p->ElevMeters, low, high);

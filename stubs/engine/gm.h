@@ -136,6 +136,12 @@ typedef struct {
 } GM_LidarPoint_t;
 SIZE_CHECK(GM_LidarPoint_t, 80);
 
+enum { LidarFlags_ColorValid = 0x01, LidarFlags_Withheld = 0x02, LidarFlags_Synthetic = 0x04,
+       LidarFlags_KeyPoint = 0x08, LidarFlags_Overlap = 0x10, LidarFlags_ScanDir = 0x20,
+       LidarFlags_EdgeOfFlightLine = 0x40,
+       LidarFlags_Deleted = 0x80, LidarFlags_Modified = 0x100 };    /* the last two: the stand-in's own */
+enum { LidarClass_Unclassified = 1, LidarClass_Ground = 2 };
+
 typedef struct {
     uint32_t Color;                     /* ABGR */
     const char *Name;
@@ -442,6 +448,20 @@ const uint32_t *symbol_image(const uint16_t *aName, int *aWidth, int *aHeight);
 /* catalog.c */
 Layer *catalog_map(Layer *aCatalog, uint32_t aIndex);   /* loads the map on first use; NULL if it cannot */
 GM_Error_t32 catalog_load(const char *aFilename, Layer **aLayer);
+
+/* lidar.c: a query is a list of (layer, point index) pairs */
+typedef struct { Layer *Layer; uint64_t Idx; } LidarRef;
+typedef struct {
+    LidarRef *Refs;
+    uint64_t Count, Next;               /* Next: where GM_GetNextLidarQueryPoints goes on */
+    void **Layers;                      /* for GM_GetLidarQueryInfo */
+} LidarQuery;
+LidarQuery *query_get(void *aHandle);   /* NULL unless a live query */
+LidarQuery *query_new(void);
+void query_add(LidarQuery *aQuery, Layer *aLayer, uint64_t aIdx);
+int lidar_class_shown(uint8_t aClass);  /* by the global class filter */
+float lidar_height(const Layer *aLayer, uint64_t aIdx);
+void lidar_reset(void);
 
 /* settings.c */
 void layer_free_palette(Layer *aLayer);
