@@ -775,31 +775,31 @@ namespace GlobalMapper {
             ref GM_ClassifyPolePowerSetup_t aSettings, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_LidarExtractFeatures(IntPtr aLayerList, uint aLayerCount,
-            ref GM_LidarExtractSetup_t aExtractOpts, ref GM_LidarExtractOutput_t aOutput, IntPtr aReserved);
+            ref GM_LidarExtractSetup_t aExtractOpts, [In, Out] IntPtr[] aOutput, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_LidarExtractFeaturesFromQuery(IntPtr aLidarQuery,
-            ref GM_LidarExtractSetup_t aExtractOpts, ref GM_LidarExtractOutput_t aOutput, IntPtr aReserved);
+            ref GM_LidarExtractSetup_t aExtractOpts, [In, Out] IntPtr[] aOutput, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern GM_Error_t32 GM_PixelsToPoints(ref GM_P2PSetup_t aSetup, IntPtr aReserved);
+        public static extern GM_Error_t32 GM_PixelsToPoints(ref GM_P2PSetup_um aSetup, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern GM_Error_t32 GM_PixelsToPointsInitSetup(ref GM_P2PSetup_t aSetup);
+        public static extern GM_Error_t32 GM_PixelsToPointsInitSetup(ref GM_P2PSetup_um aSetup);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_CreateSwathSeparationImage(string aOutputImageFilename, IntPtr aSetup,
             ref IntPtr aOutputLayer, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_LidarColorize(IntPtr aLidarLayer, IntPtr aImageLayers, uint aNumImageLayers,
-            ref GM_LidarColorizeSetup_t aSetup, IntPtr aReserved);
+            [In, Out] GM_LidarColorizeSetup_t aSetup, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_LidarColorizeQuery(IntPtr aLidarQuery, IntPtr aImageLayers, uint aNumImageLayers,
-            ref GM_LidarColorizeSetup_t aSetup, IntPtr aReserved);
+            [In, Out] GM_LidarColorizeSetup_t aSetup, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_LidarCompare(IntPtr aLayersToCompareTo, uint aNumLayersToCompareTo, IntPtr aLayersToCompare,
-            uint aNumLayersToCompare, ref GM_LidarCompareSetup_t aSetup, IntPtr aReserved);
+            uint aNumLayersToCompare, ref GM_LidarCompareSetup_um aSetup, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_LidarCompareQuery(IntPtr aQueryCompareTo, IntPtr aQueryCompare,
-            ref GM_LidarCompareSetup_t aSetup, IntPtr aReserved);
+            ref GM_LidarCompareSetup_um aSetup, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern GM_Error_t32 GM_LidarThin(IntPtr aLayer, ref GM_LidarSpatialThinSetup_t aSetup, IntPtr aReserved);
+        public static extern GM_Error_t32 GM_LidarThin(IntPtr aLayer, ref GM_LidarSpatialThinSetup_um aSetup, IntPtr aReserved);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern void GM_SpatialOpsParameterInit(ref GM_SpatialOps_Params_um aParams);
         [DllImport("GlobalMapperInterface.dll")]

@@ -326,5 +326,17 @@ namespace GlobalMapper.Lidar
         {
             mExtractedLayers = aExtractedLayers;
         }
+
+        /// <summary>
+        /// Adds each layer the native side made to mExtractedLayers, when there is a list.
+        /// </summary>
+        internal void AddLayers(IntPtr[] aLayers)
+        {
+            foreach (IntPtr layer in aLayers)
+            {
+                if (layer != IntPtr.Zero && mExtractedLayers != null)
+                    mExtractedLayers.Add(new GM_Layer_t(layer, true));
+            }
+        }
     };
 }

@@ -46,10 +46,11 @@ namespace GlobalMapper.Lidar
             if (aExtractOpts.mTypes == 0) {
                 return GM_Error_t32.Error_InvalidParam;
             }
-            // The options and output structs are passed by ref to the native call, but they are
-            // copies made for this method, so values the native side writes into aOutput do not
-            // reach the caller's object through this wrapper.
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarExtractFeatures(layerListIntPtr,layerListCount,ref aExtractOpts,ref aOutput,IntPtr.Zero);
+            // The native side hands back one layer handle per GM_LidarExtractLayer_t32 slot; the
+            // layers made are added to the caller's list.
+            IntPtr[] outputLayers = new IntPtr[(int)GM_LidarExtractLayer_t32.LidarExtract_NumLayers];
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarExtractFeatures(layerListIntPtr,layerListCount,ref aExtractOpts,outputLayers,IntPtr.Zero);
+            aOutput.AddLayers(outputLayers);
             return retVal;
         }
 
@@ -82,7 +83,9 @@ namespace GlobalMapper.Lidar
             IntPtr curIntPtr = GM_Constants.PointerAdd(queryIntPtr,0);
             Marshal.StructureToPtr(aLidarQuery.Handle,curIntPtr,false);
 
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarExtractFeaturesFromQuery(queryIntPtr,ref aExtractOpts,ref aOutput,IntPtr.Zero);
+            IntPtr[] outputLayers = new IntPtr[(int)GM_LidarExtractLayer_t32.LidarExtract_NumLayers];
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarExtractFeaturesFromQuery(queryIntPtr,ref aExtractOpts,outputLayers,IntPtr.Zero);
+            aOutput.AddLayers(outputLayers);
             return retVal;
         }
 

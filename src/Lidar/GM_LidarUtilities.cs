@@ -91,6 +91,47 @@ namespace GlobalMapper.Lidar
             mHideProgress = false;
             mThinnedLayer = null;
         }
+
+        /// <summary>
+        /// The thinned layer is an output, so no handle is sent in.
+        /// </summary>
+        internal GM_LidarSpatialThinSetup_um ToUMThinSetup()
+        {
+            GM_LidarSpatialThinSetup_um umSetup = new GM_LidarSpatialThinSetup_um();
+            umSetup.umLayerDesc = mLayerDesc;
+            umSetup.umMedianPercentile = mMedianPercentile;
+            umSetup.umNthCount = mNthCount;
+            umSetup.umResMult = mResMult;
+            umSetup.umElevResMult = mElevResMult;
+            umSetup.umKeepAllReturns = mKeepAllReturns;
+            umSetup.umCreateNewCloud = mCreateNewCloud;
+            umSetup.umThinAlg = mThinAlg;
+            umSetup.umHideProgress = mHideProgress;
+            return umSetup;
+        }
+    }
+
+    /// <summary>
+    /// Native form of GM_LidarSpatialThinSetup_t, with the thinned layer as a handle.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct GM_LidarSpatialThinSetup_um
+    {
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string umLayerDesc;
+        public UInt32 umMedianPercentile;
+        public UInt32 umNthCount;
+        public double umResMult;
+        public float umElevResMult;
+        [MarshalAs(UnmanagedType.U1)]
+        public bool umKeepAllReturns;
+        [MarshalAs(UnmanagedType.U1)]
+        public bool umCreateNewCloud;
+        public GM_SpatialThinAlg_t8 umThinAlg;
+        [MarshalAs(UnmanagedType.U1)]
+        public bool umHideProgress;
+        public IntPtr umThinnedLayer;
+        public UInt64 umDeletedCount;
     }
 
     /// <summary>
@@ -157,12 +198,65 @@ namespace GlobalMapper.Lidar
             // A null bounds box means the whole region is compared.
             mBoundsGlobal = null;
         }
+
+        /// <summary>
+        /// The bounds go in a CoTaskMem block that FromUMCompareSetup frees; the new layers are
+        /// outputs, so no handles are sent in.
+        /// </summary>
+        internal GM_LidarCompareSetup_um ToUMCompareSetup()
+        {
+            GM_LidarCompareSetup_um umSetup = new GM_LidarCompareSetup_um();
+            umSetup.umFlags = mFlags;
+            if (mBoundsGlobal != null)
+            {
+                umSetup.umBoundsGlobal = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+                Marshal.StructureToPtr(mBoundsGlobal.ToUMRectangle(), umSetup.umBoundsGlobal, false);
+            }
+            umSetup.umMaxDistResMult = mMaxDistResMult;
+            umSetup.umMinNearbyNewCount = mMinNearbyNewCount;
+            umSetup.umNewLayerDesc = mNewLayerDesc;
+            umSetup.umQueryNewComparePoints = mQueryNewComparePoints != null ? mQueryNewComparePoints.Handle : IntPtr.Zero;
+            umSetup.umQueryNewCompareToPoints = mQueryNewCompareToPoints != null ? mQueryNewCompareToPoints.Handle : IntPtr.Zero;
+            return umSetup;
+        }
+
+        /// <summary>
+        /// Takes the layers the native side made and frees the bounds block.
+        /// </summary>
+        internal void FromUMCompareSetup(GM_LidarCompareSetup_um umSetup)
+        {
+            Marshal.FreeCoTaskMem(umSetup.umBoundsGlobal);
+            if (umSetup.umNewComparePointsLayer != IntPtr.Zero)
+                mNewComparePointsLayer = new GM_Layer_t(umSetup.umNewComparePointsLayer, true);
+            if (umSetup.umNewCompareToPointsLayer != IntPtr.Zero)
+                mNewCompareToPointsLayer = new GM_Layer_t(umSetup.umNewCompareToPointsLayer, true);
+        }
+    }
+
+    /// <summary>
+    /// Native form of GM_LidarCompareSetup_t: the bounds by pointer (NULL for the full region),
+    /// queries and layers by handle.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct GM_LidarCompareSetup_um
+    {
+        public GM_LidarCompareFlags_t32 umFlags;
+        public IntPtr umBoundsGlobal;
+        public Single umMaxDistResMult;
+        public UInt32 umMinNearbyNewCount;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string umNewLayerDesc;
+        public IntPtr umQueryNewComparePoints;
+        public IntPtr umQueryNewCompareToPoints;
+        public IntPtr umNewComparePointsLayer;
+        public IntPtr umNewCompareToPointsLayer;
     }
 
     /// <summary>
     /// This structure contains parameters and variables used in the 
     /// LiDAR colorization process.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public class GM_LidarColorizeSetup_t
     {
         /// <summary>
@@ -192,7 +286,12 @@ namespace GlobalMapper.Lidar
                                 GM_LidarColorizeFlags_t8.LidarColorize_OverwriteExisting,
                                 GM_LidarColorizeIntensity_t8 mIntensityMethod = 
                                 GM_LidarColorizeIntensity_t8.LidarColorizeInten_Gray,
-                                UInt64 mNumModifiedPoints=0) { }
+                                UInt64 mNumModifiedPoints=0) {
+            this.mFields = mFields;
+            this.mFlags = mFlags;
+            this.mIntensityMethod = mIntensityMethod;
+            this.mNumModifiedPoints = mNumModifiedPoints;
+        }
     }
 
     /// <summary>
@@ -257,6 +356,7 @@ namespace GlobalMapper.Lidar
     
             // The class filter starts with every class enabled, and then low-point and high-noise
             // points are excluded.
+            mClassFilter = new GM_LidarClassFilter_t();
             GM_LidarFilter_t.LidarClassFilter_Init(mClassFilter, true);
 
             GM_LidarFilter_t.LidarClassFilter_SetClassEnabled(mClassFilter, 
@@ -272,9 +372,16 @@ namespace GlobalMapper.Lidar
         internal GM_SwathSeparationImageSetup_t(GM_SwathSeparationImageSetup_um umSwathSepImgSetup)
         {
             mFlags = umSwathSepImgSetup.umFlags;
-            mPointCloudLayerList = umSwathSepImgSetup.umPointCloudLayerList;
+            mPointCloudLayerList = null;
+            for (int i = 0; umSwathSepImgSetup.umPointCloudLayerList != IntPtr.Zero && i < umSwathSepImgSetup.umPointCloudLayerListCount; i++)
+            {
+                mPointCloudLayerList = mPointCloudLayerList ?? new GM_LayerList_t();
+                mPointCloudLayerList.Add(new GM_Layer_t(Marshal.ReadIntPtr(umSwathSepImgSetup.umPointCloudLayerList, i * IntPtr.Size), false));
+            }
             mPointCloudLayerListCount = umSwathSepImgSetup.umPointCloudLayerListCount;
-            mBounds = umSwathSepImgSetup.umBounds;
+            mBounds = null;
+            if (umSwathSepImgSetup.umBounds != IntPtr.Zero)
+                mBounds = new GM_Rectangle_t((GM_Rectangle_um)Marshal.PtrToStructure(umSwathSepImgSetup.umBounds, typeof(GM_Rectangle_um)));
             mClassFilter = umSwathSepImgSetup.umClassFilter;
             mReturnMask = umSwathSepImgSetup.umReturnMask;
             mGridAlg = umSwathSepImgSetup.umGridAlg;
@@ -284,15 +391,25 @@ namespace GlobalMapper.Lidar
 
         /// <summary>
         /// This is the reverse of the internal constructor and must map the same set of fields.
+        /// The layer handles and the bounds go in CoTaskMem blocks that the caller frees.
         /// </summary>
         internal GM_SwathSeparationImageSetup_um ToUMSwathSeparationImageSetup()
         {
             GM_SwathSeparationImageSetup_um umSwathSepImgSetup = new GM_SwathSeparationImageSetup_um();
 
             umSwathSepImgSetup.umFlags = this.mFlags;
-            umSwathSepImgSetup.umPointCloudLayerList = this.mPointCloudLayerList;
+            if (this.mPointCloudLayerList != null)
+            {
+                umSwathSepImgSetup.umPointCloudLayerList = Marshal.AllocCoTaskMem(IntPtr.Size * this.mPointCloudLayerList.Count);
+                for (int i = 0; i < this.mPointCloudLayerList.Count; i++)
+                    Marshal.WriteIntPtr(umSwathSepImgSetup.umPointCloudLayerList, i * IntPtr.Size, this.mPointCloudLayerList[i].Handle);
+            }
             umSwathSepImgSetup.umPointCloudLayerListCount = this.mPointCloudLayerListCount;
-            umSwathSepImgSetup.umBounds = this.mBounds;
+            if (this.mBounds != null)
+            {
+                umSwathSepImgSetup.umBounds = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+                Marshal.StructureToPtr(this.mBounds.ToUMRectangle(), umSwathSepImgSetup.umBounds, false);
+            }
             umSwathSepImgSetup.umClassFilter = this.mClassFilter;
             umSwathSepImgSetup.umReturnMask = this.mReturnMask;
             umSwathSepImgSetup.umGridAlg = this.mGridAlg;
@@ -322,7 +439,7 @@ namespace GlobalMapper.Lidar
         /// <returns>GM_Error_t32 (if not Error_None then an error occurred).</returns>
         public static GM_Error_t32 CreateSwathSeparationImage(String aOutputImageFilename,
                                                               GM_SwathSeparationImageSetup_t aSetup,
-                                                              GM_Layer_t aOutputLayer,
+                                                              ref GM_Layer_t aOutputLayer,
                                                               IntPtr aReserved = default (IntPtr))
         {
             IntPtr aSetupIntPtr = IntPtr.Zero;
@@ -332,10 +449,9 @@ namespace GlobalMapper.Lidar
             {
                 aSetup = new GM_SwathSeparationImageSetup_t();
             }
-            // Only IntPtr.Size bytes are allocated for the whole setup class before it is written
-            // here; marshaling writes the full class layout into that block.
-            aSetupIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            Marshal.StructureToPtr(aSetup, aSetupIntPtr, false);
+            GM_SwathSeparationImageSetup_um umSetup = aSetup.ToUMSwathSeparationImageSetup();
+            aSetupIntPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_SwathSeparationImageSetup_um)));
+            Marshal.StructureToPtr(umSetup, aSetupIntPtr, false);
 
             IntPtr aOutputLayerIntPtr = IntPtr.Zero;
 
@@ -345,9 +461,13 @@ namespace GlobalMapper.Lidar
             // null check is reached.
             Marshal.StructureToPtr(aOutputLayer.Handle,curIntPtr,false);
 
-            // The output layer pointer is passed by ref, so the native side may replace it; any
-            // replacement is not copied back into aOutputLayer.
+            // The native side writes the new image layer's handle into the block.
             GM_Error_t32 retVal = GM_DLLImports.GM_CreateSwathSeparationImage(aOutputImageFilename, aSetupIntPtr, ref aOutputLayerIntPtr, IntPtr.Zero);
+            IntPtr outputHandle = Marshal.ReadIntPtr(aOutputLayerIntPtr);
+            if (outputHandle != IntPtr.Zero && outputHandle != aOutputLayer.Handle)
+                aOutputLayer = new GM_Layer_t(outputHandle, true);
+            Marshal.FreeCoTaskMem(umSetup.umPointCloudLayerList);
+            Marshal.FreeCoTaskMem(umSetup.umBounds);
             // aSetup is never null at this point, so the setup block is always freed.
             if (aSetup != null)
             {
@@ -401,7 +521,7 @@ namespace GlobalMapper.Lidar
                 Marshal.StructureToPtr(aImageLayers[i].Handle,ptrIter,false);
             }
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorize(aLidarLayerIntPtr,
-                                        aImageLayersIntPtr,aNumImageLayers,ref aSetup,IntPtr.Zero);
+                                        aImageLayersIntPtr,aNumImageLayers,aSetup,IntPtr.Zero);
             return retVal;
         }
 
@@ -444,7 +564,7 @@ namespace GlobalMapper.Lidar
                 Marshal.StructureToPtr(aImageLayers[i].Handle,ptrIter,false);
             }
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorizeQuery(aLidarQueryIntPtr,
-                                        aImageLayersIntPtr,aNumImageLayers,ref aSetup,IntPtr.Zero);
+                                        aImageLayersIntPtr,aNumImageLayers,aSetup,IntPtr.Zero);
             return retVal;
         }
 
@@ -465,7 +585,7 @@ namespace GlobalMapper.Lidar
                                                   UInt32 aNumLayersToCompareTo,
                                                   GM_LayerList_t aLayersToCompare,
                                                   UInt32 aNumLayersToCompare,
-                                                  GM_LidarCompareSetup_t aSetup,
+                                                  ref GM_LidarCompareSetup_t aSetup,
                                                   IntPtr aReserved = default (IntPtr))
         {
             IntPtr aLayersToCompareToIntPtr = IntPtr.Zero;
@@ -486,9 +606,11 @@ namespace GlobalMapper.Lidar
                 Marshal.StructureToPtr(aLayersToCompare[i].Handle,ptrIter,false);
             }
 
+            GM_LidarCompareSetup_um umSetup = aSetup.ToUMCompareSetup();
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarCompare(aLayersToCompareToIntPtr,
                 aNumLayersToCompareTo,aLayersToCompareIntPtr,aNumLayersToCompare,
-                ref aSetup,IntPtr.Zero);
+                ref umSetup,IntPtr.Zero);
+            aSetup.FromUMCompareSetup(umSetup);
 
             return retVal;
         }
@@ -506,7 +628,7 @@ namespace GlobalMapper.Lidar
         /// <returns>GM_Error_t32 (if not Error_None then an error occurred).</returns>
         public static GM_Error_t32 LidarCompareQuery(GM_LidarQuery_t aQueryCompareTo,
                                                     GM_LidarQuery_t aQueryCompare,
-                                                    GM_LidarCompareSetup_t aSetup,
+                                                    ref GM_LidarCompareSetup_t aSetup,
                                                     IntPtr aReserved = default (IntPtr))
         {
             IntPtr aLidarQueryCompToIntPtr = IntPtr.Zero;
@@ -528,10 +650,10 @@ namespace GlobalMapper.Lidar
             IntPtr curIntPtr2 = GM_Constants.PointerAdd(aLidarQueryCompIntPtr,0);
             Marshal.StructureToPtr(aQueryCompare.Handle,curIntPtr2,false);
 
-            // Output layers are written into the local copy of aSetup and are not returned to the
-            // caller.
+            GM_LidarCompareSetup_um umSetup = aSetup.ToUMCompareSetup();
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarCompareQuery(aLidarQueryCompToIntPtr,
-                aLidarQueryCompIntPtr,ref aSetup,IntPtr.Zero);
+                aLidarQueryCompIntPtr,ref umSetup,IntPtr.Zero);
+            aSetup.FromUMCompareSetup(umSetup);
 
             return retVal;
         }
@@ -545,12 +667,12 @@ namespace GlobalMapper.Lidar
         /// <param name="aReserved">Not used, must be set to NULL.</param>
         /// <returns>GM_Error_t32 (if not Error_None then an error occurred).</returns>
         public static GM_Error_t32 LidarThin(GM_Layer_t aLayer,
-                                                GM_LidarSpatialThinSetup_t aSetup,
+                                                ref GM_LidarSpatialThinSetup_t aSetup,
                                                 IntPtr aReserved = default (IntPtr))
         {
             IntPtr aLayerIntPtr = IntPtr.Zero;
-            // A null layer is rejected; the thinned layer handle and the deleted-point count are
-            // written into the local copy of aSetup.
+            // A null layer is rejected; the thinned layer handle and the deleted-point count come
+            // back in aSetup.
             if (aLayer == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
@@ -559,7 +681,11 @@ namespace GlobalMapper.Lidar
             IntPtr curIntPtr = GM_Constants.PointerAdd(aLayerIntPtr,0);
             Marshal.StructureToPtr(aLayer.Handle,curIntPtr,false);
 
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarThin(aLayerIntPtr,ref aSetup,IntPtr.Zero);
+            GM_LidarSpatialThinSetup_um umSetup = aSetup.ToUMThinSetup();
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarThin(aLayerIntPtr,ref umSetup,IntPtr.Zero);
+            aSetup.mDeletedCount = umSetup.umDeletedCount;
+            if (umSetup.umThinnedLayer != IntPtr.Zero)
+                aSetup.mThinnedLayer = new GM_Layer_t(umSetup.umThinnedLayer, true);
             return retVal;
         }
 

@@ -50,6 +50,7 @@ namespace GlobalMapper.Lidar
     /// This class stores a specific pixel-wgs84 location pair
     /// to be used in control points for pixel-to-points and in extra points for other processes.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public class GM_P2PImagePixel_t
     {
         /// <summary>
@@ -66,12 +67,14 @@ namespace GlobalMapper.Lidar
         /// Main constructor for a GM_P2PImagePixel_t structure.
         /// </summary>
         public GM_P2PImagePixel_t(string mImageFilename = null) { 
+            this.mImageFilename = mImageFilename;
         }
     }
 
     /// <summary>
     /// This class stores a control point for pixel-to-points.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public class GM_P2PControlPoint_t
     {
         /// <summary>
@@ -97,6 +100,9 @@ namespace GlobalMapper.Lidar
         public GM_P2PControlPoint_t(string mName = null,
                                     GM_P2PImagePixel_t mImagePixelList = null,
                                     UInt32 mImagePixelCount = 0) { 
+            this.mName = mName;
+            this.mImagePixelList = mImagePixelList;
+            this.mImagePixelCount = mImagePixelCount;
         }
     }
 }

@@ -305,6 +305,175 @@ namespace GlobalMapper.Lidar
             mDensifyNumViews = -1;
             mDensifyNumViewsFuse = 0;
         }
+
+        /// <summary>
+        /// Builds the native form. The control point goes in a CoTaskMem block that the caller
+        /// frees; the layers are outputs, so no handles are sent in.
+        /// </summary>
+        internal GM_P2PSetup_um ToUMP2PSetup()
+        {
+            GM_P2PSetup_um umSetup = new GM_P2PSetup_um();
+            umSetup.umWorkspaceFilename = mWorkspaceFilename;
+            umSetup.umImageListFilename = mImageListFilename;
+            umSetup.umImageFolder = mImageFolder;
+            umSetup.umImageFilenameMask = mImageFilenameMask;
+            umSetup.umFlags = mFlags;
+            umSetup.umGeoRegOrderFlags = mGeoRegOrderFlags;
+            umSetup.umImageReduceFactor = mImageReduceFactor;
+            umSetup.umLogFileFolder = mLogFileFolder;
+            umSetup.umProjectName = mProjectName;
+            umSetup.umRelativeAltBaseM = mRelativeAltBaseM;
+            if (mControlPointList != null)
+            {
+                umSetup.umControlPointList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_P2PControlPoint_t)));
+                Marshal.StructureToPtr(mControlPointList, umSetup.umControlPointList, false);
+            }
+            umSetup.umControlPointCount = mControlPointCount;
+            umSetup.umCloudLayerDesc = mCloudLayerDesc;
+            umSetup.umCloudLayerFilename = mCloudLayerFilename;
+            umSetup.umImageLayerDesc = mImageLayerDesc;
+            umSetup.umImageLayerFilename = mImageLayerFilename;
+            umSetup.umMeshLayerDesc = mMeshLayerDesc;
+            umSetup.umMeshLayerFilename = mMeshLayerFilename;
+            umSetup.umErrorStr = mErrorStr;
+            umSetup.umGpsFitError = mGpsFitError;
+            umSetup.umReportFilename = mReportFilename;
+            umSetup.umResultsStr = mResultsStr;
+            umSetup.umColorHarmonizationRefFilename = mColorHarmonizationRefFilename;
+            umSetup.umSceneClusterUpperBound = mSceneClusterUpperBound;
+            umSetup.umSceneClusterLowerBound = mSceneClusterLowerBound;
+            umSetup.umImageLayerResMult = mImageLayerResMult;
+            umSetup.umImageLayerGapSize = mImageLayerGapSize;
+            umSetup.umImageSamplingMethod = mImageSamplingMethod;
+            umSetup.umMeshDecimateFactor = mMeshDecimateFactor;
+            umSetup.umSfmMethod = mSfmMethod;
+            umSetup.umSfmQuality = mSfmQuality;
+            umSetup.umSfmInitializer = mSfmInitializer;
+            umSetup.umSfmTriMethod = mSfmTriMethod;
+            umSetup.umSfmResection = mSfmResection;
+            umSetup.umCameraModel = mCameraModel;
+            umSetup.umDescriberMethod = mDescriberMethod;
+            umSetup.umDensifyReducePower = mDensifyReducePower;
+            umSetup.umDensifyNumViews = mDensifyNumViews;
+            umSetup.umDensifyNumViewsFuse = mDensifyNumViewsFuse;
+            return umSetup;
+        }
+
+        /// <summary>
+        /// Takes every field back from the native form but the control point, which stays the
+        /// caller's object.
+        /// </summary>
+        internal GM_P2PSetup_t(GM_P2PSetup_um umSetup, GM_P2PControlPoint_t aControlPointList)
+        {
+            mWorkspaceFilename = umSetup.umWorkspaceFilename;
+            mImageListFilename = umSetup.umImageListFilename;
+            mImageFolder = umSetup.umImageFolder;
+            mImageFilenameMask = umSetup.umImageFilenameMask;
+            mFlags = umSetup.umFlags;
+            mGeoRegOrderFlags = umSetup.umGeoRegOrderFlags;
+            mImageReduceFactor = umSetup.umImageReduceFactor;
+            mLogFileFolder = umSetup.umLogFileFolder;
+            mProjectName = umSetup.umProjectName;
+            mRelativeAltBaseM = umSetup.umRelativeAltBaseM;
+            mControlPointList = aControlPointList;
+            mControlPointCount = umSetup.umControlPointCount;
+            mCloudLayerDesc = umSetup.umCloudLayerDesc;
+            mCloudLayerFilename = umSetup.umCloudLayerFilename;
+            mImageLayerDesc = umSetup.umImageLayerDesc;
+            mImageLayerFilename = umSetup.umImageLayerFilename;
+            mMeshLayerDesc = umSetup.umMeshLayerDesc;
+            mMeshLayerFilename = umSetup.umMeshLayerFilename;
+            mCloudLayerHandle = umSetup.umCloudLayerHandle != IntPtr.Zero ? new GM_Layer_t(umSetup.umCloudLayerHandle, true) : null;
+            mImageLayerHandle = umSetup.umImageLayerHandle != IntPtr.Zero ? new GM_Layer_t(umSetup.umImageLayerHandle, true) : null;
+            mMeshLayerHandle = umSetup.umMeshLayerHandle != IntPtr.Zero ? new GM_Layer_t(umSetup.umMeshLayerHandle, true) : null;
+            mErrorStr = umSetup.umErrorStr;
+            mGpsFitError = umSetup.umGpsFitError;
+            mReportFilename = umSetup.umReportFilename;
+            mResultsStr = umSetup.umResultsStr;
+            mColorHarmonizationRefFilename = umSetup.umColorHarmonizationRefFilename;
+            mSceneClusterUpperBound = umSetup.umSceneClusterUpperBound;
+            mSceneClusterLowerBound = umSetup.umSceneClusterLowerBound;
+            mImageLayerResMult = umSetup.umImageLayerResMult;
+            mImageLayerGapSize = umSetup.umImageLayerGapSize;
+            mImageSamplingMethod = umSetup.umImageSamplingMethod;
+            mMeshDecimateFactor = umSetup.umMeshDecimateFactor;
+            mSfmMethod = umSetup.umSfmMethod;
+            mSfmQuality = umSetup.umSfmQuality;
+            mSfmInitializer = umSetup.umSfmInitializer;
+            mSfmTriMethod = umSetup.umSfmTriMethod;
+            mSfmResection = umSetup.umSfmResection;
+            mCameraModel = umSetup.umCameraModel;
+            mDescriberMethod = umSetup.umDescriberMethod;
+            mDensifyReducePower = umSetup.umDensifyReducePower;
+            mDensifyNumViews = umSetup.umDensifyNumViews;
+            mDensifyNumViewsFuse = umSetup.umDensifyNumViewsFuse;
+        }
+    }
+
+    /// <summary>
+    /// Native form of GM_P2PSetup_t: the control point by pointer and the layers by handle.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct GM_P2PSetup_um
+    {
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umWorkspaceFilename;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umImageListFilename;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umImageFolder;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umImageFilenameMask;
+        public GM_P2PFlags_t32 umFlags;
+        public GM_GeoRegistrationOrderFlags_t8 umGeoRegOrderFlags;
+        public Double umImageReduceFactor;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umLogFileFolder;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umProjectName;
+        public Single umRelativeAltBaseM;
+        public IntPtr umControlPointList;
+        public UInt32 umControlPointCount;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umCloudLayerDesc;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umCloudLayerFilename;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umImageLayerDesc;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umImageLayerFilename;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umMeshLayerDesc;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umMeshLayerFilename;
+        public IntPtr umCloudLayerHandle;
+        public IntPtr umImageLayerHandle;
+        public IntPtr umMeshLayerHandle;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umErrorStr;
+        public GM_GpsFitError_t umGpsFitError;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umReportFilename;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umResultsStr;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public String umColorHarmonizationRefFilename;
+        public Int32 umSceneClusterUpperBound;
+        public Int32 umSceneClusterLowerBound;
+        public Double umImageLayerResMult;
+        public Double umImageLayerGapSize;
+        public GM_SamplingMethod_t8 umImageSamplingMethod;
+        public Single umMeshDecimateFactor;
+        public GM_SfmMethod_t8 umSfmMethod;
+        public GM_SfmQuality_t8 umSfmQuality;
+        public GM_SfmInitializer_t8 umSfmInitializer;
+        public GM_SfmTriMethod_t8 umSfmTriMethod;
+        public GM_SfmResection_t8 umSfmResection;
+        public GM_CameraModel_t8 umCameraModel;
+        public GM_SfmImageDescriberMethod_t8 umDescriberMethod;
+        public Int32 umDensifyReducePower;
+        public Int32 umDensifyNumViews;
+        public UInt32 umDensifyNumViewsFuse;
     }
 
     /// <summary>
@@ -318,13 +487,15 @@ namespace GlobalMapper.Lidar
         /// <param name="aSetup">The specifications for the pixel-to-point process.</param>
         /// <param name="aReserved">Not used, must be set to NULL.</param>
         /// <returns>GM_Error_t32 (if not Error_None then an error occurred).</returns>
-        public static GM_Error_t32 PixelsToPoints(GM_P2PSetup_t aSetup,
+        public static GM_Error_t32 PixelsToPoints(ref GM_P2PSetup_t aSetup,
                                                   IntPtr aReserved = default (IntPtr))
         {
-            // aSetup is a copy of the caller's struct, so output fields the native side writes
-            // into it, such as the layer handles, the result strings and mGpsFitError, do not
-            // reach the caller's variable.
-            GM_Error_t32 retVal = GM_DLLImports.GM_PixelsToPoints(ref aSetup,IntPtr.Zero);
+            // The output fields the native side writes, such as the layer handles, the result
+            // strings and mGpsFitError, come back in aSetup.
+            GM_P2PSetup_um umSetup = aSetup.ToUMP2PSetup();
+            GM_Error_t32 retVal = GM_DLLImports.GM_PixelsToPoints(ref umSetup,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(umSetup.umControlPointList);
+            aSetup = new GM_P2PSetup_t(umSetup, aSetup.mControlPointList);
             return retVal;
         }
 
@@ -334,11 +505,12 @@ namespace GlobalMapper.Lidar
         /// </summary>
         /// <param name="aSetup">The GM_P2PSetup_t structure to set to default values.</param>
         /// <returns>GM_Error_t32 (if not Error_None then an error occurred).</returns>
-        public static GM_Error_t32 PixelsToPointsInitSetup(GM_P2PSetup_t aSetup)
+        public static GM_Error_t32 PixelsToPointsInitSetup(ref GM_P2PSetup_t aSetup)
         {
-            // The struct is passed by value into this method, so the defaults the native side
-            // writes land only in a local copy and the caller's struct stays as it was.
-            GM_Error_t32 retVal = GM_DLLImports.GM_PixelsToPointsInitSetup(ref aSetup);
+            GM_P2PSetup_um umSetup = aSetup.ToUMP2PSetup();
+            GM_Error_t32 retVal = GM_DLLImports.GM_PixelsToPointsInitSetup(ref umSetup);
+            Marshal.FreeCoTaskMem(umSetup.umControlPointList);
+            aSetup = new GM_P2PSetup_t(umSetup, null);
             return retVal;
         }
     }

@@ -24,12 +24,12 @@ namespace GlobalMapper.Lidar
     internal struct GM_SwathSeparationImageSetup_um
     {
         public GM_SwathSeparationImageFlags_t32 umFlags;
-        public Types.GM_LayerList_t umPointCloudLayerList;
+        public System.IntPtr umPointCloudLayerList;        // layer handles
         /// <summary>
         /// Must equal the number of layers in umPointCloudLayerList.
         /// </summary>
         public uint umPointCloudLayerListCount;
-        public Types.GM_Rectangle_t umBounds;
+        public System.IntPtr umBounds;                     // GM_Rectangle_um*, NULL for the layers' bounds
         public GM_LidarClassFilter_t umClassFilter;
         public GM_LidarReturnMask_t32 umReturnMask;
         public Types.GM_GridAlg_t8 umGridAlg;

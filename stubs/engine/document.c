@@ -26,7 +26,6 @@
 #include <strings.h>
 #include <sys/stat.h>
 
-enum { Export_JPG = 1, Export_PNG = 2, Export_BMP = 4 };
 enum { PDF_FillPage = 1, PDF_Landscape = 2, PDF_BorderStyleValid = 8 };
 enum { DrawFlags_EraseBackground = 0x100, DrawFlags_HideVectors = 0xE00, DrawFlags_DontMaintainAspectRatio = 0x4000 };
 

@@ -30,7 +30,6 @@ int GdipGetImageHeight(GpImage *aImage, uint32_t *aHeight);
 int GdipBitmapGetPixel(GpImage *aBitmap, int aX, int aY, uint32_t *aArgb);
 #define PixelFormat32bppARGB 0x26200A
 
-enum { Export_JPG = 1, Export_PNG = 2, Export_BMP = 4 };
 enum { Export_Arc_ASCII_Grid = 8 };
 enum { ExportFlags_GenPRJFile = 2 };
 enum { Export_DXF = 0, Export_KML = 2, Export_SimpleText = 6, Export_CSV = 7, Export_SVG = 8 };
@@ -125,8 +124,8 @@ static void sidecar(const char *aFilename, const char *aExt, char *aOut, size_t 
     snprintf(aOut, aSize, "%.*s.%s", (int)base, aFilename, aExt ? aExt : world);
 }
 
-static GM_Error_t32 write_georeference(const char *aFilename, const GM_Rectangle_t *aBounds, int aWidth, int aHeight,
-                                       int aWithPrj)
+GM_Error_t32 write_georeference(const char *aFilename, const GM_Rectangle_t *aBounds, int aWidth, int aHeight,
+                                int aWithPrj)
 {
     char path[4096];
     double dx = (aBounds->MaxX - aBounds->MinX) / aWidth, dy = (aBounds->MaxY - aBounds->MinY) / aHeight;

@@ -408,9 +408,12 @@ GM_Error_t32 canvas_to_dc(Canvas *aCanvas, void *aDC);
 void canvas_end(Canvas *aCanvas);
 
 /* export.c */
+enum { Export_JPG = 1, Export_PNG = 2, Export_BMP = 4 };
 int in_crop(double aX, double aY);      /* inside the export crop areas (or none set) */
 GM_Error_t32 GM_SetExportCropAreas(const GM_AreaFeature_t *aAreaList, uint32_t aNumAreas, const GM_Projection_t *aAreaProj);
 GM_Error_t32 write_image(const char *aFilename, int aFormat, const uint32_t *aPixels, int aWidth, int aHeight);
+GM_Error_t32 write_georeference(const char *aFilename, const GM_Rectangle_t *aBounds, int aWidth, int aHeight,
+                                int aWithPrj);          /* world file (and .prj) in the current projection */
 int layers_bounds(void **aLayerList, uint32_t aLayerCount, GM_Rectangle_t *aOut);
 
 /* grid.c */
@@ -444,6 +447,7 @@ int class_enabled(int aType, uint16_t aClass);
 void styles_reset(void);
 const uint32_t *brush_image(uint16_t aCode, int *aWidth, int *aHeight);
 const uint32_t *symbol_image(const uint16_t *aName, int *aWidth, int *aHeight);
+uint32_t *image_pixels(const char *aFilename, int *aWidth, int *aHeight);   /* ABGR, malloc'd; NULL if unreadable */
 
 /* catalog.c */
 Layer *catalog_map(Layer *aCatalog, uint32_t aIndex);   /* loads the map on first use; NULL if it cannot */
@@ -462,6 +466,31 @@ void query_add(LidarQuery *aQuery, Layer *aLayer, uint64_t aIdx);
 int lidar_class_shown(uint8_t aClass);  /* by the global class filter */
 float lidar_height(const Layer *aLayer, uint64_t aIdx);
 void lidar_reset(void);
+uint16_t lidar_class_group(uint8_t aClass);
+uint32_t lidar_return_types(const GM_LidarPoint_t *aPoint);    /* GM_LidarReturnMask_t32 bits */
+Layer *lidar_layer_new(const char *aDesc);      /* a point cloud in the current projection */
+void lidar_layer_add(Layer *aLayer, const GM_LidarPoint_t *aPoint, double aX, double aY);
+
+/* The points a lidar operation works on, in a metric frame shared by all of them. */
+typedef struct {
+    Layer *Layer;
+    uint64_t Idx;
+    double X, Y, Z;                     /* metres */
+    double CX, CY;                      /* the current projection */
+} LidarPt;
+GM_Error_t32 lidar_points(void **aLayers, uint32_t aCount, void **aQuerySlot, LidarPt **aPts, size_t *aNum);
+void lidar_unmetric(double aX, double aY, double *aCX, double *aCY);
+double lidar_spacing(const LidarPt *aPts, size_t aNum);     /* median nearest-neighbour distance */
+void lidar_heights(const LidarPt *aPts, size_t aNum, double *aHeights);    /* above the nearest ground point */
+int lidar_plane(const LidarPt *aPts, const size_t *aIdx, size_t aNum, double *aSlopeDeg, double *aRms);
+size_t lidar_clusters(const LidarPt *aPts, size_t aNum, const size_t *aSel, size_t aNumSel, double aLink,
+                      int *aLabel);     /* aNum labels: a cluster number for the selected, -1 for others */
+typedef struct { int64_t Key; size_t Idx; } PtEntry;
+typedef struct { double Cell, MinX, MinY; PtEntry *Entries; size_t Num; } PtIndex;
+void ptindex_build(PtIndex *aIndex, const LidarPt *aPts, const size_t *aSel, size_t aNum, double aCell);
+size_t ptindex_near(const PtIndex *aIndex, const LidarPt *aPts, double aX, double aY, double aRadius, size_t **aOut,
+                    size_t *aCap);      /* indexes into aPts within aRadius (horizontal) */
+void ptindex_free(PtIndex *aIndex);
 
 /* settings.c */
 void layer_free_palette(Layer *aLayer);

@@ -16,6 +16,10 @@
  * Layer statistics count returns by return number (0 to 8). Classes have the standard LAS names,
  * groups and colours until set otherwise. The global class filter (every class at start) serves
  * queries made without a filter of their own, and drawing.
+ *
+ * For the processing calls (classify.c, lidarutil.c) it also gathers the points of layers or of a
+ * query in a metric frame, with a grid index for neighbours, the median nearest-neighbour spacing,
+ * heights above the nearest ground point, plane fits and clusters.
  */
 #include "gm.h"
 
@@ -403,7 +407,7 @@ static int64_t query_find(const LidarQuery *aQuery, const Layer *aLayer, uint64_
 
 /* The GM_LidarReturnType_t8 bits of a point: unknown, first, second, last, single, first of
  * many, second of many, third or later of many, last of many. */
-static uint32_t return_types(const GM_LidarPoint_t *aPoint)
+uint32_t lidar_return_types(const GM_LidarPoint_t *aPoint)
 {
     uint8_t n = aPoint->RetNum, count = aPoint->RetCount;
     if (n == 0 || count == 0)
@@ -448,7 +452,7 @@ static int passes(const GM_LidarQueryFilter_t *aFilter, const Layer *aLayer, uin
         return lidar_class_shown(p->Class);
     if (!class_bit(&aFilter->ClassFilter, p->Class))
         return 0;
-    if (aFilter->ReturnMask != 0 && !(aFilter->ReturnMask & return_types(p)))
+    if (aFilter->ReturnMask != 0 && !(aFilter->ReturnMask & lidar_return_types(p)))
         return 0;
     if (aFilter->ElevMaxValidM > aFilter->ElevMinValidM && !in_range(p->ElevMeters, aFilter->ElevMinValidM, aFilter->ElevMaxValidM))
         return 0;
@@ -709,4 +713,343 @@ EXPORT GM_Error_t32 GM_GetLidarQueryInfo(void *aLidarQuery, GM_LidarQueryInfo_t 
     }
     aQueryInfo->LayerList = query->Layers;
     return Error_None;
+}
+
+/* ---- shared by the lidar operations ---- */
+
+uint16_t lidar_class_group(uint8_t aClass)
+{
+    GM_LidarClassInfo_t info;
+    class_info(aClass, 0, &info);
+    return info.Group;
+}
+
+Layer *lidar_layer_new(const char *aDesc)
+{
+    Layer *layer = layer_new(KIND_LIDAR, NULL);
+    layer->Desc = gm_strdup(aDesc);
+    layer->TypeName = gm_strdup("Lidar Point Cloud");
+    return layer;
+}
+
+/* Adds a copy of the point, placed at (aX, aY) in the layer's projection. */
+void lidar_layer_add(Layer *aLayer, const GM_LidarPoint_t *aPoint, double aX, double aY)
+{
+    aLayer->Lidar = gm_grow(aLayer->Lidar, aLayer->NumLidar + 1, sizeof(GM_LidarPoint_t));
+    GM_LidarPoint_t *p = &aLayer->Lidar[aLayer->NumLidar];
+    *p = *aPoint;
+    p->LayerHandle = aLayer;
+    p->PointIdx = aLayer->NumLidar++;
+    p->Pos.X = aX;
+    p->Pos.Y = aY;
+}
+
+static double meters_per_unit(void)
+{
+    double m = proj_meters_per_unit(&gCurProj);
+    return m > 0 ? m : 1.0;
+}
+
+/* Metres from the current projection: a plate carree on the point's own latitude for geographic. */
+static void metric(double aCX, double aCY, double *aX, double *aY)
+{
+    if (proj_is_geographic(&gCurProj)) {
+        *aX = aCX * 111320.0 * cos(aCY * M_PI / 180.0);
+        *aY = aCY * 110574.0;
+    } else {
+        *aX = aCX * meters_per_unit();
+        *aY = aCY * meters_per_unit();
+    }
+}
+
+void lidar_unmetric(double aX, double aY, double *aCX, double *aCY)
+{
+    if (proj_is_geographic(&gCurProj)) {
+        *aCY = aY / 110574.0;
+        *aCX = aX / (111320.0 * cos(*aCY * M_PI / 180.0));
+    } else {
+        *aCX = aX / meters_per_unit();
+        *aCY = aY / meters_per_unit();
+    }
+}
+
+/* The points of the layers (all loaded layers when none are given) or of the query whose handle
+ * the slot holds, deleted points left out. No points: Error_NoLidarLayersLoaded. */
+GM_Error_t32 lidar_points(void **aLayers, uint32_t aCount, void **aQuerySlot, LidarPt **aPts, size_t *aNum)
+{
+    LidarRef *refs = NULL;
+    uint64_t count = 0;
+    *aPts = NULL;
+    *aNum = 0;
+    if (aQuerySlot != NULL) {
+        LidarQuery *query = query_get(*aQuerySlot);
+        if (query == NULL)
+            return Error_InvalidLidarQuery;
+        refs = query->Refs;
+        count = query->Count;
+    } else {
+        if (aLayers == NULL || aCount == 0)
+            aLayers = GM_GetLoadedLayerList(&aCount);
+        for (uint32_t i = 0; i < aCount; i++)
+            if (layer_get(aLayers[i]) == NULL)
+                return Error_InvalidLayer;
+        for (uint32_t i = 0; i < aCount; i++) {
+            Layer *layer = layer_get(aLayers[i]);
+            refs = gm_grow(refs, count + layer->NumLidar + 1, sizeof(LidarRef));
+            for (uint64_t k = 0; k < layer->NumLidar; k++)
+                refs[count++] = (LidarRef){ layer, k };
+        }
+    }
+    LidarPt *pts = malloc(sizeof(LidarPt) * (size_t)count + 1);
+    size_t n = 0;
+    for (uint64_t i = 0; i < count; i++) {
+        Layer *layer = layer_get(refs[i].Layer);
+        if (layer == NULL || refs[i].Idx >= layer->NumLidar || (layer->Lidar[refs[i].Idx].Flags & LidarFlags_Deleted))
+            continue;
+        const GM_LidarPoint_t *p = &layer->Lidar[refs[i].Idx];
+        LidarPt *out = &pts[n];
+        out->Layer = layer;
+        out->Idx = refs[i].Idx;
+        out->CX = p->Pos.X;
+        out->CY = p->Pos.Y;
+        out->Z = p->ElevMeters;
+        if (proj_convert(&layer->Proj, &gCurProj, &out->CX, &out->CY) != Error_None)
+            continue;
+        metric(out->CX, out->CY, &out->X, &out->Y);
+        n++;
+    }
+    if (aQuerySlot == NULL)
+        free(refs);
+    if (n == 0) {
+        free(pts);
+        return Error_NoLidarLayersLoaded;
+    }
+    *aPts = pts;
+    *aNum = n;
+    return Error_None;
+}
+
+static int64_t cell_key(int64_t aCol, int64_t aRow)
+{
+    return aCol * 4294967296LL + aRow;
+}
+
+static int by_key(const void *aA, const void *aB)
+{
+    int64_t a = ((const PtEntry *)aA)->Key, b = ((const PtEntry *)aB)->Key;
+    return (a > b) - (a < b);
+}
+
+/* A grid of the given cell size over the selected points (all when aSel is NULL). */
+void ptindex_build(PtIndex *aIndex, const LidarPt *aPts, const size_t *aSel, size_t aNum, double aCell)
+{
+    aIndex->Cell = aCell > 0 ? aCell : 1.0;
+    aIndex->Num = aNum;
+    aIndex->MinX = aIndex->MinY = DBL_MAX;
+    aIndex->Entries = malloc(sizeof(PtEntry) * aNum + 1);
+    for (size_t i = 0; i < aNum; i++) {
+        const LidarPt *p = &aPts[aSel ? aSel[i] : i];
+        aIndex->MinX = fmin(aIndex->MinX, p->X);
+        aIndex->MinY = fmin(aIndex->MinY, p->Y);
+    }
+    for (size_t i = 0; i < aNum; i++) {
+        size_t idx = aSel ? aSel[i] : i;
+        aIndex->Entries[i].Idx = idx;
+        aIndex->Entries[i].Key = cell_key((int64_t)floor((aPts[idx].X - aIndex->MinX) / aIndex->Cell),
+                                          (int64_t)floor((aPts[idx].Y - aIndex->MinY) / aIndex->Cell));
+    }
+    qsort(aIndex->Entries, aNum, sizeof(PtEntry), by_key);
+}
+
+size_t ptindex_near(const PtIndex *aIndex, const LidarPt *aPts, double aX, double aY, double aRadius, size_t **aOut,
+                    size_t *aCap)
+{
+    size_t n = 0;
+    int64_t reach = (int64_t)ceil(aRadius / aIndex->Cell);
+    int64_t col = (int64_t)floor((aX - aIndex->MinX) / aIndex->Cell), row = (int64_t)floor((aY - aIndex->MinY) / aIndex->Cell);
+    for (int64_t c = col - reach; c <= col + reach; c++)
+        for (int64_t r = row - reach; r <= row + reach; r++) {
+            int64_t key = cell_key(c, r);
+            size_t lo = 0, hi = aIndex->Num;
+            while (lo < hi) {
+                size_t mid = (lo + hi) / 2;
+                if (aIndex->Entries[mid].Key < key)
+                    lo = mid + 1;
+                else
+                    hi = mid;
+            }
+            for (; lo < aIndex->Num && aIndex->Entries[lo].Key == key; lo++) {
+                const LidarPt *p = &aPts[aIndex->Entries[lo].Idx];
+                if (hypot(p->X - aX, p->Y - aY) > aRadius)
+                    continue;
+                if (n >= *aCap) {
+                    *aCap = *aCap * 2 + 16;
+                    *aOut = realloc(*aOut, sizeof(size_t) * *aCap);
+                }
+                (*aOut)[n++] = aIndex->Entries[lo].Idx;
+            }
+        }
+    return n;
+}
+
+void ptindex_free(PtIndex *aIndex)
+{
+    free(aIndex->Entries);
+    aIndex->Entries = NULL;
+}
+
+static int by_double(const void *aA, const void *aB)
+{
+    double a = *(const double *)aA, b = *(const double *)aB;
+    return (a > b) - (a < b);
+}
+
+/* The nearest point to aPts[aIdx] among those indexed (other than itself and its duplicates),
+ * searched in growing rings; its distance, or -1 when there is none. */
+static double nearest(const PtIndex *aIndex, const LidarPt *aPts, size_t aIdx, double aFrom, double aLimit, size_t *aFound)
+{
+    size_t *near = NULL, cap = 0;
+    double best = -1;
+    for (double radius = aFrom; best < 0 && radius <= aLimit * 2; radius *= 2) {
+        size_t n = ptindex_near(aIndex, aPts, aPts[aIdx].X, aPts[aIdx].Y, radius, &near, &cap);
+        for (size_t i = 0; i < n; i++) {
+            double d = hypot(aPts[near[i]].X - aPts[aIdx].X, aPts[near[i]].Y - aPts[aIdx].Y);
+            if (near[i] != aIdx && d > 0 && (best < 0 || d < best)) {
+                best = d;
+                *aFound = near[i];
+            }
+        }
+    }
+    free(near);
+    return best;
+}
+
+static double extent(const LidarPt *aPts, size_t aNum)
+{
+    double minX = DBL_MAX, minY = DBL_MAX, maxX = -DBL_MAX, maxY = -DBL_MAX;
+    for (size_t i = 0; i < aNum; i++) {
+        minX = fmin(minX, aPts[i].X);
+        maxX = fmax(maxX, aPts[i].X);
+        minY = fmin(minY, aPts[i].Y);
+        maxY = fmax(maxY, aPts[i].Y);
+    }
+    return fmax(maxX - minX, maxY - minY);
+}
+
+double lidar_spacing(const LidarPt *aPts, size_t aNum)
+{
+    double span = extent(aPts, aNum);
+    if (aNum < 2 || span <= 0)
+        return 1.0;
+    PtIndex index;
+    ptindex_build(&index, aPts, NULL, aNum, span / sqrt((double)aNum));
+    size_t step = aNum > 2000 ? aNum / 2000 : 1, count = 0, found;
+    double *dist = malloc(sizeof(double) * (aNum / step + 1));
+    for (size_t i = 0; i < aNum; i += step) {
+        double d = nearest(&index, aPts, i, index.Cell, span, &found);
+        if (d > 0)
+            dist[count++] = d;
+    }
+    qsort(dist, count, sizeof(double), by_double);
+    double spacing = count ? dist[count / 2] : 1.0;
+    free(dist);
+    ptindex_free(&index);
+    return spacing;
+}
+
+void lidar_heights(const LidarPt *aPts, size_t aNum, double *aHeights)
+{
+    size_t *ground = calloc(aNum + 1, sizeof(size_t)), numGround = 0;
+    double low = DBL_MAX, span = extent(aPts, aNum);
+    for (size_t i = 0; i < aNum; i++) {
+        low = fmin(low, aPts[i].Z);
+        if (aPts[i].Layer->Lidar[aPts[i].Idx].Class == LidarClass_Ground)
+            ground[numGround++] = i;
+    }
+    PtIndex index;
+    ptindex_build(&index, aPts, ground, numGround, fmax(span / 64, 1e-3));
+    for (size_t i = 0; i < aNum; i++) {
+        size_t *near = NULL, cap = 0, found = i;
+        double best = DBL_MAX;
+        for (double radius = index.Cell; numGround && best == DBL_MAX && radius <= span * 4 + index.Cell; radius *= 2) {
+            size_t n = ptindex_near(&index, aPts, aPts[i].X, aPts[i].Y, radius, &near, &cap);
+            for (size_t k = 0; k < n; k++) {
+                double d = hypot(aPts[near[k]].X - aPts[i].X, aPts[near[k]].Y - aPts[i].Y);
+                if (d < best) {
+                    best = d;
+                    found = near[k];
+                }
+            }
+        }
+        free(near);
+        aHeights[i] = aPts[i].Z - (best < DBL_MAX ? aPts[found].Z : low);
+    }
+    ptindex_free(&index);
+    free(ground);
+}
+
+/* A least-squares plane z = a x + b y + c through the points: its slope and the RMS of the
+ * vertical residuals. 0 when the points do not fix a plane. */
+int lidar_plane(const LidarPt *aPts, const size_t *aIdx, size_t aNum, double *aSlopeDeg, double *aRms)
+{
+    double mx = 0, my = 0, mz = 0, sxx = 0, sxy = 0, syy = 0, sxz = 0, syz = 0;
+    if (aNum < 3)
+        return 0;
+    for (size_t i = 0; i < aNum; i++) {
+        mx += aPts[aIdx[i]].X / aNum;
+        my += aPts[aIdx[i]].Y / aNum;
+        mz += aPts[aIdx[i]].Z / aNum;
+    }
+    for (size_t i = 0; i < aNum; i++) {
+        double x = aPts[aIdx[i]].X - mx, y = aPts[aIdx[i]].Y - my, z = aPts[aIdx[i]].Z - mz;
+        sxx += x * x;
+        sxy += x * y;
+        syy += y * y;
+        sxz += x * z;
+        syz += y * z;
+    }
+    double det = sxx * syy - sxy * sxy;
+    if (fabs(det) <= 1e-12 * fmax(1.0, sxx * syy))
+        return 0;
+    double a = (sxz * syy - syz * sxy) / det, b = (syz * sxx - sxz * sxy) / det, sum = 0;
+    for (size_t i = 0; i < aNum; i++) {
+        double r = aPts[aIdx[i]].Z - mz - a * (aPts[aIdx[i]].X - mx) - b * (aPts[aIdx[i]].Y - my);
+        sum += r * r;
+    }
+    *aRms = sqrt(sum / aNum);
+    *aSlopeDeg = atan(hypot(a, b)) * 180.0 / M_PI;
+    return 1;
+}
+
+/* Groups the selected points into clusters of points linked within aLink (horizontally). */
+size_t lidar_clusters(const LidarPt *aPts, size_t aNum, const size_t *aSel, size_t aNumSel, double aLink, int *aLabel)
+{
+    PtIndex index;
+    size_t *stack = malloc(sizeof(size_t) * aNumSel + 1), *near = NULL, cap = 0, clusters = 0;
+    for (size_t i = 0; i < aNum; i++)
+        aLabel[i] = -1;
+    for (size_t i = 0; i < aNumSel; i++)
+        aLabel[aSel[i]] = -2;
+    ptindex_build(&index, aPts, aSel, aNumSel, aLink);
+    for (size_t i = 0; i < aNumSel; i++) {
+        if (aLabel[aSel[i]] != -2)
+            continue;
+        size_t top = 0;
+        aLabel[aSel[i]] = (int)clusters;
+        stack[top++] = aSel[i];
+        while (top > 0) {
+            size_t at = stack[--top];
+            size_t n = ptindex_near(&index, aPts, aPts[at].X, aPts[at].Y, aLink, &near, &cap);
+            for (size_t k = 0; k < n; k++)
+                if (aLabel[near[k]] == -2) {
+                    aLabel[near[k]] = (int)clusters;
+                    stack[top++] = near[k];
+                }
+        }
+        clusters++;
+    }
+    free(near);
+    free(stack);
+    ptindex_free(&index);
+    return clusters;
 }

@@ -148,36 +148,42 @@ const uint32_t *symbol_image(const uint16_t *aName, int *aWidth, int *aHeight)
     return image ? image->Pixels : NULL;
 }
 
-/* Reads an image file (any format libgdiplus reads) into ABGR pixels. */
-static GM_Error_t32 read_image(const char *aFilename, Image *aImage)
+/* Reads an image file (any format libgdiplus reads) into ABGR pixels; NULL if it cannot. */
+uint32_t *image_pixels(const char *aFilename, int *aWidth, int *aHeight)
 {
     uint16_t wide[4096];
     GpImage *bitmap = NULL;
     uint32_t w = 0, h = 0, argb;
     size_t n = 0;
-    if (aFilename == NULL)
-        return Error_InvalidParam;
-    while (aFilename[n] && n < 4095) {
+    while (aFilename && aFilename[n] && n < 4095) {
         wide[n] = (uint8_t)aFilename[n];
         n++;
     }
     wide[n] = 0;
     gdiplus_start();
-    if (GdipCreateBitmapFromFile(wide, &bitmap) != 0 || bitmap == NULL)
-        return Error_LoadError;
+    if (aFilename == NULL || GdipCreateBitmapFromFile(wide, &bitmap) != 0 || bitmap == NULL)
+        return NULL;
     GdipGetImageWidth(bitmap, &w);
     GdipGetImageHeight(bitmap, &h);
-    aImage->Width = (int)w;
-    aImage->Height = (int)h;
-    aImage->Pixels = malloc(sizeof(uint32_t) * (size_t)w * (size_t)h);
+    *aWidth = (int)w;
+    *aHeight = (int)h;
+    uint32_t *pixels = malloc(sizeof(uint32_t) * (size_t)w * (size_t)h + 1);
     for (uint32_t y = 0; y < h; y++)
         for (uint32_t x = 0; x < w; x++) {
             argb = 0;
             GdipBitmapGetPixel(bitmap, (int)x, (int)y, &argb);
-            aImage->Pixels[(size_t)y * w + x] = (argb & 0xFF00FF00u) | (argb & 0xFF) << 16 | (argb >> 16 & 0xFF);
+            pixels[(size_t)y * w + x] = (argb & 0xFF00FF00u) | (argb & 0xFF) << 16 | (argb >> 16 & 0xFF);
         }
     GdipDisposeImage(bitmap);
-    return Error_None;
+    return pixels;
+}
+
+static GM_Error_t32 read_image(const char *aFilename, Image *aImage)
+{
+    if (aFilename == NULL)
+        return Error_InvalidParam;
+    aImage->Pixels = image_pixels(aFilename, &aImage->Width, &aImage->Height);
+    return aImage->Pixels ? Error_None : Error_LoadError;
 }
 
 static GM_Error_t32 add_image(Image **aList, size_t *aCount, const char *aFilename, const char *aName, uint16_t aCode)
