@@ -14,6 +14,11 @@ namespace GlobalMapper.GM3D
         /// forwards to this field.
         /// </summary>
         private static GM_Change3DViewCallbackFunc s3DChangeViewCallbackFunc = null;
+        /// <summary>
+        /// The one trampoline handed to the native side, kept here so that it lives while it is
+        /// registered.
+        /// </summary>
+        private static readonly UM_3DChangeViewCallbackFunc sUm3DChangeViewCallbackFunc = Um3DChangeViewCallbackFunc;
         private static void Um3DChangeViewCallbackFunc(ref GM_Rectangle_um aNewViewBounds, IntPtr aUserData)
         {
             // The native rectangle is converted to the managed type before the user callback sees
@@ -58,7 +63,7 @@ namespace GlobalMapper.GM3D
             // callback.
             if (aCallbackFunc != null)
             {
-                wrappedFunc = new UM_3DChangeViewCallbackFunc(Um3DChangeViewCallbackFunc);
+                wrappedFunc = sUm3DChangeViewCallbackFunc;
             }
             GM_DLLImports.GM_3DSetChangeViewCallback(wrappedFunc, aUserData);
         }

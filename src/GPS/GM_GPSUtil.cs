@@ -14,6 +14,11 @@ namespace GlobalMapper.GPS
         /// Holds the user callback for whichever Start call ran last. Each start call replaces it.
         /// </summary>
         private static GM_GPSCallbackFunc sGPSCallbackFunc = null;
+        /// <summary>
+        /// The one trampoline handed to the native side, kept here so that it lives while
+        /// tracking runs.
+        /// </summary>
+        private static readonly UM_GPSCallbackFunc sUmGPSCallbackFunc = UmGPSCallbackFunc;
         private static void UmGPSCallbackFunc(GM_gps_event_t32 aEvent, IntPtr aEventData)
         {
             // Events without data pass null to the user callback. Otherwise the data pointer is
@@ -72,7 +77,7 @@ namespace GlobalMapper.GPS
             // A null callback starts tracking with no callback registered.
             if (aCallbackFunc != null)
             {
-                wrappedFunc = new UM_GPSCallbackFunc(UmGPSCallbackFunc);
+                wrappedFunc = sUmGPSCallbackFunc;
             }
             // aReserved is not passed on; the native call always receives IntPtr.Zero.
             return GM_DLLImports.GM_GPSStartTrackingNMEAFile(aFilename, aNmeaFlags, wrappedFunc, IntPtr.Zero);
@@ -84,7 +89,7 @@ namespace GlobalMapper.GPS
             UM_GPSCallbackFunc wrappedFunc = null;
             if (aCallbackFunc != null)
             {
-                wrappedFunc = new UM_GPSCallbackFunc(UmGPSCallbackFunc);
+                wrappedFunc = sUmGPSCallbackFunc;
             }
             return GM_DLLImports.GM_GPSStartTrackingSerial(aFormat, aPort, aBaud, wrappedFunc, aReserved);
         }
@@ -95,7 +100,7 @@ namespace GlobalMapper.GPS
             UM_GPSCallbackFunc wrappedFunc = null;
             if (aCallbackFunc != null)
             {
-                wrappedFunc = new UM_GPSCallbackFunc(UmGPSCallbackFunc);
+                wrappedFunc = sUmGPSCallbackFunc;
             }
             return GM_DLLImports.GM_GPSStartTrackingUSB(wrappedFunc, aReserved);
         }

@@ -27,7 +27,7 @@
 #include <sys/stat.h>
 
 enum { PDF_FillPage = 1, PDF_Landscape = 2, PDF_BorderStyleValid = 8 };
-enum { DrawFlags_EraseBackground = 0x100, DrawFlags_HideVectors = 0xE00, DrawFlags_DontMaintainAspectRatio = 0x4000 };
+enum { DrawFlags_HideVectors = 0xE00 };
 
 /* ---- PDF ---- */
 

@@ -38,8 +38,6 @@ void gdiplus_start(void)
         GdiplusStartup(&sToken, &kInput, NULL);
 }
 
-enum { DrawFlags_EraseBackground = 0x100, DrawFlags_HideAreas = 0x200, DrawFlags_HideLines = 0x400,
-       DrawFlags_HidePoints = 0x800, DrawFlags_DontMaintainAspectRatio = 0x4000 };
 enum { PEN_NULL = 5, BRUSH_NULL = 0 };
 
 static uint32_t sBackground = 0xFFFFFFFFu;
@@ -412,6 +410,34 @@ static GM_Error_t32 draw_to_dc(void *aDC, void **aLayerList, uint32_t aLayerCoun
     }
     progress_stop(op);
     canvas_end(&canvas);
+    return err;
+}
+
+/* A filled arrow aLength x aWidth pixels in size pointing along aBearing (degrees clockwise from
+ * north) at aPos (current projection), put on the device context over the given view (the last
+ * drawn one for what is not given). */
+GM_Error_t32 draw_marker(void *aDC, const GM_Rectangle_t *aWorld, const GM_PixelRect_t *aPixels, GM_Point_t aPos,
+                         double aBearing, double aLength, double aWidth, uint32_t aColor)
+{
+    Canvas canvas;
+    memset(&canvas, 0, sizeof(canvas));
+    if (!view_make(aWorld, aPixels, sOrientation, &canvas.View))
+        return Error_InvalidParam;
+    canvas.Width = canvas.View.Pixels.Right - canvas.View.Pixels.Left + 1;
+    canvas.Height = canvas.View.Pixels.Bottom - canvas.View.Pixels.Top + 1;
+    canvas.Pixels = calloc((size_t)canvas.Width * (size_t)canvas.Height, sizeof(uint32_t));
+    double cx, cy, a = (aBearing + canvas.View.Orientation) * M_PI / 180, dx = sin(a), dy = -cos(a);
+    view_to_pixel(&canvas.View, aPos.X, aPos.Y, &cx, &cy);
+    cx -= canvas.View.Pixels.Left;
+    cy -= canvas.View.Pixels.Top;
+    GM_Point_t arrow[3] = { { cx + dx * aLength / 2, cy + dy * aLength / 2 },
+                            { cx - dx * aLength / 2 - dy * aWidth / 2, cy - dy * aLength / 2 + dx * aWidth / 2 },
+                            { cx - dx * aLength / 2 + dy * aWidth / 2, cy - dy * aLength / 2 - dx * aWidth / 2 } };
+    GM_Point_t *rings[1] = { arrow };
+    int counts[1] = { 3 };
+    fill(&canvas, rings, counts, 1, (aColor >> 24) ? aColor : aColor | 0xFF000000u, NULL, 0, 0);
+    GM_Error_t32 err = canvas_to_dc(&canvas, aDC);
+    free(canvas.Pixels);
     return err;
 }
 

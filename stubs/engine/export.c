@@ -36,7 +36,6 @@ enum { Export_DXF = 0, Export_KML = 2, Export_SimpleText = 6, Export_CSV = 7, Ex
 enum { VectorExportFlags_GenPRJFile = 1, VectorExportFlags_ExportAreas = 4, VectorExportFlags_ExportLines = 8,
        VectorExportFlags_ExportPoints = 0x10, VectorExportFlags_ExportAttrs = 0x20, VectorExportFlags_Export3D = 0x40,
        VectorExportFlags_NoHeaderRow = 0x80 };
-enum { DrawFlags_EraseBackground = 0x100, DrawFlags_DontMaintainAspectRatio = 0x4000 };
 
 /* ---- crop areas (current projection) ---- */
 

@@ -388,6 +388,8 @@ void view_to_pixel(const View *aView, double aGroundX, double aGroundY, double *
 void view_to_ground(const View *aView, double aPixelX, double aPixelY, double *aGroundX, double *aGroundY);
 
 /* draw.c */
+enum { DrawFlags_EraseBackground = 0x100, DrawFlags_HideAreas = 0x200, DrawFlags_HideLines = 0x400,
+       DrawFlags_HidePoints = 0x800, DrawFlags_DontMaintainAspectRatio = 0x4000 };
 typedef struct {
     int Width, Height;
     uint32_t *Pixels;                   /* ABGR, row by row */
@@ -405,6 +407,8 @@ GM_Error_t32 GM_DrawLayerList(void *aDC, void **aLayerList, int32_t aLayerCount,
                               const GM_Rectangle_t *aWorldBounds, int32_t aLeftPixel, int32_t aTopPixel,
                               int32_t aPixelWidth, int32_t aPixelHeight);
 GM_Error_t32 canvas_to_dc(Canvas *aCanvas, void *aDC);
+GM_Error_t32 draw_marker(void *aDC, const GM_Rectangle_t *aWorld, const GM_PixelRect_t *aPixels, GM_Point_t aPos,
+                         double aBearing, double aLength, double aWidth, uint32_t aColor);
 void canvas_end(Canvas *aCanvas);
 
 /* export.c */
