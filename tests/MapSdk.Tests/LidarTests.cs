@@ -153,6 +153,10 @@ namespace MapSdk.Tests
                 nothing.Dispose();
                 none.mInvert = true;
                 Assert.Equal(10ul, Query(cloud, none, out GM_LidarQuery_t everything));
+                // Combining keeps one copy of point 3, which both queries hold.
+                Assert.Equal(GM_Error_t32.Error_None, empty.AddLidarQuery(everything, null));
+                empty.GetLidarQueryInfo(out info);
+                Assert.Equal(10ul, info.mNumPoints);
                 everything.Dispose();
             }
         }
