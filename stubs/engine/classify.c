@@ -146,17 +146,14 @@ static GM_Error_t32 ground(LidarPt *aPts, size_t aNum, const GM_ClassifyGroundSe
 {
     if (aSetup == NULL || aSetup->ResMult <= 0)
         return Error_InvalidParam;
-    double cell = aSetup->ResMult * lidar_spacing(aPts, aNum), minX = DBL_MAX, minY = DBL_MAX, maxX = -DBL_MAX,
-           maxY = -DBL_MAX, slope = tan(aSetup->SlopeDeg * M_PI / 180.0);
-    for (size_t i = 0; i < aNum; i++) {
-        minX = fmin(minX, aPts[i].X);
-        maxX = fmax(maxX, aPts[i].X);
-        minY = fmin(minY, aPts[i].Y);
-        maxY = fmax(maxY, aPts[i].Y);
+    double cell = aSetup->ResMult * lidar_spacing(aPts, aNum), slope = tan(aSetup->SlopeDeg * M_PI / 180.0);
+    GM_Rectangle_t b;
+    lidar_bounds(aPts, aNum, &b);
+    for (size_t i = 0; i < aNum; i++)
         if ((aSetup->Flags & ClassifyGround_ResetGroundPoints) && point(&aPts[i])->Class == LidarClass_Ground)
             set_class(&aPts[i], 0);
-    }
-    int cols = (int)floor((maxX - minX) / cell) + 1, rows = (int)floor((maxY - minY) / cell) + 1;
+    double minX = b.MinX, minY = b.MinY;
+    int cols = (int)floor((b.MaxX - minX) / cell) + 1, rows = (int)floor((b.MaxY - minY) / cell) + 1;
     double *low = malloc(sizeof(double) * (size_t)cols * (size_t)rows);
     int *at = malloc(sizeof(int) * aNum + 1);
     for (long c = 0; c < (long)cols * rows; c++)
@@ -202,16 +199,13 @@ static GM_Error_t32 noise(LidarPt *aPts, size_t aNum, const GM_ClassifyNoiseSetu
 {
     if (aSetup == NULL || aSetup->MeanGridBinMult <= 0)
         return Error_InvalidParam;
-    double bin = aSetup->MeanGridBinMult * lidar_spacing(aPts, aNum), minX = DBL_MAX, minY = DBL_MAX, maxX = -DBL_MAX,
-           maxY = -DBL_MAX, minZ = DBL_MAX;
-    for (size_t i = 0; i < aNum; i++) {
-        minX = fmin(minX, aPts[i].X);
-        maxX = fmax(maxX, aPts[i].X);
-        minY = fmin(minY, aPts[i].Y);
-        maxY = fmax(maxY, aPts[i].Y);
+    double bin = aSetup->MeanGridBinMult * lidar_spacing(aPts, aNum), minZ = DBL_MAX;
+    GM_Rectangle_t b;
+    lidar_bounds(aPts, aNum, &b);
+    for (size_t i = 0; i < aNum; i++)
         minZ = fmin(minZ, aPts[i].Z);
-    }
-    int cols = (int)floor((maxX - minX) / bin) + 1, rows = (int)floor((maxY - minY) / bin) + 1;
+    double minX = b.MinX, minY = b.MinY;
+    int cols = (int)floor((b.MaxX - minX) / bin) + 1, rows = (int)floor((b.MaxY - minY) / bin) + 1;
     int half = aSetup->MovingWindowSize > 1 ? aSetup->MovingWindowSize / 2 : 0;
     double *sum = calloc((size_t)cols * (size_t)rows * 3, sizeof(double));
     for (size_t i = 0; i < aNum; i++) {
@@ -318,6 +312,16 @@ static GM_Error_t32 building_veg(LidarPt *aPts, size_t aNum, const GM_ClassifyNo
     return Error_None;
 }
 
+/* The selected points that lidar_clusters put in the cluster. */
+static size_t members_of(const size_t *aSel, size_t aNumSel, const int *aLabel, size_t aCluster, size_t *aMembers)
+{
+    size_t n = 0;
+    for (size_t i = 0; i < aNumSel; i++)
+        if (aLabel[aSel[i]] == (int)aCluster)
+            aMembers[n++] = aSel[i];
+    return n;
+}
+
 /* Types of 0 judge both buildings and vegetation. */
 static GM_Error_t32 graph(LidarPt *aPts, size_t aNum, const GM_ClassifyGraphSetup_t *aSetup)
 {
@@ -331,10 +335,7 @@ static GM_Error_t32 graph(LidarPt *aPts, size_t aNum, const GM_ClassifyGraphSetu
     size_t clusters = lidar_clusters(aPts, aNum, sel, numSel, link, label);
     uint64_t count = 0;
     for (size_t c = 0; c < clusters; c++) {
-        size_t n = 0;
-        for (size_t i = 0; i < numSel; i++)
-            if (label[sel[i]] == (int)c)
-                members[n++] = sel[i];
+        size_t n = members_of(sel, numSel, label, c, members);
         if ((int32_t)n < aSetup->SegmentationOpts.MinClusterSize)
             continue;
         int flat = planar(aPts, members, n, &aSetup->BuildingVegOpts);
@@ -439,11 +440,8 @@ static GM_Error_t32 pole_power(LidarPt *aPts, size_t aNum, const GM_ClassifyPole
         }
         size_t clusters = lidar_clusters(aPts, aNum, sel, numSel, fmax(wire->BinSizeM, 2 * spacing), label);
         for (size_t c = 0; c < clusters; c++) {
-            size_t n = 0;
+            size_t n = members_of(sel, numSel, label, c, members);
             Extent e;
-            for (size_t i = 0; i < numSel; i++)
-                if (label[sel[i]] == (int)c)
-                    members[n++] = sel[i];
             extent_of(aPts, members, n, &e);
             axis_of(aPts, members, n, &length, &width, dir);
             if (n < 3 || width > wire->MaxDistFromLine || length < 4 * fmax(width, spacing)
@@ -644,15 +642,6 @@ static void group(Groups *aGroups, const LidarPt *aPts, size_t aNum, KeepFunc aK
     aGroups->Clusters = lidar_clusters(aPts, aNum, aGroups->Sel, aGroups->NumSel, aLink, aGroups->Label);
 }
 
-static size_t members_of(const Groups *aGroups, size_t aCluster, size_t *aMembers)
-{
-    size_t n = 0;
-    for (size_t i = 0; i < aGroups->NumSel; i++)
-        if (aGroups->Label[aGroups->Sel[i]] == (int)aCluster)
-            aMembers[n++] = aGroups->Sel[i];
-    return n;
-}
-
 static void ungroup(Groups *aGroups)
 {
     free(aGroups->Sel);
@@ -669,7 +658,7 @@ static void extract_buildings(const LidarPt *aPts, size_t aNum, const double *aH
     group(&g, aPts, aNum, keep_building, aSetup, aSetup->GridBinMultBuildings * unit);
     GEOSContextHandle_t h = GEOS_init_r();
     for (size_t c = 0; c < g.Clusters; c++) {
-        size_t n = members_of(&g, c, members);
+        size_t n = members_of(g.Sel, g.NumSel, g.Label, c, members);
         GEOSGeometry **points = malloc(sizeof(GEOSGeometry *) * n);
         double ground = 0;
         Extent e;
@@ -715,7 +704,7 @@ static void extract_trees(const LidarPt *aPts, size_t aNum, const double *aHeigh
     group(&g, aPts, aNum, keep_tree, aSetup, aSetup->GridBinMultTrees * aSpacing);
     for (size_t c = 0; c < g.Clusters; c++) {
         Extent e;
-        extent_of(aPts, members, members_of(&g, c, members), &e);
+        extent_of(aPts, members, members_of(g.Sel, g.NumSel, g.Label, c, members), &e);
         double width = fmax(e.MaxX - e.MinX, e.MaxY - e.MinY), height = aHeights[e.Top];
         if (width < aSetup->TreeMinWidthM || (aSetup->TreeMaxWidthM > 0 && width > aSetup->TreeMaxWidthM)
             || height < aSetup->TreeMinHeightM)
@@ -740,7 +729,7 @@ static void extract_powerlines(const LidarPt *aPts, size_t aNum, const GM_LidarE
     size_t *members = malloc(sizeof(size_t) * aNum);
     group(&g, aPts, aNum, keep_powerline, aSetup, fmax(aSetup->PowerlineBinSizeM * aSetup->PowerlineBinMult, 2 * aSpacing));
     for (size_t c = 0; c < g.Clusters; c++) {
-        size_t n = members_of(&g, c, members);
+        size_t n = members_of(g.Sel, g.NumSel, g.Label, c, members);
         double length, width, dir[2], top = -DBL_MAX;
         axis_of(aPts, members, n, &length, &width, dir);
         if (n < 2 || length < aSetup->PowerlineMinLineLenM)
@@ -775,7 +764,7 @@ static void extract_poles(const LidarPt *aPts, size_t aNum, const double *aHeigh
     size_t *members = malloc(sizeof(size_t) * aNum);
     group(&g, aPts, aNum, keep_pole, aSetup, fmax(aSetup->PoleBinSizeM, 1.5 * aSpacing));
     for (size_t c = 0; c < g.Clusters; c++) {
-        size_t n = members_of(&g, c, members);
+        size_t n = members_of(g.Sel, g.NumSel, g.Label, c, members);
         Extent e;
         extent_of(aPts, members, n, &e);
         double across = fmax(e.MaxX - e.MinX, e.MaxY - e.MinY), height = aHeights[e.Top];

@@ -484,6 +484,7 @@ typedef struct {
 } LidarPt;
 GM_Error_t32 lidar_points(void **aLayers, uint32_t aCount, void **aQuerySlot, LidarPt **aPts, size_t *aNum);
 void lidar_unmetric(double aX, double aY, double *aCX, double *aCY);
+void lidar_bounds(const LidarPt *aPts, size_t aNum, GM_Rectangle_t *aOut);     /* of the metric X, Y */
 double lidar_spacing(const LidarPt *aPts, size_t aNum);     /* median nearest-neighbour distance */
 void lidar_heights(const LidarPt *aPts, size_t aNum, double *aHeights);    /* above the nearest ground point */
 int lidar_plane(const LidarPt *aPts, const size_t *aIdx, size_t aNum, double *aSlopeDeg, double *aRms);

@@ -924,16 +924,22 @@ static double nearest(const PtIndex *aIndex, const LidarPt *aPts, size_t aIdx, d
     return best;
 }
 
+void lidar_bounds(const LidarPt *aPts, size_t aNum, GM_Rectangle_t *aOut)
+{
+    *aOut = (GM_Rectangle_t){ DBL_MAX, DBL_MAX, -DBL_MAX, -DBL_MAX };
+    for (size_t i = 0; i < aNum; i++) {
+        aOut->MinX = fmin(aOut->MinX, aPts[i].X);
+        aOut->MaxX = fmax(aOut->MaxX, aPts[i].X);
+        aOut->MinY = fmin(aOut->MinY, aPts[i].Y);
+        aOut->MaxY = fmax(aOut->MaxY, aPts[i].Y);
+    }
+}
+
 static double extent(const LidarPt *aPts, size_t aNum)
 {
-    double minX = DBL_MAX, minY = DBL_MAX, maxX = -DBL_MAX, maxY = -DBL_MAX;
-    for (size_t i = 0; i < aNum; i++) {
-        minX = fmin(minX, aPts[i].X);
-        maxX = fmax(maxX, aPts[i].X);
-        minY = fmin(minY, aPts[i].Y);
-        maxY = fmax(maxY, aPts[i].Y);
-    }
-    return fmax(maxX - minX, maxY - minY);
+    GM_Rectangle_t b;
+    lidar_bounds(aPts, aNum, &b);
+    return fmax(b.MaxX - b.MinX, b.MaxY - b.MinY);
 }
 
 double lidar_spacing(const LidarPt *aPts, size_t aNum)

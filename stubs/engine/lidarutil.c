@@ -133,14 +133,9 @@ enum { Compare_CheckOutsideBounds = 1, Compare_BothDirs = 2, Compare_DelNewPoint
 static void *changes(const LidarPt *aOld, size_t aNumOld, const LidarPt *aNew, size_t aNumNew,
                      const GM_LidarCompareSetup_t *aSetup)
 {
-    double reach = aSetup->MaxDistResMult * lidar_spacing(aOld, aNumOld), minX = DBL_MAX, minY = DBL_MAX,
-           maxX = -DBL_MAX, maxY = -DBL_MAX;
-    for (size_t i = 0; i < aNumOld; i++) {
-        minX = fmin(minX, aOld[i].X);
-        maxX = fmax(maxX, aOld[i].X);
-        minY = fmin(minY, aOld[i].Y);
-        maxY = fmax(maxY, aOld[i].Y);
-    }
+    double reach = aSetup->MaxDistResMult * lidar_spacing(aOld, aNumOld);
+    GM_Rectangle_t old;
+    lidar_bounds(aOld, aNumOld, &old);
     PtIndex index;
     ptindex_build(&index, aOld, NULL, aNumOld, reach);
     size_t *near = NULL, cap = 0;
@@ -150,7 +145,7 @@ static void *changes(const LidarPt *aOld, size_t aNumOld, const LidarPt *aNew, s
     for (size_t i = 0; i < aNumNew; i++) {
         const LidarPt *p = &aNew[i];
         if ((b && (p->CX < b->MinX || p->CX > b->MaxX || p->CY < b->MinY || p->CY > b->MaxY))
-            || (!(aSetup->Flags & Compare_CheckOutsideBounds) && (p->X < minX || p->X > maxX || p->Y < minY || p->Y > maxY)))
+            || (!(aSetup->Flags & Compare_CheckOutsideBounds) && (p->X < old.MinX || p->X > old.MaxX || p->Y < old.MinY || p->Y > old.MaxY)))
             continue;
         size_t n = ptindex_near(&index, aOld, p->X, p->Y, reach, &near, &cap), close = 0;
         for (size_t k = 0; k < n; k++)
@@ -266,11 +261,11 @@ EXPORT GM_Error_t32 GM_LidarThin(void **aLayer, GM_LidarSpatialThinSetup_t *aSet
     GM_Error_t32 err = lidar_points(aLayer, 1, NULL, &pts, &num);
     if (err != Error_None)
         return err;
-    double cell = aSetup->ResMult * lidar_spacing(pts, num), minX = DBL_MAX, minY = DBL_MAX;
-    for (size_t i = 0; i < num; i++) {
-        minX = fmin(minX, pts[i].X);
-        minY = fmin(minY, pts[i].Y);
-    }
+    double cell = aSetup->ResMult * lidar_spacing(pts, num), minX, minY;
+    GM_Rectangle_t b;
+    lidar_bounds(pts, num, &b);
+    minX = b.MinX;
+    minY = b.MinY;
     ThinEntry *entries = malloc(sizeof(ThinEntry) * num);
     char *keep = calloc(num, 1);
     size_t n = 0;
