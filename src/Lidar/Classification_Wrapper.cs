@@ -685,10 +685,7 @@ namespace GlobalMapper.Lidar
                 {
                         mTypes = GM_LidarClassifyTypes_t32.Classify_None;
                         mFlags = aFlags;
-                        // This parameterless new calls the implicit zeroing constructor, not the
-                        // one with the default argument. Both segmentation values end up 0 rather
-                        // than 3.0 and 10.
-                        mSegmentationOpts = new GM_SegmentationSetup_t();
+                        mSegmentationOpts = new GM_SegmentationSetup_t(10);
                         mBuildingVegOpts = new GM_ClassifyBuildingVegSetup_t(GM_LidarResMult_t.LidarResMult_Spacings);
                 }
         };

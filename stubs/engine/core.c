@@ -164,10 +164,10 @@ EXPORT void GM_RestoreDefaultSettings(void)
     GM_SetExportCropAreas(NULL, 0, NULL);
 }
 
-/* Log levels run from Log_Critical (0) to Log_Debug (4). */
+/* Log levels run from Log_Critical (0) to Log_ExtremeDebug (5); Log_Timing is 100. */
 EXPORT GM_Error_t32 GM_LogMessage(uint8_t aLevel, const char *aMessage)
 {
-    if (aMessage == NULL || aLevel > 4)
+    if (aMessage == NULL || (aLevel > 5 && aLevel != 100))
         return Error_InvalidParam;
     notify_message(aMessage);
     return Error_None;

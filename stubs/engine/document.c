@@ -369,7 +369,6 @@ EXPORT GM_Error_t32 GM_ExportGeoPackage(const char *aFilename, void **aLayerList
                                         const GM_ExportOptsGeoPackage_t *aExportOpts)
 {
     sqlite3 *db = NULL;
-    (void)aWorldBounds;
     if (aFilename == NULL)
         return Error_InvalidParam;
     void **layers = (aLayerList == NULL || aLayerCount == 0) ? GM_GetLoadedLayerList(&aLayerCount) : aLayerList;
@@ -460,7 +459,8 @@ EXPORT GM_Error_t32 GM_ExportGeoPackage(const char *aFilename, void **aLayerList
         for (int t = 0; ok && t < FT_COUNT; t++)
             for (int i = 0; ok && i < layer->NumFeat[t]; i++) {
                 const Feature *f = &layer->Feat[t][i];
-                if (f->Deleted || f->Outer.NumPoints == 0 || !in_crop(f->Outer.Points[0].X, f->Outer.Points[0].Y))
+                if (f->Deleted || f->Outer.NumPoints == 0 || !in_crop(f->Outer.Points[0].X, f->Outer.Points[0].Y)
+                    || !in_bounds(f, layer, aWorldBounds))
                     continue;
                 Buffer blob = { NULL, 0, 0 };
                 geometry_blob(&blob, layer, t, f, srs);

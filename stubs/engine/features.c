@@ -281,6 +281,7 @@ static Feature *new_feature(Layer *aLayer, int aType, const GM_VectorFeature_t *
     if (aFlags & AddFeature_UseDefaultStyle)
         class_style(aType, f->Class, &style);
     style_copy(aType, &f->Style, (aFlags & AddFeature_UseDefaultStyle) ? (const void *)&style : aStyle);
+    f->ClassStyle = aFlags & AddFeature_UseDefaultStyle;
     return f;
 }
 
@@ -485,6 +486,7 @@ static GM_Error_t32 set_style(void *aLayer, int aType, uint32_t aIndex, const vo
         class_style(aType, f->Class, &style);
     style_free(aType, &f->Style);
     style_copy(aType, &f->Style, aStyle ? aStyle : &style);
+    f->ClassStyle = aStyle == NULL;
     return Error_None;
 }
 

@@ -298,6 +298,7 @@ typedef struct {
     int NumAttrs;
     GM_AttrValue_t *Attrs;              /* strings owned by the feature */
     int Deleted;
+    int ClassStyle;                     /* takes its class's current style */
     Style Style;                        /* by the feature's type; strings owned by the feature */
 } Feature;
 
@@ -354,6 +355,7 @@ Layer *layer_new(int aKind, const char *aFilename);
 Layer *layer_get(void *aHandle);        /* NULL unless a live layer */
 void layer_close(Layer *aLayer);
 void layer_hide(Layer *aLayer);         /* owned by a package or catalog: not in the loaded-layer list */
+void layer_restyle(int aType, uint16_t aClass);
 Feature *layer_add_feature(Layer *aLayer, int aType);
 void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect);
 int layer_affine_fit(const GM_GroundControlPoint_t *aGCPs, uint32_t aCount, double aOut[6]);
@@ -419,6 +421,9 @@ GM_Error_t32 write_image(const char *aFilename, int aFormat, const uint32_t *aPi
 GM_Error_t32 write_georeference(const char *aFilename, const GM_Rectangle_t *aBounds, int aWidth, int aHeight,
                                 int aWithPrj);          /* world file (and .prj) in the current projection */
 int layers_bounds(void **aLayerList, uint32_t aLayerCount, GM_Rectangle_t *aOut);
+
+/* package.c */
+int in_bounds(const Feature *aFeature, const Layer *aLayer, const GM_Rectangle_t *aBounds);  /* a vertex inside (or no bounds) */
 
 /* grid.c */
 int grid_locate(const Layer *aLayer, double aX, double aY, double *aCol, double *aRow);

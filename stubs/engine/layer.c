@@ -112,6 +112,21 @@ void layer_hide(Layer *aLayer)
         }
 }
 
+/* The features of every layer that take the class's style get its current style. */
+void layer_restyle(int aType, uint16_t aClass)
+{
+    Style style;
+    class_style(aType, aClass, &style);
+    for (size_t i = 0; i < sNumAll; i++)
+        for (int j = 0; j < sAll[i]->NumFeat[aType]; j++) {
+            Feature *f = &sAll[i]->Feat[aType][j];
+            if (f->ClassStyle && f->Class == aClass) {
+                style_free(aType, &f->Style);
+                style_copy(aType, &f->Style, &style);
+            }
+        }
+}
+
 /* Frees what the layer holds and drops it from the loaded list, without notifying anyone. */
 void layer_close(Layer *layer)
 {

@@ -71,7 +71,7 @@ static void write_ring(FILE *aFile, const Ring *aRing, const GM_Projection_t *aF
     }
 }
 
-static int in_bounds(const Feature *aFeature, const Layer *aLayer, const GM_Rectangle_t *aBounds)
+int in_bounds(const Feature *aFeature, const Layer *aLayer, const GM_Rectangle_t *aBounds)
 {
     for (int i = 0; aBounds && i < aFeature->Outer.NumPoints; i++) {
         double x = aFeature->Outer.Points[i].X, y = aFeature->Outer.Points[i].Y;

@@ -291,15 +291,21 @@ int proj_equal(const GM_Projection_t *aA, const GM_Projection_t *aB)
     return aA->ProjSys == PRJ_GEO || memcmp(aA, aB, sizeof(*aA)) == 0;
 }
 
-GM_Error_t32 proj_convert(const GM_Projection_t *aFrom, const GM_Projection_t *aTo, double *aX, double *aY)
+/* A height counts where a datum shift moves the point through ECEF. */
+static GM_Error_t32 convert_at(const GM_Projection_t *aFrom, const GM_Projection_t *aTo, double *aX, double *aY, double aH)
 {
-    double lon, lat, h = 0;
+    double lon, lat;
     if (proj_equal(aFrom, aTo))
         return Error_None;
-    GM_Error_t32 err = proj_to_wgs84(aFrom, *aX, *aY, &lon, &lat, &h);
+    GM_Error_t32 err = proj_to_wgs84(aFrom, *aX, *aY, &lon, &lat, &aH);
     if (err == Error_None)
-        err = proj_from_wgs84(aTo, lon, lat, h, aX, aY);
+        err = proj_from_wgs84(aTo, lon, lat, aH, aX, aY);
     return err;
+}
+
+GM_Error_t32 proj_convert(const GM_Projection_t *aFrom, const GM_Projection_t *aTo, double *aX, double *aY)
+{
+    return convert_at(aFrom, aTo, aX, aY, 0);
 }
 
 GM_Error_t32 proj_convert_rect(const GM_Projection_t *aFrom, const GM_Projection_t *aTo, const GM_Rectangle_t *aIn,
@@ -337,22 +343,21 @@ EXPORT GM_Error_t32 GM_ProjectPoint(double aXIn, double aYIn, double *aXOut, dou
     return proj_convert(aProjIn, aProjOut, aXOut, aYOut);
 }
 
-/* Heights do not change geographic or UTM positions. */
 EXPORT GM_Error_t32 GM_ProjectPointAtElev(double aXIn, double aYIn, double *aXOut, double *aYOut,
                                           const GM_Projection_t *aProjIn, const GM_Projection_t *aProjOut, double aElev)
 {
-    (void)aElev;
-    return GM_ProjectPoint(aXIn, aYIn, aXOut, aYOut, aProjIn, aProjOut);
+    *aXOut = aXIn;
+    *aYOut = aYIn;
+    return convert_at(aProjIn, aProjOut, aXOut, aYOut, aElev);
 }
 
 EXPORT GM_Error_t32 GM_ProjectPointList(GM_Point_t *aPointList, uint32_t aNumPoints, const float *aElevList,
                                         const GM_Projection_t *aProjIn, const GM_Projection_t *aProjOut)
 {
-    (void)aElevList;
     if (aPointList == NULL && aNumPoints > 0)
         return Error_InvalidParam;
     for (uint32_t i = 0; i < aNumPoints; i++) {
-        GM_Error_t32 err = proj_convert(aProjIn, aProjOut, &aPointList[i].X, &aPointList[i].Y);
+        GM_Error_t32 err = convert_at(aProjIn, aProjOut, &aPointList[i].X, &aPointList[i].Y, aElevList ? aElevList[i] : 0);
         if (err != Error_None)
             return err;
     }
@@ -698,6 +703,8 @@ EXPORT GM_Error_t32 GM_AddCustomDatum(const GM_DatumInfo_t *aDatumInfo, int16_t 
     *aDatumCode = -1;
     if (aDatumInfo == NULL || aDatumInfo->DatumName == NULL || aDatumInfo->DatumName[0] == '\0' || aDatumInfo->Method > 1)
         return Error_InvalidParam;
+    if (aDatumInfo->PrimeMeridian != 0)
+        return Error_NotSupported;          /* only Greenwich */
     for (int i = 0; i < sNumDatums; i++)
         if (strcasecmp(sDatums[i].Name, aDatumInfo->DatumName) == 0)
             return Error_DatumAlreadyExists;

@@ -265,6 +265,7 @@ static GM_Error_t32 set_style(int aType, uint16_t aClass, const void *aStyle)
     c->HasStyle = aStyle != NULL;
     if (aStyle)
         style_copy(aType, &c->Style, aStyle);
+    layer_restyle(aType, aClass);
     return Error_None;
 }
 

@@ -39,6 +39,9 @@ namespace MapSdk.Tests
             Assert.Equal(GM_Error_t32.Error_FileError, GM_Utility.SetSettingsFilePath("/no/such/folder/settings.ini"));
             GM_Utility.SetMemoryLimit(512);
             Assert.Equal(GM_Error_t32.Error_None, GM_Utility.LogMessage(GM_LogLevel_t8.Log_Status, "from the tests"));
+            Assert.Equal(GM_Error_t32.Error_None, GM_Utility.LogMessage(GM_LogLevel_t8.Log_ExtremeDebug, "most verbose"));
+            Assert.Equal(GM_Error_t32.Error_None, GM_Utility.LogMessage(GM_LogLevel_t8.Log_Timing, "timing"));
+            Assert.Equal(GM_Error_t32.Error_InvalidParam, GM_Utility.LogMessage((GM_LogLevel_t8)6, "no such level"));
             GM_Utility.RestoreDefaultSettings();
         }
     }

@@ -184,6 +184,9 @@ namespace MapSdk.Tests
                 Assert.Equal(1, Count(gpkg, "SELECT COUNT(*) FROM layer_2 WHERE DEPTH = '12' AND STYLE = 'COLOR=#000000'"));
                 Assert.Equal(2, Count(gpkg, "SELECT COUNT(*) FROM gpkg_geometry_columns"));
                 Assert.Equal(0x47504B47, Count(gpkg, "PRAGMA application_id"));
+                // Bounds keep the features with a vertex inside: the area at 20..30, not the point and line by the origin.
+                Assert.Equal(GM_Error_t32.Error_None, GM_Export.ExportGeoPackage(gpkg, list, 2, new GM_Rectangle_t { mMinX = 15, mMinY = 0, mMaxX = 40, mMaxY = 30 }, new GM_ExportOptsGeoPackage_t()));
+                Assert.Equal(1, Count(gpkg, "SELECT COUNT(*) FROM layer_2"));
 
                 string piece = mFiles.Path_("legend.bmp");
                 Assert.Equal(GM_Error_t32.Error_NothingToExport, GM_Export.ExportMapLayoutComponent(piece, GM_MapLayoutPiece_t8.MapLayout_ElevLegend, null, 20, 100, null));

@@ -77,6 +77,14 @@ namespace MapSdk.Tests
                 Assert.Equal(49, counts[(int)GM_LidarClass_t8.LidarClass_Building]);
                 Assert.Equal(0, counts[(int)GM_LidarClass_t8.LidarClass_HighVeg]);
             }
+            // The graph setup's default minimum cluster size (10) leaves a lone point 5 m above a patch unclassified.
+            using (GM_Layer_t patch = Cloud("patch", Enumerable.Range(0, 25).SelectMany(i => new double[] { i % 5, i / 5, 100 }).Concat(new double[] { 2.5, 2.5, 105 }).ToArray()))
+            {
+                var layers = new GM_LayerList_t(patch, true);
+                GM_LidarClassify_t.LidarClassifyGround(layers, new GM_ClassifyGroundSetup_t(0));
+                Assert.Equal(GM_Error_t32.Error_None, GM_LidarClassify_t.LidarClassifyGraph(layers, new GM_ClassifyGraphSetup_t(0)));
+                Assert.Equal(0, ClassCounts(patch)[(int)GM_LidarClass_t8.LidarClass_HighVeg]);
+            }
         }
 
         [Fact]

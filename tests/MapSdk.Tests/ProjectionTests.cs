@@ -202,6 +202,16 @@ namespace MapSdk.Tests
             var shifted = new GM_Projection_t { mDatum = code, mUnit = UNIT.PRJ_UNIT_ARC_DEGREES };
             Assert.Equal(GM_Error_t32.Error_None, GM_Utility.ProjectPoint(0, 0, out double lon, out double lat, shifted, null));
             Assert.Equal(100.0, lat * 110574.0, 0);
+
+            // The shift goes through the earth's centre, so the height counts: at 20 km up the same shift turns less.
+            Assert.Equal(GM_Error_t32.Error_None, GM_Utility.ProjectPointAtElev(10, 45, out lon, out lat, shifted, null, 20000));
+            Assert.Equal(45.00063428, lat, 8);
+            var points = new[] { new GM_Point_t { mX = 10, mY = 45 } };
+            Assert.Equal(GM_Error_t32.Error_None, GM_Utility.ProjectPointList(ref points, new[] { 20000f }, shifted, null));
+            Assert.Equal(45.00063428, points[0].mY, 8);
+
+            var paris = new GM_DatumInfo_t { mMethod = GM_DatumXForm_t32.Datum_Molodensky, mDatumName = "Paris " + ellipsoid, mEllipsoidName = ellipsoid, mPrimeMeridian = 2.33722917 };
+            Assert.Equal(GM_Error_t32.Error_NotSupported, GM_Projection_t.AddCustomDatum(ref paris, out _));
         }
     }
 }

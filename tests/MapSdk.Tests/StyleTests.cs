@@ -59,6 +59,9 @@ namespace MapSdk.Tests
                 // Both take their class's style: the island blue, the road the custom class's red.
                 Assert.Equal(new byte[] { 255, 0, 0 }, Rgb(layer, 50, 50));
                 Assert.Equal(new byte[] { 0, 0, 255 }, Rgb(layer, 55, 80));
+                // A class style set later reaches the features that take their class's style.
+                Assert.Equal(GM_Error_t32.Error_None, GM_LineStyle_t.SetLineFeatureClassDrawStyle(code, new GM_LineStyle_t { mPenColor = Color.Lime, mPenWidth = 5 }));
+                Assert.Equal(new byte[] { 0, 255, 0 }, Rgb(layer, 50, 50));
 
                 // A disabled class is neither drawn nor found.
                 Assert.True(GM_Utility.SetFeatureClassEnabled((ushort)code, GM_FeatureClassType_t8.FeatureClass_Line, false));
