@@ -12,6 +12,7 @@
  */
 #include "gm.h"
 
+#include <errno.h>
 #include <math.h>
 #include <pthread.h>
 #include <stdio.h>
@@ -29,6 +30,7 @@ typedef struct {
     int Valid;                          /* a position has been read */
     double Lon, Lat, DayTime, Day;      /* seconds into the day; days since 1970 */
     float Altitude, Bearing, Velocity, HorzError, VertError, PDOP;
+    int HavePDOP;                       /* a $GPGSA gave the PDOP */
     uint32_t NumSats;
     uint8_t FixType;
 } Fix;
@@ -85,7 +87,8 @@ static int read_sentence(char *aLine, Fix *aFix)
         if (quality == 0)
             return 0;
         aFix->NumSats = (uint32_t)atoi(f[7]);
-        aFix->PDOP = (float)atof(f[8]);
+        if (!aFix->HavePDOP)
+            aFix->PDOP = (float)atof(f[8]);
         aFix->Altitude = (float)atof(f[9]);
         aFix->Lat = degrees(f[2], f[3]);
         aFix->Lon = degrees(f[4], f[5]);
@@ -104,8 +107,10 @@ static int read_sentence(char *aLine, Fix *aFix)
         aFix->Bearing = (float)atof(f[8]);
         return 1;
     }
-    if (strcmp(type, "GSA") == 0 && n >= 16)
+    if (strcmp(type, "GSA") == 0 && n >= 16) {
         aFix->PDOP = (float)atof(f[15]);
+        aFix->HavePDOP = 1;
+    }
     if (strcmp(type, "GST") == 0 && n >= 9) {
         aFix->HorzError = (float)hypot(atof(f[6]), atof(f[7]));
         aFix->VertError = (float)atof(f[8]);
@@ -131,7 +136,8 @@ static void *track(void *aArg)
         if ((sFlags & GPS_NMEA_REALTIME_PLAYBACK) && last >= 0 && fix.DayTime > last) {
             double wait = fmin(fix.DayTime - last, 10.0);
             struct timespec ts = { (time_t)wait, (long)((wait - floor(wait)) * 1e9) };
-            nanosleep(&ts, NULL);
+            while (nanosleep(&ts, &ts) == -1 && errno == EINTR)
+                ;                       /* a signal woke the thread: sleep the rest */
         }
         last = fix.DayTime;
         GM_Point_t at = { fix.Lon, fix.Lat };

@@ -325,14 +325,22 @@ void layer_apply_affine(Layer *aLayer, const double aFit[6])
         memcpy(aLayer->GeoTransform, aFit, sizeof(double) * 6);
 }
 
+/* A fit made before is undone first, so each fit applies to the coordinates the layer was loaded with. */
 static GM_Error_t32 place_layer(Layer *aLayer, const GM_GroundControlPoint_t *aGCPs, uint32_t aNumGCPs,
                                 const GM_Projection_t *aProj)
 {
-    double fit[6];
+    double fit[6], prev[6];
     if (aProj == NULL)
         return Error_InvalidParam;
     if (!layer_affine_fit(aGCPs, aNumGCPs, fit))
         return Error_RectifyError;
+    if (aLayer->NumGCPs > 0 && layer_affine_fit(aLayer->GCPs, aLayer->NumGCPs, prev)) {
+        double det = prev[1] * prev[5] - prev[2] * prev[4];
+        double inv[6] = { 0, prev[5] / det, -prev[2] / det, 0, -prev[4] / det, prev[1] / det };
+        inv[0] = -(inv[1] * prev[0] + inv[2] * prev[3]);
+        inv[3] = -(inv[4] * prev[0] + inv[5] * prev[3]);
+        layer_apply_affine(aLayer, inv);
+    }
     layer_apply_affine(aLayer, fit);
     aLayer->Proj = *aProj;
     aLayer->GCPs = gm_grow(aLayer->GCPs, aNumGCPs, sizeof(GM_GroundControlPoint_t));

@@ -42,7 +42,7 @@ SIZE_CHECK(GM_SpatialOps_Params_t, 56);
 typedef struct { double Distance; int16_t Units; } GM_Distance_t;
 SIZE_CHECK(GM_Distance_t, 16);
 
-enum { FilterAreas = 1, FilterLines = 2, FilterPoints = 4 };
+enum { FilterAreas = 1, FilterLines = 2, FilterPoints = 4, FilterOnlySelected = 16 };
 enum { Target_NewSelection, Target_AddToSelection, Target_RemoveFromSelection, Target_NewLayer, Target_ReturnFeatures, Target_Invert };
 enum { OnErrorHalt, OnErrorSkip, OnErrorIgnore };
 enum { GroupingNone, GroupingPartition, GroupingAll };
@@ -168,10 +168,21 @@ static GEOSGeometry *checked(const Layer *aLayer, int aType, int aIndex, const G
     return NULL;
 }
 
+/* Where the feature stands in the selection; sNumSelection when it is not selected. */
+static size_t find_selected(const void *aLayer, int aType, uint32_t aIndex)
+{
+    size_t at = 0;
+    while (at < sNumSelection && !(sSelection[at].Layer == aLayer && sSelection[at].FeatureClassType == aType
+                                   && sSelection[at].FeatureIndex == aIndex))
+        at++;
+    return at;
+}
+
 static int wanted(const Layer *aLayer, int aType, int aIndex, uint8_t aTypes)
 {
     const Feature *f = &aLayer->Feat[aType][aIndex];
-    return (aTypes & kFilterOf[aType]) && !f->Deleted;
+    return (aTypes & kFilterOf[aType]) && !f->Deleted
+        && (!(aTypes & FilterOnlySelected) || find_selected(aLayer, aType, (uint32_t)aIndex) < sNumSelection);
 }
 
 /* The union of a layer's features (filtered), in aTo; NULL when there are none. */
@@ -314,10 +325,7 @@ static void select_features(int aTarget, const GM_FoundFeature_t *aFound, size_t
         sNumSelection = 0;
     }
     for (size_t i = 0; i < aCount; i++) {
-        size_t at = 0;
-        while (at < sNumSelection && !(sSelection[at].Layer == aFound[i].Layer && sSelection[at].FeatureClassType == aFound[i].FeatureClassType
-                                       && sSelection[at].FeatureIndex == aFound[i].FeatureIndex))
-            at++;
+        size_t at = find_selected(aFound[i].Layer, aFound[i].FeatureClassType, aFound[i].FeatureIndex);
         int present = at < sNumSelection;
         if (present && (aTarget == Target_RemoveFromSelection || aTarget == Target_Invert)) {
             sSelection[at] = sSelection[--sNumSelection];
@@ -666,7 +674,7 @@ EXPORT GM_Error_t32 GM_RunSpatialScript(const char *aStr)
             if (strcasecmp(fields[0], kOps[k]) == 0)
                 op = k;
         if (op >= 0 && n == 4)
-            err = overlay(op, layer_named(fields[1]), layer_named(fields[2]), &params);
+            err = layer_named(fields[2]) ? overlay(op, layer_named(fields[1]), layer_named(fields[2]), &params) : Error_InvalidLayer;
         else if (strcasecmp(fields[0], "BUFFER") == 0 && n == 4)
             err = transform_layer(Transform_Buffer, layer_named(fields[1]), &params, atof(fields[2]), PRJ_UNIT_METERS, GroupingNone, NULL);
         else if (strcasecmp(fields[0], "DISSOLVE") == 0 && n == 3)

@@ -129,7 +129,7 @@ EXPORT GM_Error_t32 GM_3DSaveViewToFile(const char *aFilename, uint32_t aFormat,
                                     aPixWidth, aPixHeight);
     if (err != Error_None)
         return err;
-    view_make(&canvas.View.World, &canvas.View.Pixels, sHeading, &canvas.View);
+    view_make(&canvas.View.World, &canvas.View.Pixels, -sHeading, &canvas.View);   /* ahead of the camera at the top */
     draw_layers(&canvas, canvas.Layers, canvas.NumLayers, sDrawFlags);
     err = write_image(aFilename, (int)aFormat, canvas.Pixels, aPixWidth, aPixHeight);
     canvas_end(&canvas);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Threading;
@@ -44,10 +45,13 @@ namespace MapSdk.Tests
                 mEnded.Set();
         }
 
-        private void Track(string aName, string aText)
+        /// <summary>Tracks the file to its end, collecting garbage as a busy caller would.</summary>
+        private void Track(string aName, string aText, GM_gps_nmea_flags_t32 aFlags = 0)
         {
-            Assert.Equal(GM_Error_t32.Error_None, GM_GPSUtil.GPSStartTrackingNMEAFile(mFiles.Write(aName, aText), 0, Heard, null));
-            Assert.True(mEnded.Wait(10000));
+            Assert.Equal(GM_Error_t32.Error_None, GM_GPSUtil.GPSStartTrackingNMEAFile(mFiles.Write(aName, aText), aFlags, Heard, null));
+            for (int i = 0; i < 100 && !mEnded.Wait(100); i++)
+                GC.Collect();
+            Assert.True(mEnded.IsSet);
         }
 
         [Fact]
@@ -56,6 +60,7 @@ namespace MapSdk.Tests
             Track("track.nmea",
                 Sentence("GPGGA,120000.00,4000.000,N,10500.000,W,1,08,0.9,1600.0,M,,M,,") +
                 Sentence("GPRMC,120001.00,A,4000.600,N,10500.000,W,10.0,90.0,130326,,") +
+                Sentence("GPGSA,A,3,04,05,09,12,,,,,,,,,3.1,0.9,2.0") +
                 Sentence("GPGGA,120002.00,4001.200,N,10500.000,W,2,09,1.1,1610.5,M,,M,,") +
                 Sentence("GPRMC,120003.50,A,4001.800,N,10459.400,W,20.0,45.0,130326,,"));
             lock (mEvents)
@@ -67,7 +72,8 @@ namespace MapSdk.Tests
             GM_GPSUtil.GPSGetBearing(out float bearing);
             GM_GPSUtil.GPSGetVelocity(out float velocity);
             GM_GPSUtil.GPSGetFixInfo(out float horizontal, out float vertical, out float pdop, out uint satellites);
-            Assert.Equal(new[] { 1610.5f, 45f, 1.1f, 9f }, new[] { altitude, bearing, pdop, (float)satellites });
+            // The PDOP the $GPGSA gave stays; a later $GPGGA's HDOP does not replace it.
+            Assert.Equal(new[] { 1610.5f, 45f, 3.1f, 9f }, new[] { altitude, bearing, pdop, (float)satellites });
             Assert.Equal(20 * 1852 / 3600.0, velocity, 4);
             Assert.Equal(GM_gps_fix_t8.GPS_FIX_3D_DIFF, GM_GPSUtil.GPSGetFixType());
             GM_GPSUtil.GPSGetTime(out DateTime time);
@@ -84,6 +90,13 @@ namespace MapSdk.Tests
                 Assert.Equal(0, picture.GetPixel(2, 38).A);
             }
             Assert.Equal(GM_Error_t32.Error_None, GM_GPSUtil.GPSStopTracking());
+
+            // Real-time playback keeps sentences as far apart as their times, though the collector interrupts the thread.
+            mEnded.Reset();
+            var clock = Stopwatch.StartNew();
+            Track("realtime.nmea", Sentence("GPGGA,120000.00,4000.000,N,10500.000,W,1,08,0.9,1600.0,M,,M,,") +
+                Sentence("GPGGA,120001.20,4000.600,N,10500.000,W,1,08,0.9,1600.0,M,,M,,"), GM_gps_nmea_flags_t32.GPS_NMEA_REALTIME_PLAYBACK);
+            Assert.InRange(clock.Elapsed.TotalSeconds, 1.15, 10);
         }
 
         [Fact]
@@ -130,6 +143,19 @@ namespace MapSdk.Tests
                 Assert.Equal(GM_Error_t32.Error_None, GM_3DUtil.Save3DViewToFile(file, GM_RasterExportFormat_t32.Export_BMP, 64, 48));
                 using (var picture = new Bitmap(file))
                     Assert.Equal(new Size(64, 48), picture.Size);
+
+                // Ahead of the camera is at the top: looking east, the north-east cell is top left.
+                string north = mFiles.Path_("north.bmp"), east = mFiles.Path_("east.bmp");
+                GM_3DUtil.Position3DCamera(10, 30, 500, 0, -90, 0);
+                GM_3DUtil.Save3DViewToFile(north, GM_RasterExportFormat_t32.Export_BMP, 48, 48);
+                GM_3DUtil.Position3DCamera(10, 30, 500, 90, -90, 0);
+                GM_3DUtil.Save3DViewToFile(east, GM_RasterExportFormat_t32.Export_BMP, 48, 48);
+                using (var up = new Bitmap(north))
+                using (var ahead = new Bitmap(east))
+                {
+                    Assert.NotEqual(up.GetPixel(12, 12), up.GetPixel(36, 12));
+                    Assert.Equal(up.GetPixel(36, 12), ahead.GetPixel(12, 12));
+                }
             }
             Assert.Equal(GM_Error_t32.Error_None, GM_3DUtil.Close3DViewWindow());
             Assert.False(GM_3DUtil.Is3DWindowOpen());

@@ -141,6 +141,21 @@ namespace MapSdk.Tests
                 Assert.Equal(GM_Error_t32.Error_RectifyError, layer.RepositionLayer(gcps.Take(1).Concat(gcps.Skip(2)).ToArray(), proj));
                 Assert.Equal(GM_Error_t32.Error_InvalidParam, layer.RepositionLayer(gcps, null));
             }
+
+            // Each fit places the coordinates a vector layer was loaded with, however often it is moved.
+            using (GM_Layer_t points = GM_Layer_t.LoadLayer(mFiles.Write("moved.csv", "10,19.5\n13.5,23\n")))
+            {
+                var move = new[]
+                {
+                    new GM_GroundControlPoint_t { PixelX = 10, PixelY = 19.5, GroundX = 0, GroundY = 0 },
+                    new GM_GroundControlPoint_t { PixelX = 13.5, PixelY = 23, GroundX = 7, GroundY = 7 },
+                };
+                Assert.Equal(GM_Error_t32.Error_None, points.RepositionLayer(move, proj));
+                move[0].GroundX = 100; move[0].GroundY = 200; move[1].GroundX = 103.5; move[1].GroundY = 203.5;
+                Assert.Equal(GM_Error_t32.Error_None, points.RepositionLayer(move, proj));
+                GM_Rectangle_t moved = points.GetLayerInfo().mNativeRect;
+                Assert.Equal(new[] { 100, 200, 103.5, 203.5 }, new[] { moved.mMinX, moved.mMinY, moved.mMaxX, moved.mMaxY }.Select(v => Math.Round(v, 6)));
+            }
         }
 
         [Fact]

@@ -87,6 +87,8 @@ namespace MapSdk.Tests
                 using (GM_Layer_t scripted = Result("scripted"))
                     Assert.Equal(150.0, Areas(scripted).Sum(), 6);
                 Assert.Equal(GM_Error_t32.Error_NotSupported, GM_SpatialOps.RunSpatialScript("EXPLODE\ta"));
+                Assert.Equal(GM_Error_t32.Error_InvalidLayer, GM_SpatialOps.RunSpatialScript("INTERSECTION\ta\tnot loaded\tnope"));
+                Assert.DoesNotContain(GM_LayerList_t.GetLoadedLayerList().ToArray(), l => l.GetLayerInfo().mDescription == "nope");
             }
         }
 
@@ -106,6 +108,15 @@ namespace MapSdk.Tests
                 Assert.Equal(GM_Error_t32.Error_None, GM_SpatialOps.SpatialRelate(points, square, parms, "FF*FF****"));
                 Assert.Equal(2u, parms.mResultFeatures.mFeatureList[0].mFeatureIndex);
                 parms.mResultFeatures.Dispose();
+
+                // The two points within the square become the selection; a buffer of only the selected points makes two.
+                parms.mPredicateResultTarget = GM_PredicateResultTargets_t8.PredicateResult_CreateNewSelection;
+                Assert.Equal(GM_Error_t32.Error_None, GM_SpatialOps.SpatialWithin(points, square, parms));
+                var distance = new GM_Distance_t { mDistance = 1, mUnits = UNIT.PRJ_UNIT_METERS };
+                var selected = new GM_SpatialOps_Params_t("selected buffers") { mFeatureTypes1 = GM_FeatureFilters_t8.FilterIncludePoints | GM_FeatureFilters_t8.FilterIncludeOnlySelected };
+                Assert.Equal(GM_Error_t32.Error_None, GM_SpatialOps.SpatialBuffer(points, selected, distance, GM_FeatureGrouping_t8.GroupingNone, ""));
+                using (GM_Layer_t buffers = Result("selected buffers"))
+                    Assert.Equal(2u, buffers.GetLayerInfo().mNumAreas);
 
                 parms.mPredicateResultTarget = GM_PredicateResultTargets_t8.PredicateResult_CreateNewLayer;
                 parms.mResultLayerName = "outside";
