@@ -335,20 +335,18 @@ GM_Error_t32 proj_convert_rect(const GM_Projection_t *aFrom, const GM_Projection
 
 /* ---- J12 entry points ---- */
 
-EXPORT GM_Error_t32 GM_ProjectPoint(double aXIn, double aYIn, double *aXOut, double *aYOut,
-                                    const GM_Projection_t *aProjIn, const GM_Projection_t *aProjOut)
-{
-    *aXOut = aXIn;
-    *aYOut = aYIn;
-    return proj_convert(aProjIn, aProjOut, aXOut, aYOut);
-}
-
 EXPORT GM_Error_t32 GM_ProjectPointAtElev(double aXIn, double aYIn, double *aXOut, double *aYOut,
                                           const GM_Projection_t *aProjIn, const GM_Projection_t *aProjOut, double aElev)
 {
     *aXOut = aXIn;
     *aYOut = aYIn;
     return convert_at(aProjIn, aProjOut, aXOut, aYOut, aElev);
+}
+
+EXPORT GM_Error_t32 GM_ProjectPoint(double aXIn, double aYIn, double *aXOut, double *aYOut,
+                                    const GM_Projection_t *aProjIn, const GM_Projection_t *aProjOut)
+{
+    return GM_ProjectPointAtElev(aXIn, aYIn, aXOut, aYOut, aProjIn, aProjOut, 0);
 }
 
 EXPORT GM_Error_t32 GM_ProjectPointList(GM_Point_t *aPointList, uint32_t aNumPoints, const float *aElevList,
