@@ -51,7 +51,7 @@ namespace GlobalMapper {
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_DBSelectTable(out IntPtr aTableList, string aConnectionStr);
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern GM_Error_t32 GM_DBSelectExportTable([MarshalAs(UnmanagedType.LPStr)] out string aTable, uint aBufferLength,
+        public static extern GM_Error_t32 GM_DBSelectExportTable(StringBuilder aTable, uint aBufferLength,
             out byte aTableExists, string aConnectionStr);
         [DllImport("GlobalMapperInterface.dll")]
         public static extern GM_Error_t32 GM_DBTestConnection(string aConnectionStr);
@@ -111,10 +111,10 @@ namespace GlobalMapper {
         [DllImport("GlobalMapperInterface.dll")]
         public static extern IntPtr GM_GetLoadedLayerList(out uint aLayerCount);
         /// <summary>
-        /// The return type is an error code, not the orientation value itself.
+        /// Returns the current orientation value itself, not an error code.
         /// </summary>
         [DllImport("GlobalMapperInterface.dll")]
-        public static extern GM_Error_t32 GM_GetOrientation();
+        public static extern double GM_GetOrientation();
         [DllImport("GlobalMapperInterface.dll")]
         public static extern IntPtr GM_GetPackageLayerList(IntPtr aPackage, out uint aLayerCount);
         [DllImport("GlobalMapperInterface.dll", CharSet = CharSet.Ansi)]

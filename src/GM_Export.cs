@@ -10,6 +10,12 @@ namespace GlobalMapper
     public static class GM_Export
     {
         /// <summary>
+        /// Releases the bitmap handle that Bitmap.GetHbitmap makes for ExportRasterFromBitmap.
+        /// </summary>
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr aObject);
+
+        /// <summary>
         /// Exports the specified map layers to an elevation grid or geo-referenced altitude map
         /// </summary>
         /// <param name="aFilename">filename to export to</param>
@@ -291,10 +297,13 @@ namespace GlobalMapper
             IntPtr dcGraph = graphBitmap.GetHdc();
             // The native side receives both the bitmap handle and a device context for the same
             // image.
-            res = GM_DLLImports.GM_ExportRasterFromBitmap(aFilename, aBitmap.GetHbitmap(), dcGraph, aFormat, worldBoundsPointer, aFlags);
+            IntPtr hBitmap = aBitmap.GetHbitmap();
+            res = GM_DLLImports.GM_ExportRasterFromBitmap(aFilename, hBitmap, dcGraph, aFormat, worldBoundsPointer, aFlags);
             // Released right after the call, before the rectangle memory is freed. The order of
-            // these two cleanups does not depend on each other.
+            // these cleanups does not depend on each other.
             graphBitmap.ReleaseHdc(dcGraph);
+            graphBitmap.Dispose();
+            DeleteObject(hBitmap);
         
             //cleanup
             if (aWorldBounds != null)
@@ -423,6 +432,7 @@ namespace GlobalMapper
                 Marshal.FreeCoTaskMem(layerListPointer);
             if (aWorldBounds != null)
                 Marshal.FreeCoTaskMem(worldBoundsPointer);
+            Marshal.FreeCoTaskMem(roughnessGridParamsPointer);
 
             return res;
         }

@@ -1505,6 +1505,8 @@ namespace GlobalMapper
             // does not see this, because aViewShedParams is passed by value and only the local
             // reference is replaced.
             aViewShedParams = new GM_ViewShedParams_t((GM_ViewShedParams_um)Marshal.PtrToStructure(params_umPtr, typeof(GM_ViewShedParams_um)));
+            Marshal.DestroyStructure(params_umPtr, typeof(GM_ViewShedParams_um));
+            Marshal.FreeCoTaskMem(params_umPtr);
             // Wrapped unconditionally, so on failure aViewShedLayer may wrap a zero handle instead
             // of being null.
             aViewShedLayer = new GM_Layer_t(viewShedLayerHandle, true);
@@ -1545,6 +1547,9 @@ namespace GlobalMapper
 
             IntPtr createdLayer;
             GM_Error_t32 error = GM_DLLImports.GM_GenerateAreasFromEqualValues(umLayer, setup_umPtr, out createdLayer);
+            Marshal.DestroyStructure(setup_umPtr, typeof(GM_EqualValueAreaSetup_um));
+            Marshal.FreeCoTaskMem(setup_umPtr);
+            Marshal.FreeCoTaskMem(setup_um.umColorList);
             // The created layer is wrapped even if the handle is zero, so callers should check the
             // returned error.
             aCreatedLayer = new GM_Layer_t(createdLayer, true);
@@ -2378,9 +2383,10 @@ namespace GlobalMapper
             }
             valuePtr = GM_DLLImports.GM_SetMiscOptionEx(aOpt, value, IntPtr.Zero);
             object outValue = null;
-            if (valuePtr != IntPtr.Zero)
+            if (valuePtr != IntPtr.Zero && aNewValue != null)
             {
-                // The reply pointer is read back as the same type as the input value.
+                // The reply pointer is read back as the same type as the input value; a null
+                // input gives no type to read it as, so null is returned.
                 outValue = Marshal.PtrToStructure(valuePtr, aNewValue.GetType());
             }
             if (aNewValue != null)
@@ -2488,7 +2494,9 @@ namespace GlobalMapper
             uint layerListLength;
             // A null list goes out as a null pointer with a count of 0.
             IntPtr layerListPtr = _LayerListToPtr(aLayerList, out layerListLength);
-            return GM_DLLImports.GM_GetLocationElevationEx(layerListPtr, layerListLength, aXCoord, aYCoord, out aElev);
+            GM_Error_t32 result = GM_DLLImports.GM_GetLocationElevationEx(layerListPtr, layerListLength, aXCoord, aYCoord, out aElev);
+            Marshal.FreeCoTaskMem(layerListPtr);
+            return result;
         }
         public static GM_OnlineSourceInfo_t[] GetAvailableOnlineSourceList()
         {

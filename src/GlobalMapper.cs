@@ -325,8 +325,16 @@ namespace GlobalMapper.Types
       /// <returns></returns>
       public static bool operator ==(GM_FoundFeature_t left, GM_FoundFeature_t right)
       {
-         // Both operands must be non-null, because their fields are read directly. The distance is
-         // left out of the comparison, so one feature found at two distances compares equal.
+         // A null operand equals only another null. The distance is left out of the comparison,
+         // so one feature found at two distances compares equal.
+         if (object.ReferenceEquals(left, right))
+         {
+            return true;
+         }
+         if (((object)left == null) || ((object)right == null))
+         {
+            return false;
+         }
          if (left.LayerHandle == right.LayerHandle &&
              left.mFeatureIndex == right.mFeatureIndex &&
              left.mFeatureClassType == right.mFeatureClassType)
@@ -365,7 +373,7 @@ namespace GlobalMapper.Types
 
       public override int GetHashCode()
       {
-         return base.GetHashCode();
+         return LayerHandle.GetHashCode() ^ mFeatureIndex.GetHashCode() ^ mFeatureClassType.GetHashCode();
       }
 
       public override string ToString()
@@ -846,7 +854,15 @@ namespace GlobalMapper.Types
       /// <returns></returns>
       public static bool operator ==(GM_ContrastBandRange_t left, GM_ContrastBandRange_t right)
       {
-         // Both operands must be non-null, because their fields are read directly.
+         // A null operand equals only another null.
+         if (object.ReferenceEquals(left, right))
+         {
+            return true;
+         }
+         if (((object)left == null) || ((object)right == null))
+         {
+            return false;
+         }
          if (left.mBand == right.mBand &&
              left.mMinVal == right.mMinVal &&
              left.mMaxVal == right.mMaxVal)
@@ -876,7 +892,16 @@ namespace GlobalMapper.Types
       /// <returns></returns>
       public static bool operator <(GM_ContrastBandRange_t left, GM_ContrastBandRange_t right)
       {
-         return (left < right);
+         // Ordered by band, then by minimum, then by maximum.
+         if (left.mBand != right.mBand)
+         {
+            return (left.mBand < right.mBand);
+         }
+         if (left.mMinVal != right.mMinVal)
+         {
+            return (left.mMinVal < right.mMinVal);
+         }
+         return (left.mMaxVal < right.mMaxVal);
       }
 
       /// <summary>
@@ -887,7 +912,7 @@ namespace GlobalMapper.Types
       /// <returns></returns>
       public static bool operator >(GM_ContrastBandRange_t left, GM_ContrastBandRange_t right)
       {
-         return (left > right);
+         return (right < left);
       }
 
       public override bool Equals(object obj)
@@ -904,7 +929,7 @@ namespace GlobalMapper.Types
 
       public override int GetHashCode()
       {
-         return base.GetHashCode();
+         return mBand.GetHashCode() ^ mMinVal.GetHashCode() ^ mMaxVal.GetHashCode();
       }
    }
 
@@ -935,6 +960,16 @@ namespace GlobalMapper.Types
       /// <returns></returns>
       public static bool operator==(GM_ContrastSetup_t left, GM_ContrastSetup_t right)
       {
+         // A null operand equals only another null.
+         if (object.ReferenceEquals(left, right))
+         {
+            return true;
+         }
+         if (((object)left == null) || ((object)right == null))
+         {
+            return false;
+         }
+
          // Mode, deviation count and range count are compared first, so the loop below runs only
          // when both sides claim the same number of ranges.
          if ((left.mMode != right.mMode) ||
@@ -983,7 +1018,8 @@ namespace GlobalMapper.Types
 
       public override int GetHashCode()
       {
-         return base.GetHashCode();
+         // The band ranges are left out; equal setups still hash alike.
+         return mMode.GetHashCode() ^ mNumStdDevs.GetHashCode() ^ mNumBandRanges.GetHashCode();
       }
    }
 
@@ -1212,6 +1248,17 @@ namespace GlobalMapper.Types
          set
          {
             float[] _elevs = value;
+
+            // Any earlier buffer is released first, as in the mPoints setter; null leaves no list.
+            if (_VertexElevList != IntPtr.Zero)
+            {
+               Marshal.FreeCoTaskMem(_VertexElevList);
+               _VertexElevList = IntPtr.Zero;
+            }
+            if (_elevs == null)
+            {
+               return;
+            }
 
             _VertexElevList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * _elevs.Length);
 

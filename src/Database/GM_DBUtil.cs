@@ -38,7 +38,10 @@ namespace GlobalMapper.Database
         public static GM_Error_t32 DBSelectExportTable(out string aTable, uint aBufferLength, out bool aTableExists, string aConnectionStr)
         {
             byte tableExists;
-            GM_Error_t32 result = GM_DLLImports.GM_DBSelectExportTable(out aTable, aBufferLength, out tableExists, aConnectionStr);
+            // As in DBMakeConnectionString, the native side writes into a buffer of aBufferLength.
+            System.Text.StringBuilder table = new System.Text.StringBuilder(Convert.ToInt32(aBufferLength));
+            GM_Error_t32 result = GM_DLLImports.GM_DBSelectExportTable(table, aBufferLength, out tableExists, aConnectionStr);
+            aTable = table.ToString();
             // The native byte flag is converted so that any nonzero value means the table exists.
             aTableExists = Convert.ToBoolean(tableExists);
             return result;

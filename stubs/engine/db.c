@@ -215,20 +215,18 @@ EXPORT GM_Error_t32 GM_DBTableList_GetTableName(char *aTableName, uint32_t aInde
 }
 
 /* The table name comes back malloc'd (the library frees it), at most aBufferLength - 1 long. */
-EXPORT GM_Error_t32 GM_DBSelectExportTable(char **aTable, uint32_t aBufferLength, uint8_t *aTableExists, const char *aConnectionStr)
+EXPORT GM_Error_t32 GM_DBSelectExportTable(char *aTable, uint32_t aBufferLength, uint8_t *aTableExists, const char *aConnectionStr)
 {
     TableList list = { NULL, 0 };
     if (aTable == NULL || aTableExists == NULL || aBufferLength == 0)
         return Error_InvalidParam;
-    *aTable = NULL;
+    aTable[0] = '\0';
     *aTableExists = 0;
     GM_Error_t32 err = connect_db(aConnectionStr, &list);
     if (err == Error_None && list.Count == 0)
         err = Error_NothingFound;
     if (err == Error_None) {
-        *aTable = gm_strdup(list.Names[0]);
-        if (strlen(*aTable) >= aBufferLength)
-            (*aTable)[aBufferLength - 1] = '\0';
+        snprintf(aTable, aBufferLength, "%s", list.Names[0]);
         *aTableExists = 1;
     }
     for (uint32_t i = 0; i < list.Count; i++)

@@ -154,6 +154,7 @@ namespace MapSdk.Tests
                 Assert.Equal(GM_Error_t32.Error_None, GM_FindFeatures.FindNearestFeatures(P(3.5, 97.5), list, GM_FindFlags_t32.FindFlags_FindAll, world, pixels, out GM_FoundFeatureCollection_t near, 5, 10));
                 Assert.Equal(new[] { "FeatureClass_Point", "FeatureClass_Line" }, near.Cast<GM_FoundFeature_t>().Select(f => f.mFeatureClassType.ToString()));
                 Assert.Equal(1u, near[0].mDistance);
+                Assert.True(near[0] != null);
                 Assert.Equal("well", near.GetPoints()[0].mFeatureInfo.mName);
                 // Inside the area (and not in its hole) the distance is 0.
                 Assert.Equal(GM_Error_t32.Error_None, GM_FindFeatures.FindNearestFeatures(P(55, 80), list, GM_FindFlags_t32.FindFlags_FindAreas, world, pixels, out near, 5, 0));

@@ -46,6 +46,7 @@ namespace MapSdk.Tests
             var units = GM_MiscOpt_t32.MiscOpt_LinearMeasureUnits;
             Assert.Equal(0, GM_Utility.SetMiscOptionEx(units, 3, null));
             Assert.Equal(3, GM_Utility.SetMiscOptionEx(units, 5, null));
+            Assert.Null(GM_Utility.SetMiscOptionEx(units, null, null));
 
             GM_Utility.RestoreDefaultSettings();
             Assert.Equal("", GM_Utility.GetMiscOption(folder, typeof(string), null));
