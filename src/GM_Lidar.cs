@@ -460,7 +460,7 @@ namespace GlobalMapper
             }
 
             /// <summary>
-            /// The native buffer allocated here is not freed within this method.
+            /// The native buffer allocated here is freed once the native call has returned.
             /// </summary>
             public static GM_Error_t32 SetLidarClassFilter(GM_LidarClassFilter_t aClassFilter)
             {
@@ -469,7 +469,9 @@ namespace GlobalMapper
                 b = Marshal.AllocCoTaskMem(Marshal.SizeOf(umClassFilter));
                 Marshal.StructureToPtr(umClassFilter, b, false);
 
-                return (GM_Error_t32)GM_DLLImports.GM_SetLidarClassFilter(b);
+                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_SetLidarClassFilter(b);
+                Marshal.FreeCoTaskMem(b);
+                return err;
             }
 
             /// <summary>Get the lidar class filter</summary>
@@ -483,6 +485,7 @@ namespace GlobalMapper
 
                 GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_GetLidarClassFilter(b);
                 Marshal.PtrToStructure(b, aClassFilter);
+                Marshal.FreeCoTaskMem(b);
                 return err;
             }
 
@@ -507,7 +510,11 @@ namespace GlobalMapper
                 GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_SetLidarClassInfo(aLidarClass, b);
 
                 if (aClassInfo != null)
+                {
+                    // The name's native copy goes with the block.
+                    Marshal.DestroyStructure(b, typeof(GM_LidarClassInfo_um));
                     Marshal.FreeCoTaskMem(b);
+                }
 
                 return err;
             }
@@ -520,15 +527,18 @@ namespace GlobalMapper
             public static GM_Error_t32 GetLidarClassInfo(GM_LidarClass_t8 aLidarClass,
                 out GM_LidarClassInfo_t aClassInfo, Boolean aGetDefault)
             {
-                // The buffer is allocated before the call and is converted and freed whatever
-                // error the call returns.
+                // The buffer is allocated before the call and freed whatever error the call
+                // returns; it is converted only when the call filled it.
                 IntPtr b = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_LidarClassInfo_um)));
                 GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_GetLidarClassInfo(aLidarClass, b, Convert.ToByte(aGetDefault));
                 aClassInfo = null;
                 if (b != IntPtr.Zero)
                 {
-                    GM_LidarClassInfo_um aBuff = (GM_LidarClassInfo_um)Marshal.PtrToStructure(b, typeof(GM_LidarClassInfo_um));
-                    aClassInfo = new GM_LidarClassInfo_t(aBuff);
+                    if (err == GM_Error_t32.Error_None)
+                    {
+                        GM_LidarClassInfo_um aBuff = (GM_LidarClassInfo_um)Marshal.PtrToStructure(b, typeof(GM_LidarClassInfo_um));
+                        aClassInfo = new GM_LidarClassInfo_t(aBuff);
+                    }
                     Marshal.FreeCoTaskMem(b);
                 }
 

@@ -719,8 +719,10 @@ namespace GlobalMapper.Lidar
                                         Marshal.StructureToPtr(aLayerList[i].Handle, curLayerPtr, false);
                                 }
                         }
-                        // The handle array allocated above is never released in this method.
-                        return GM_DLLImports.GM_LidarClassifyBuildingVeg(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        // The handle array allocated above is released once the native call has returned.
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyBuildingVeg(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(layerArr);
+                        return err;
                 }
                 /// <summary>
                 /// The query form sends a one-element handle array and no count. A null query
@@ -737,7 +739,9 @@ namespace GlobalMapper.Lidar
                         // Offset 0 means the single slot is the start of the block.
                         IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
                         Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
-                        return GM_DLLImports.GM_LidarClassifyBuildingVegFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyBuildingVegFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(queryPtrArr);
+                        return err;
                 }
                 public static GM_Error_t32 LidarClassifyGraph(GM_LayerList_t aLayerList, GM_ClassifyGraphSetup_t aSettings = default(GM_ClassifyGraphSetup_t), IntPtr aReserved = new IntPtr())
                 {
@@ -753,7 +757,9 @@ namespace GlobalMapper.Lidar
                                         Marshal.StructureToPtr(aLayerList[i].Handle, curLayerPtr, false);
                                 }
                         }
-                        return GM_DLLImports.GM_LidarClassifyGraph(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyGraph(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(layerArr);
+                        return err;
                 }
                 public static GM_Error_t32 LidarClassifyGraphFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyGraphSetup_t aSettings = default(GM_ClassifyGraphSetup_t), IntPtr aReserved = new IntPtr())
                 {
@@ -765,7 +771,9 @@ namespace GlobalMapper.Lidar
                         queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
                         IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
                         Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
-                        return GM_DLLImports.GM_LidarClassifyGraphFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyGraphFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(queryPtrArr);
+                        return err;
                 }
                 /// <summary>
                 /// Ground classification has no default settings argument, so callers must supply a
@@ -785,7 +793,9 @@ namespace GlobalMapper.Lidar
                                         Marshal.StructureToPtr(aLayerList[i].Handle, curLayerPtr, false);
                                 }
                         }
-                        return GM_DLLImports.GM_LidarClassifyGround(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyGround(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(layerArr);
+                        return err;
                 }
                 public static GM_Error_t32 LidarClassifyGroundFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyGroundSetup_t aSettings, IntPtr aReserved = new IntPtr())
                 {
@@ -797,7 +807,9 @@ namespace GlobalMapper.Lidar
                         queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
                         IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
                         Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
-                        return GM_DLLImports.GM_LidarClassifyGroundFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyGroundFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(queryPtrArr);
+                        return err;
                 }
                 /// <summary>
                 /// The default noise settings are all zero, including the flags, so neither the
@@ -817,7 +829,9 @@ namespace GlobalMapper.Lidar
                                         Marshal.StructureToPtr(aLayerList[i].Handle, curLayerPtr, false);
                                 }
                         }
-                        return GM_DLLImports.GM_LidarClassifyNoise(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyNoise(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(layerArr);
+                        return err;
                 }
                 public static GM_Error_t32 LidarClassifyNoiseFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyNoiseSetup_t aSettings = default(GM_ClassifyNoiseSetup_t), IntPtr aReserved = new IntPtr())
                 {
@@ -829,7 +843,9 @@ namespace GlobalMapper.Lidar
                         queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
                         IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
                         Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
-                        return GM_DLLImports.GM_LidarClassifyNoiseFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyNoiseFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(queryPtrArr);
+                        return err;
                 }
                 /// <summary>
                 /// The default setup leaves mTypes zero and both nested option sets zeroed.
@@ -848,7 +864,9 @@ namespace GlobalMapper.Lidar
                                         Marshal.StructureToPtr(aLayerList[i].Handle, curLayerPtr, false);
                                 }
                         }
-                        return GM_DLLImports.GM_LidarClassifyPolePower(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyPolePower(layerArr, layerCount, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(layerArr);
+                        return err;
                 }
                 public static GM_Error_t32 LidarClassifyPolePowerFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyPolePowerSetup_t aSettings = default(GM_ClassifyPolePowerSetup_t), IntPtr aReserved = new IntPtr())
                 {
@@ -860,7 +878,9 @@ namespace GlobalMapper.Lidar
                         queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
                         IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
                         Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
-                        return GM_DLLImports.GM_LidarClassifyPolePowerFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyPolePowerFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
+                        Marshal.FreeCoTaskMem(queryPtrArr);
+                        return err;
                 }
                 public GM_LidarClassify_t()
                 {

@@ -42,14 +42,16 @@ namespace GlobalMapper.Lidar
                 }
             }
             // At least one feature type must be requested; this check runs after the handle array
-            // is filled, so that array is not freed when the method returns early here.
+            // is filled, so that array is freed before the method returns early here.
             if (aExtractOpts.mTypes == 0) {
+                Marshal.FreeCoTaskMem(layerListIntPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
             // The native side hands back one layer handle per GM_LidarExtractLayer_t32 slot; the
             // layers made are added to the caller's list.
             IntPtr[] outputLayers = new IntPtr[(int)GM_LidarExtractLayer_t32.LidarExtract_NumLayers];
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarExtractFeatures(layerListIntPtr,layerListCount,ref aExtractOpts,outputLayers,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(layerListIntPtr);
             aOutput.AddLayers(outputLayers);
             return retVal;
         }
@@ -85,6 +87,7 @@ namespace GlobalMapper.Lidar
 
             IntPtr[] outputLayers = new IntPtr[(int)GM_LidarExtractLayer_t32.LidarExtract_NumLayers];
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarExtractFeaturesFromQuery(queryIntPtr,ref aExtractOpts,outputLayers,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(queryIntPtr);
             aOutput.AddLayers(outputLayers);
             return retVal;
         }
