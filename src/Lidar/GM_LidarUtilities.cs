@@ -457,14 +457,13 @@ namespace GlobalMapper.Lidar
 
             aOutputLayerIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
             IntPtr curIntPtr = GM_Constants.PointerAdd(aOutputLayerIntPtr,0);
-            // aOutputLayer is dereferenced here, so a null output layer throws before the later
-            // null check is reached.
-            Marshal.StructureToPtr(aOutputLayer.Handle,curIntPtr,false);
+            // A null output layer goes in as a zero handle.
+            Marshal.StructureToPtr(aOutputLayer != null ? aOutputLayer.Handle : IntPtr.Zero,curIntPtr,false);
 
             // The native side writes the new image layer's handle into the block.
             GM_Error_t32 retVal = GM_DLLImports.GM_CreateSwathSeparationImage(aOutputImageFilename, aSetupIntPtr, ref aOutputLayerIntPtr, IntPtr.Zero);
             IntPtr outputHandle = Marshal.ReadIntPtr(aOutputLayerIntPtr);
-            if (outputHandle != IntPtr.Zero && outputHandle != aOutputLayer.Handle)
+            if (outputHandle != IntPtr.Zero && (aOutputLayer == null || outputHandle != aOutputLayer.Handle))
                 aOutputLayer = new GM_Layer_t(outputHandle, true);
             Marshal.FreeCoTaskMem(umSetup.umPointCloudLayerList);
             Marshal.FreeCoTaskMem(umSetup.umBounds);
@@ -473,10 +472,7 @@ namespace GlobalMapper.Lidar
             {
                 Marshal.FreeCoTaskMem(aSetupIntPtr);
             }
-            if (aOutputLayer != null)
-            {
-                Marshal.FreeCoTaskMem(aOutputLayerIntPtr);
-            }
+            Marshal.FreeCoTaskMem(aOutputLayerIntPtr);
             return retVal;
         }
 
@@ -508,9 +504,10 @@ namespace GlobalMapper.Lidar
             Marshal.StructureToPtr(aLidarLayer.Handle,curIntPtr,false);
 
             IntPtr aImageLayersIntPtr = IntPtr.Zero;
-            // This null check runs after the lidar layer block has been allocated, and that block
-            // is not freed when the method returns here.
+            // This null check runs after the lidar layer block has been allocated, so that block
+            // is freed when the method returns here.
             if (aImageLayers == null) {
+                Marshal.FreeCoTaskMem(aLidarLayerIntPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
             // aNumImageLayers is passed to the native side separately from aImageLayers.Count, so
@@ -522,6 +519,8 @@ namespace GlobalMapper.Lidar
             }
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorize(aLidarLayerIntPtr,
                                         aImageLayersIntPtr,aNumImageLayers,aSetup,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(aLidarLayerIntPtr);
+            Marshal.FreeCoTaskMem(aImageLayersIntPtr);
             return retVal;
         }
 
@@ -555,6 +554,7 @@ namespace GlobalMapper.Lidar
 
             IntPtr aImageLayersIntPtr = IntPtr.Zero;
             if (aImageLayers == null) {
+                Marshal.FreeCoTaskMem(aLidarQueryIntPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
             // As in LidarColorize, the count passed in must match the length of this array.
@@ -565,6 +565,8 @@ namespace GlobalMapper.Lidar
             }
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorizeQuery(aLidarQueryIntPtr,
                                         aImageLayersIntPtr,aNumImageLayers,aSetup,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(aLidarQueryIntPtr);
+            Marshal.FreeCoTaskMem(aImageLayersIntPtr);
             return retVal;
         }
 
@@ -611,6 +613,8 @@ namespace GlobalMapper.Lidar
                 aNumLayersToCompareTo,aLayersToCompareIntPtr,aNumLayersToCompare,
                 ref umSetup,IntPtr.Zero);
             aSetup.FromUMCompareSetup(umSetup);
+            Marshal.FreeCoTaskMem(aLayersToCompareToIntPtr);
+            Marshal.FreeCoTaskMem(aLayersToCompareIntPtr);
 
             return retVal;
         }
@@ -633,7 +637,7 @@ namespace GlobalMapper.Lidar
         {
             IntPtr aLidarQueryCompToIntPtr = IntPtr.Zero;
             // Both queries must be non-null; a null aQueryCompare is found only after the first
-            // block has been allocated.
+            // block has been allocated, which is then freed.
             if (aQueryCompareTo == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
@@ -644,6 +648,7 @@ namespace GlobalMapper.Lidar
 
             IntPtr aLidarQueryCompIntPtr = IntPtr.Zero;
             if (aQueryCompare == null) {
+                Marshal.FreeCoTaskMem(aLidarQueryCompToIntPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
             aLidarQueryCompIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
@@ -654,6 +659,8 @@ namespace GlobalMapper.Lidar
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarCompareQuery(aLidarQueryCompToIntPtr,
                 aLidarQueryCompIntPtr,ref umSetup,IntPtr.Zero);
             aSetup.FromUMCompareSetup(umSetup);
+            Marshal.FreeCoTaskMem(aLidarQueryCompToIntPtr);
+            Marshal.FreeCoTaskMem(aLidarQueryCompIntPtr);
 
             return retVal;
         }
@@ -683,6 +690,7 @@ namespace GlobalMapper.Lidar
 
             GM_LidarSpatialThinSetup_um umSetup = aSetup.ToUMThinSetup();
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarThin(aLayerIntPtr,ref umSetup,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(aLayerIntPtr);
             aSetup.mDeletedCount = umSetup.umDeletedCount;
             if (umSetup.umThinnedLayer != IntPtr.Zero)
                 aSetup.mThinnedLayer = new GM_Layer_t(umSetup.umThinnedLayer, true);

@@ -36,9 +36,8 @@ namespace GlobalMapper.Lidar
         /// Main constructor for a GM_GpsFitError_t structure.
         /// </summary>
         public GM_GpsFitError_t(bool aValid = false) {
-            // Every field is set to zero or false whatever aValid holds, so a new value always
-            // starts out marked invalid.
-            mValid = false;
+            // The distances start at zero; the value is marked valid only when aValid says so.
+            mValid = aValid;
             mMin = 0.0;
             mMean = 0.0;
             mMedian = 0.0;

@@ -174,11 +174,11 @@ namespace MapSdk.Tests
                 using (query)
                     query.UpdatePoints(GM_LidarFieldMask_t32.LidarField_SourceID, new GM_LidarPoint_t { mSourceId = 2 }, null);
                 string bmp = mFiles.Path_("swaths.bmp");
-                GM_Layer_t output = first;
+                GM_Layer_t output = null;
                 Assert.Equal(GM_Error_t32.Error_None, GM_LidarUtil_t.CreateSwathSeparationImage(bmp, null, ref output));
                 using (output)
                 {
-                    Assert.NotSame(first, output);
+                    Assert.NotNull(output);
                     Assert.True(output.GetLayerInfo().mHasRasterData);
                     Assert.True(File.Exists(bmp) && File.Exists(mFiles.Path_("swaths.bpw")));
                     using (var picture = new Bitmap(bmp))
