@@ -151,9 +151,10 @@ public class GM_FontDef_t
 	/// <returns>This objects hash code</returns>
 	public override int GetHashCode()
 	{
-		// This is the reference-based hash, so fonts that Equals calls equal can still hash
-		// differently; that matters when they are used as dictionary or set keys.
-		return (base.GetHashCode());
+		// Built from fields that Equals compares, with the colour's alpha left out as there, so
+		// fonts that Equals calls equal hash alike.
+		return ((mFaceName == null ? 0 : mFaceName.GetHashCode()) ^ (mColor.ToArgb() & 0x00FFFFFF) ^
+			mPointSize ^ mWeight);
 	}
 
 	/// <summary>

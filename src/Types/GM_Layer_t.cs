@@ -276,11 +276,16 @@ public class GM_Layer_t : IDisposable
         }
 
         IntPtr layerHandle;
-        GM_DLLImports.GM_LoadRectifiedLayer(aFilename, out layerHandle, aLoadFlags, gcpPtr, count, ref proj);
+        GM_Error_t32 err = GM_DLLImports.GM_LoadRectifiedLayer(aFilename, out layerHandle, aLoadFlags, gcpPtr, count, ref proj);
 
         if (aGCPList != null)
         {
             Marshal.FreeCoTaskMem(gcpPtr);
+        }
+
+        if (err != GM_Error_t32.Error_None)
+        {
+            throw new GM_Exception(err);
         }
 
         return new GM_Layer_t(layerHandle, true);
@@ -1255,7 +1260,9 @@ public class GM_Layer_t : IDisposable
         }
 
         GM_RasterLayout_um layoutUM = aRasterLayout.ToUMLayout();
+        IntPtr palette = layoutUM.umPalette;
         GM_Error_t32 err = GM_DLLImports.GM_GetPixelDataInRect(aLayer.Handle, pixelRectUmPtr, ref layoutUM, aDataBuf, aReserved);
+        Marshal.FreeCoTaskMem(palette);
 
         if (aPixelRect != null)
         {
@@ -1387,12 +1394,11 @@ public class GM_Layer_t : IDisposable
     }
 
     /// <summary>
-    /// Uses the reference-based hash, so two wrappers that are equal under Equals can still hash
-    /// differently.
+    /// Hashes the native handle, as Equals compares it, so two wrappers of one layer hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return _handle.GetHashCode();
     }
 
     public override string ToString()

@@ -162,8 +162,8 @@ namespace GlobalMapper.Types
 
       if (mPalette != null)
       {
-        // One 4-byte slot per Color. A 256-entry palette takes 1024 bytes of CoTaskMem, and this
-        // wrapper does not free that block in the code shown.
+        // One 4-byte slot per Color. A 256-entry palette takes 1024 bytes of CoTaskMem, which the
+        // caller frees after the native call.
         umLayout.umPalette = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UInt32)) * mPalette.Length);
 
         for (int x = 0; x < mPalette.Length; x++)

@@ -23,11 +23,7 @@ namespace GlobalMapper.Types
         RasterType_Gravity        = 0x00000800,
         RasterType_Temp           = 0x00001000,
         RasterType_Velocity       = 0x00002000,
-        /// <summary>
-        /// Uses the same bit as RasterType_Velocity, 0x2000, so the two cannot be told apart by
-        /// flags.
-        /// </summary>
-        RasterType_UnspecNonElev  = 0x00002000,
+        RasterType_UnspecNonElev  = 0x00004000,
         RasterType_Class          = 0x00008000,
         RasterType_Curvature      = 0x00010000,
         RasterType_Slope          = 0x00020000,
@@ -44,6 +40,6 @@ namespace GlobalMapper.Types
         /// Grid types whose cell values are counts or codes, so blending neighbouring cells would
         /// make them meaningless.
         /// </summary>
-        RasterType_NoInterpolateMask = RasterType_Roughness | RasterType_Count | RasterType_Class,
+        RasterType_NoInterpolateMask = RasterType_LandCover | RasterType_Count | RasterType_Class,
     }
 }

@@ -127,10 +127,11 @@ namespace GlobalMapper.Types
 				mFilterRect = new GM_Rectangle_t((GM_Rectangle_um)Marshal.PtrToStructure(umParams.umFilterRect, typeof(GM_Rectangle_um)));
 				Marshal.FreeCoTaskMem(umParams.umFilterRect);
 			}
-			// A zero count returns early, before the layer list pointer is read or freed.
+			// A zero count returns early, before the layer list pointer is read; it is still freed.
 			if (umParams.umVectorLayerListCnt == 0)
 			{
 				mVectorLayerList = null;
+				Marshal.FreeCoTaskMem(umParams.umVectorLayerList);
 				return;
 			}
 			if (umParams.umVectorLayerList != IntPtr.Zero)

@@ -254,6 +254,8 @@ namespace GlobalMapper.Types
 				bytesPerPixel = 4;
 				break;
 			default:
+				Marshal.FreeCoTaskMem(aLayerlistPtr);
+				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
 				throw new GM_Exception(GM_Error_t32.Error_InvalidParam);
 			}
 			// The buffer is sized from whichever row length is larger, the packed row or the
@@ -321,6 +323,8 @@ namespace GlobalMapper.Types
 				bytesPerPixel = 4;
 				break;
 			default:
+				Marshal.FreeCoTaskMem(aLayerlistPtr);
+				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
 				throw new GM_Exception(GM_Error_t32.Error_InvalidParam);
 			}
 			int bufferSize = bytesPerPixel * aPixelWidth;

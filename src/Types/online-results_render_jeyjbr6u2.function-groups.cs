@@ -320,11 +320,9 @@ public enum GM_CombineOpFlags_t32 : uint
 	CombineOp_FillGaps = 1,
 	CombineOp_HideProgress = 2,
 	/// <summary>
-	/// FillGaps and HideProgress are single bits, but FindOverlap is 3, which equals FillGaps |
-	/// HideProgress. A bit test on a combined value therefore cannot tell FindOverlap apart from
-	/// those two flags set together.
+	/// A bit of its own, like FillGaps and HideProgress, so the three can be told apart.
 	/// </summary>
-	CombineOp_FindOverlap = 3,
+	CombineOp_FindOverlap = 4,
 }
 
 #endregion

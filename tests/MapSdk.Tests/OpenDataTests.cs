@@ -128,6 +128,7 @@ namespace MapSdk.Tests
                 new GM_GroundControlPoint_t { PixelX = 3, PixelY = 0, GroundX = 1300, GroundY = 5000 },
                 new GM_GroundControlPoint_t { PixelX = 0, PixelY = 2, GroundX = 1000, GroundY = 4800 },
             };
+            Assert.Throws<GM_Exception>(() => GM_Layer_t.LoadRectifiedLayer(mFiles.Path_("none.asc"), 0, gcps, proj));
             using (GM_Layer_t layer = GM_Layer_t.LoadRectifiedLayer(Grid(), 0, gcps, proj))
             {
                 GM_LayerInfo_t info = layer.GetLayerInfo();

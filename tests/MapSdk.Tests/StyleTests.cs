@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -78,6 +79,9 @@ namespace MapSdk.Tests
             Assert.Equal(GM_Error_t32.Error_None, GM_AreaStyle_t.SelectAreaStyle(out read));
             Assert.Equal(GM_Error_t32.Error_None, GM_Utility.SelectFont(out GM_FontDef_t font));
             Assert.Equal("Arial", font.mFaceName);
+            // Two equal fonts are one key.
+            GM_Utility.SelectFont(out GM_FontDef_t again);
+            Assert.Contains(again, new HashSet<GM_FontDef_t> { font });
         }
 
         [Fact]

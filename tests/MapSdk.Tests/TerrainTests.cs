@@ -200,6 +200,10 @@ namespace MapSdk.Tests
                 {
                     Assert.Equal(GM_Error_t32.Error_NoDataAtLocation, kept.GetPixelElevation(0, 1, out float v));
                     Assert.Equal(GM_Error_t32.Error_None, kept.GetPixelElevation(0, 3, out v));
+                    // Finding the overlap fills no gaps.
+                    var overlap = new GM_GridCombineSetup_t { mLayer1 = plane, mLayer2 = kept, mFlags = GM_CombineOpFlags_t32.CombineOp_FindOverlap };
+                    using (GM_Layer_t sum = GM_Layer_t.CombineTerrainLayers(overlap, null))
+                        Assert.Equal(GM_Error_t32.Error_NoDataAtLocation, sum.GetPixelElevation(0, 1, out v));
                 }
 
                 var equal = new GM_EqualValueAreaSetup_t { mElevDist = 20, mValAttrName = "BAND" };
