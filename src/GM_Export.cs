@@ -276,9 +276,6 @@ namespace GlobalMapper
         public static GM_Error_t32 ExportRasterFromBitmap(string aFilename, System.Drawing.Bitmap aBitmap, 
                 GM_RasterExportFormat_t32 aFormat, GM_Rectangle_t aWorldBounds, GM_RasterExportFlags_t32 aFlags)
         {
-            // This default is overwritten by the native result before the method returns.
-            GM_Error_t32 res = GM_Error_t32.Error_None;
-
             //marshal world bounds
             IntPtr worldBoundsPointer = IntPtr.Zero;
             // The world bounds here say where the bitmap should be georeferenced, not a crop of
@@ -298,7 +295,7 @@ namespace GlobalMapper
             // The native side receives both the bitmap handle and a device context for the same
             // image.
             IntPtr hBitmap = aBitmap.GetHbitmap();
-            res = GM_DLLImports.GM_ExportRasterFromBitmap(aFilename, hBitmap, dcGraph, aFormat, worldBoundsPointer, aFlags);
+            GM_Error_t32 res = GM_DLLImports.GM_ExportRasterFromBitmap(aFilename, hBitmap, dcGraph, aFormat, worldBoundsPointer, aFlags);
             // Released right after the call, before the rectangle memory is freed. The order of
             // these cleanups does not depend on each other.
             graphBitmap.ReleaseHdc(dcGraph);
@@ -419,20 +416,16 @@ namespace GlobalMapper
                 Marshal.StructureToPtr(rect, worldBoundsPointer, false);
             }
 
-            GM_RoughnessGridParams_um roughnessGridParams;
-            roughnessGridParams = default(GM_RoughnessGridParams_um);
+            IntPtr exportOptsPointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_ExportOptsGeoPackage_t)));
+            Marshal.StructureToPtr(aFlags, exportOptsPointer, false);
 
-            IntPtr roughnessGridParamsPointer = IntPtr.Zero;
-            roughnessGridParamsPointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_ExportOptsGeoPackage_t)));
-            Marshal.StructureToPtr(aFlags, roughnessGridParamsPointer, false);
-
-            GM_Error_t32 res = GM_DLLImports.GM_ExportGeoPackage(aFilename, layerListPointer, layerListCount, worldBoundsPointer, roughnessGridParamsPointer);
+            GM_Error_t32 res = GM_DLLImports.GM_ExportGeoPackage(aFilename, layerListPointer, layerListCount, worldBoundsPointer, exportOptsPointer);
 
             if (aLayerList != null)
                 Marshal.FreeCoTaskMem(layerListPointer);
             if (aWorldBounds != null)
                 Marshal.FreeCoTaskMem(worldBoundsPointer);
-            Marshal.FreeCoTaskMem(roughnessGridParamsPointer);
+            Marshal.FreeCoTaskMem(exportOptsPointer);
 
             return res;
         }
@@ -684,13 +677,13 @@ namespace GlobalMapper
                 return GM_Error_t32.Error_InvalidParam;
         
             //release memory allocated by function
-            GM_Error_t32 aRes = GM_ExportVectorWrap(aFilename, aFormat, aLayer, aWorldBounds, aFlags, optsPointer, aExtraFlags);
+            GM_Error_t32 res = GM_ExportVectorWrap(aFilename, aFormat, aLayer, aWorldBounds, aFlags, optsPointer, aExtraFlags);
             // When no options were given, optsPointer is zero, and FreeCoTaskMem does nothing with
             // a zero pointer. This free must stay after the worker returns, because the worker
             // reads the block.
             Marshal.FreeCoTaskMem(optsPointer);
 
-            return aRes;
+            return res;
         }
 
         /// <summary>
@@ -752,12 +745,12 @@ namespace GlobalMapper
                 return GM_Error_t32.Error_InvalidParam;
 
             //release memory allocated by function
-            GM_Error_t32 aRes = GM_ExportVectorListWrap(aFilename, aFormat, aLayerList, aWorldBounds, aFlags, optsPointer, aExtraFlags, IntPtr.Zero);
+            GM_Error_t32 res = GM_ExportVectorListWrap(aFilename, aFormat, aLayerList, aWorldBounds, aFlags, optsPointer, aExtraFlags, IntPtr.Zero);
             // Freed only after the worker has returned. A zero pointer from null options is a
             // no-op here.
             Marshal.FreeCoTaskMem(optsPointer);
 
-            return aRes;
+            return res;
         }
 
         /// <summary>
@@ -811,7 +804,7 @@ namespace GlobalMapper
             GM_WebFormatExportOpts_um opts = aExportOpts.ToUMOpts();
             // The options are passed by reference so the native side can write outputs back into
             // the same structure.
-            GM_Error_t32 aRes = GM_DLLImports.GM_ExportWebFormat(aFilename, aWebFormat, layerListPointer, layerListCount, worldBoundsPointer, ref opts, aExtraFlags);
+            GM_Error_t32 res = GM_DLLImports.GM_ExportWebFormat(aFilename, aWebFormat, layerListPointer, layerListCount, worldBoundsPointer, ref opts, aExtraFlags);
 
             //get outputs - hi-res path so that web viewer can locate output for HTML and KML exports
             aExportOpts.GetOutputs(opts);
@@ -823,7 +816,7 @@ namespace GlobalMapper
             if (aWorldBounds != null)
                 Marshal.FreeCoTaskMem(worldBoundsPointer);
 
-            return aRes;
+            return res;
         }
 
         /// <summary>

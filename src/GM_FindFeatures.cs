@@ -23,8 +23,8 @@ namespace GlobalMapper
         public static GM_Error_t32 FindNearestFeatures(GM_Point_t aPixelSearchPt, GM_LayerList_t aLayerList, GM_FindFlags_t32 aFindFlags, GM_Rectangle_t aWorldBounds, GM_PixelRect_t aPixelRect, out GM_FoundFeatureCollection_t aNearestFeatures, uint aMaxFeatures, uint aMaxDistPixels)
         {
             //Create marshalling structures
-            GM_Error_t32 aError = GM_Error_t32.Error_None;
-            IntPtr LayerListPrt = IntPtr.Zero;
+            GM_Error_t32 error = GM_Error_t32.Error_None;
+            IntPtr layerListPtr = IntPtr.Zero;
             IntPtr BoundsPtr = IntPtr.Zero;
             IntPtr PixelPtr = IntPtr.Zero;
 
@@ -34,14 +34,14 @@ namespace GlobalMapper
             {
 
                 //Create default uints and assign if they are in the parameters
-                uint aNumLayers = 0;
+                uint numLayers = 0;
                 // Left unassigned here because the native call always sets it through its out
                 // parameter before it is read.
-                uint aNumFound;
+                uint numFound;
                 if (aLayerList != null)
                 {
-                    //We create an unmanaged block that has an array of layer pointers with size aNumLayers
-                    LayerListPrt = Marshal.AllocCoTaskMem(IntPtr.Size * aLayerList.Count);
+                    //We create an unmanaged block that has an array of layer pointers with size numLayers
+                    layerListPtr = Marshal.AllocCoTaskMem(IntPtr.Size * aLayerList.Count);
 
                     //Allocates a managed block that is the size of GM_LayerHandle_t (IntPtr)
                     //and Creates a structure from the unmanaged memory block
@@ -50,7 +50,7 @@ namespace GlobalMapper
                     for (int i = 0; i < aLayerList.Count; i++)
                     {
                         //Sets the pointer location and instantiates it in unmanaged code
-                        IntPtr target = GM_Constants.PointerAdd(LayerListPrt, i * IntPtr.Size);
+                        IntPtr target = GM_Constants.PointerAdd(layerListPtr, i * IntPtr.Size);
                         // Each layer handle is written into its own pointer-sized slot; for
                         // example with three layers on a 64-bit process the slots sit at offsets
                         // 0, 8 and 16.
@@ -58,49 +58,49 @@ namespace GlobalMapper
                     }
                     // The count passed to the engine must match the number of slots written, or
                     // the engine would read past the block.
-                    aNumLayers = Convert.ToUInt32(aLayerList.Count);
+                    numLayers = Convert.ToUInt32(aLayerList.Count);
                 }
 
                 //Assign variables in (GM_Rectangle_t aWorldBounds, GM_PixelRect_t aPixelRect) if they are not null
                 if (aWorldBounds != null)
                 {
                     //Create the unmanaged structure from the data in the RectangleManaged
-                    GM_Rectangle_um aRectangleUM = aWorldBounds.ToUMRectangle();
+                    GM_Rectangle_um umRectangle = aWorldBounds.ToUMRectangle();
                     // The rectangle is copied into native memory so the engine receives a pointer,
                     // and a missing rectangle is passed as a null pointer.
                     BoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-                    Marshal.StructureToPtr(aRectangleUM, BoundsPtr, false);
+                    Marshal.StructureToPtr(umRectangle, BoundsPtr, false);
                 }
                 if (aPixelRect != null)
                 {
-                    GM_PixelRect_um aPixelUM = aPixelRect.ToUMPixelRect();
+                    GM_PixelRect_um umPixelRect = aPixelRect.ToUMPixelRect();
                     PixelPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_PixelRect_um)));
-                    Marshal.StructureToPtr(aPixelUM, PixelPtr, false);
+                    Marshal.StructureToPtr(umPixelRect, PixelPtr, false);
                 }
 
                 //Call the unmanaged code
-                aError = GM_DLLImports.GM_FindNearestFeatures(ref aPixelSearchPt, LayerListPrt, aNumLayers, aFindFlags, BoundsPtr, PixelPtr, FoundPtr, aMaxFeatures, out aNumFound, aMaxDistPixels);
+                error = GM_DLLImports.GM_FindNearestFeatures(ref aPixelSearchPt, layerListPtr, numLayers, aFindFlags, BoundsPtr, PixelPtr, FoundPtr, aMaxFeatures, out numFound, aMaxDistPixels);
 
                 //Return error and null if unsuccessful or if they didn't result in any features being found
-                if (aError != GM_Error_t32.Error_None || aNumFound == 0)
+                if (error != GM_Error_t32.Error_None || numFound == 0)
                 {
                     aNearestFeatures = null;
-                    return aError;
+                    return error;
                 }
 
                 //Create a managed class from the unmanaged memory and return it
-                aNearestFeatures = new GM_FoundFeatureCollection_t(FoundPtr, aNumFound);
-                return aError;
+                aNearestFeatures = new GM_FoundFeatureCollection_t(FoundPtr, numFound);
+                return error;
             }
             finally
             {
-                //We need to free the LayerListPrt that we allocated
+                //We need to free the layerListPtr that we allocated
                 if (aLayerList != null)
                 {
                     // Each free is guarded by the same null test that guarded its allocation; a
                     // pointer whose input was null stays IntPtr.Zero and is passed to the engine
                     // as "not given".
-                    Marshal.FreeCoTaskMem(LayerListPrt);
+                    Marshal.FreeCoTaskMem(layerListPtr);
                 }
                 if (aWorldBounds != null)
                 {
@@ -124,17 +124,17 @@ namespace GlobalMapper
         /// <returns>GM_Error_t32, string (buffer containing address), out param </returns>
         public static GM_Error_t32 FindNearestAddress(GM_Point_t aSearchPt, GM_LayerList_t aLayerList, out string aAddressStr, uint aMaxAddressLen, Double aMaxDistMeters, object aReserved)
         {
-            //1. Create marshalling structures
-            IntPtr LayerListPrt = IntPtr.Zero;
+            //Create marshalling structures
+            IntPtr layerListPtr = IntPtr.Zero;
 
             //Create and assign defaults
-            uint aNumLayers = 0;
+            uint numLayers = 0;
 
             //Create unmanaged container
             if (aLayerList != null)
             {
-                //We create an unmanaged block that has an array of layer pointers with size aNumLayers
-                LayerListPrt = Marshal.AllocCoTaskMem(IntPtr.Size * aLayerList.Count);
+                //We create an unmanaged block that has an array of layer pointers with size numLayers
+                layerListPtr = Marshal.AllocCoTaskMem(IntPtr.Size * aLayerList.Count);
 
                 //Allocates a managed block that is the size of GM_LayerHandle_t (IntPtr)
                 //and Creates a structure from the unmanaged memory block
@@ -143,10 +143,10 @@ namespace GlobalMapper
                 for (int i = 0; i < aLayerList.Count; i++)
                 {
                     //Sets the pointer location and instantiates it in unmanaged code
-                    IntPtr target = GM_Constants.PointerAdd(LayerListPrt, i * IntPtr.Size);
+                    IntPtr target = GM_Constants.PointerAdd(layerListPtr, i * IntPtr.Size);
                     Marshal.StructureToPtr(aLayerList[i].Handle, target, false);
                 }
-                aNumLayers = Convert.ToUInt32(aLayerList.Count);
+                numLayers = Convert.ToUInt32(aLayerList.Count);
             }
 
             // The buffer capacity and the length passed to the engine both come from
@@ -154,14 +154,14 @@ namespace GlobalMapper
             StringBuilder addressBuffer = new StringBuilder((int)aMaxAddressLen);
             // The reserved object is not forwarded; the engine always receives a null pointer for
             // it.
-            GM_Error_t32 aError = GM_DLLImports.GM_FindNearestAddress(ref aSearchPt, LayerListPrt, aNumLayers, addressBuffer, aMaxAddressLen, aMaxDistMeters, IntPtr.Zero);
+            GM_Error_t32 error = GM_DLLImports.GM_FindNearestAddress(ref aSearchPt, layerListPtr, numLayers, addressBuffer, aMaxAddressLen, aMaxDistMeters, IntPtr.Zero);
             // Whatever the engine wrote is copied into the managed string before the layer block
             // is freed, including when the call reports an error.
             aAddressStr = addressBuffer.ToString();
-            //We need to free the LayerListPrt that we allocated
-            Marshal.FreeCoTaskMem(LayerListPrt);
+            //We need to free the layerListPtr that we allocated
+            Marshal.FreeCoTaskMem(layerListPtr);
 
-            return aError;
+            return error;
         }
 
         /// <summary>
@@ -175,14 +175,14 @@ namespace GlobalMapper
         public static GM_Error_t32 FindFeaturesInArea(GM_LayerList_t aLayerList, GM_FindFlags_t32 aFindFlags, GM_AreaFeature_t aAreaToSearch, GM_Projection_t aAreaProj, out GM_FoundFeatureResults_t aResults, object aReserved)
         {
             //Create marshalling structures
-            uint aNumLayers = 0;
+            uint numLayers = 0;
 
             IntPtr LayerPtr = IntPtr.Zero;
 
             //Create unmanaged container for layer list
             if (aLayerList != null)
             {
-                //We create an unmanaged block that has an array of layer pointers with size aNumLayers
+                //We create an unmanaged block that has an array of layer pointers with size numLayers
                 LayerPtr = Marshal.AllocCoTaskMem(IntPtr.Size * aLayerList.Count);
 
                 //Allocates a managed block that is the size of GM_LayerHandle_t (IntPtr)
@@ -195,7 +195,7 @@ namespace GlobalMapper
                     IntPtr target = GM_Constants.PointerAdd(LayerPtr, i * IntPtr.Size);
                     Marshal.StructureToPtr(aLayerList[i].Handle, target, false);
                 }
-                aNumLayers = Convert.ToUInt32(aLayerList.Count);
+                numLayers = Convert.ToUInt32(aLayerList.Count);
             }
 
             // Both the area and its projection are required; the layer block has already been
@@ -211,19 +211,17 @@ namespace GlobalMapper
             }
             else
             {
-                GM_AreaFeature_um aArea = aAreaToSearch.ToUMArea();
+                GM_AreaFeature_um umArea = aAreaToSearch.ToUMArea();
                 // The area and projection are converted into native structures and passed by
                 // reference for the duration of the call only.
-                GM_Projection_um aProj = aAreaProj.ToUMProj();
+                GM_Projection_um umProj = aAreaProj.ToUMProj();
 
                 //Call the unmanaged code
-                GM_FoundFeatureResults_um aResultsUM;
-                GM_Error_t32 aError = GM_DLLImports.GM_FindFeaturesInArea(LayerPtr, aNumLayers, aFindFlags, ref aArea, ref aProj, out aResultsUM, IntPtr.Zero);
+                GM_FoundFeatureResults_um umResults;
+                GM_Error_t32 error = GM_DLLImports.GM_FindFeaturesInArea(LayerPtr, numLayers, aFindFlags, ref umArea, ref umProj, out umResults, IntPtr.Zero);
                 // Results are wrapped whatever error code the engine returns, so the caller always
                 // gets a non-null results object on this path.
-                GM_FoundFeatureResults_t FoundFeatCollection = new GM_FoundFeatureResults_t(aResultsUM);
-
-                aResults = FoundFeatCollection;
+                aResults = new GM_FoundFeatureResults_t(umResults);
 
 
 
@@ -233,7 +231,7 @@ namespace GlobalMapper
                 {
                     Marshal.FreeCoTaskMem(LayerPtr);
                 }
-                return aError;
+                return error;
             }
         }
 

@@ -48,9 +48,9 @@ namespace GlobalMapper
         /// </summary>
         public static GM_Error_t32 SpatialOperation(GM_SpatialOperations_t8 aOperation, GM_Layer_t aLayer1, GM_Layer_t aLayer2, GM_SpatialOps_Params_t aParams)
         {
-            // Only operation values 0 through 3 reach the engine. The enum is cast to byte for the
-            // range check, so any larger value returns Error_InvalidParam.
-            if ((byte)aOperation > 3)
+            // Only the four declared operations reach the engine; any value past the last one
+            // returns Error_InvalidParam.
+            if (aOperation > GM_SpatialOperations_t8.SpatialOps_SymmetricDifference)
             {
                 return GM_Error_t32.Error_InvalidParam;
             }

@@ -101,8 +101,8 @@ namespace GlobalMapper
             GM_Layer_t childLayer = new GM_Layer_t(aChildLayer, false);
             GM_Layer_t parentLayer = new GM_Layer_t(aParentLayer, false);
 
-            // This reads sChildLayerOpCallbackFunc at call time. If the SDK calls back before line
-            // 83 has stored the new delegate, the previous value is used.
+            // This reads sChildLayerOpCallbackFunc at call time. If the SDK calls back before
+            // SetChildLayerOpCallback has stored the new delegate, the previous value is used.
             sChildLayerOpCallbackFunc(childLayer, aChildLayerOp, parentLayer, sChildLayerCallbackUserData, null);
         }
 
@@ -125,7 +125,7 @@ namespace GlobalMapper
                 callback = new UM_ChildLayerOpCallbackFunc(UmChildLayerOpCallbackFunc);
             }
             sChildLayerCallbackUserData = aUserData;
-            // Must be assigned before the native registration on line 82. Otherwise the delegate
+            // Must be assigned before the native registration below. Otherwise the delegate
             // passed to native code would have no managed root and could be collected while still
             // registered.
             sUmChildLayerOpCallbackFunc = callback;
@@ -585,10 +585,8 @@ namespace GlobalMapper
             out Double aArea                         // The area is returned here in square meters
         )
         {
-            GM_Error_t32 error = GM_Error_t32.Error_None;
-
             // Points are copied into one contiguous native array, which is the layout the SDK
-            // reads using the count passed on line 446.
+            // reads using the count passed with it.
             IntPtr ptListPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Point_t)) * aPtList.Length);
             for (int i = 0; i < aPtList.Length; i++)
             {
@@ -604,7 +602,7 @@ namespace GlobalMapper
                 Marshal.StructureToPtr(umProj, umProjPtr, false);
             }
 
-            error = GM_DLLImports.GM_CalcEnclosedArea(ptListPtr, Convert.ToUInt32(aPtList.Length), umProjPtr, out aArea);
+            GM_Error_t32 error = GM_DLLImports.GM_CalcEnclosedArea(ptListPtr, Convert.ToUInt32(aPtList.Length), umProjPtr, out aArea);
 
             Marshal.FreeCoTaskMem(ptListPtr);
             // The point array is always freed. The projection block is freed only when it was
@@ -1775,7 +1773,7 @@ namespace GlobalMapper
 
             GM_GridGenSetup_um gridSetup = aGridSetup.ToUMGridGenSetup();
             // One pointer-sized slot is allocated for the SDK to write the TIN layer handle into.
-            // It is read on line 1529 and then freed.
+            // It is read after the call and then freed.
             IntPtr tinLayerPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
 
             GM_Error_t32 result = GM_DLLImports.GM_GenerateElevationGrid(
@@ -1978,7 +1976,7 @@ namespace GlobalMapper
 
             // The managed array always has exactly aListSize entries, the full requested count.
             aElevList = new float[aListSize];
-            for (int i = 0; i < (long)aListSize; i++)
+            for (int i = 0; i < aListSize; i++)
             {
                 IntPtr pDest = Types.GM_Constants.PointerAdd(elevListPtr, i * Marshal.SizeOf(typeof(float)));
                 aElevList[i] = (float)Marshal.PtrToStructure(pDest, typeof(float));
@@ -2365,13 +2363,12 @@ namespace GlobalMapper
                 // Strings are passed directly and the SDK's reply is read back as an ANSI string.
                 if (aNewValue.GetType() == typeof(string))
                 {
-                    string strVal = (string)aNewValue;
-                    return Marshal.PtrToStringAnsi(GM_DLLImports.GM_SetMiscOptionEx(aOpt, strVal, IntPtr.Zero));
+                    return Marshal.PtrToStringAnsi(GM_DLLImports.GM_SetMiscOptionEx(aOpt, (string)aNewValue, IntPtr.Zero));
                 }
                 else if ((aNewValue.GetType().BaseType == typeof (System.Enum))&&(Enum.GetUnderlyingType(aNewValue.GetType())==typeof(Byte)))
                 {
                     return Convert.ChangeType(
-                        (int)(IntPtr)GM_DLLImports.GM_SetMiscOptionEx(aOpt, (IntPtr)Convert.ToInt64((byte)aNewValue), IntPtr.Zero),
+                        (int)GM_DLLImports.GM_SetMiscOptionEx(aOpt, (IntPtr)Convert.ToInt64((byte)aNewValue), IntPtr.Zero),
                         Enum.GetUnderlyingType(aNewValue.GetType())
                     );
                 }
@@ -2595,7 +2592,6 @@ namespace GlobalMapper
             GM_Layer_t aNewAreaLayer                     // Required output combined area layer
         )
         {
-            GM_Error_t32 error = GM_Error_t32.Error_None;
             // The SDK receives an array of pointers, one per area. Each area struct gets its own
             // block, tracked in ptrArray so it can be freed after the call.
             IntPtr list = Marshal.AllocCoTaskMem(IntPtr.Size * aAreaList.Length);
@@ -2619,7 +2615,7 @@ namespace GlobalMapper
                 Marshal.StructureToPtr(umProj, projPtr, false);
             }
 
-            error = GM_DLLImports.GM_CombineAreas(list, Convert.ToUInt32(aAreaList.Length), projPtr, aNewAreaLayer.Handle);
+            GM_Error_t32 error = GM_DLLImports.GM_CombineAreas(list, Convert.ToUInt32(aAreaList.Length), projPtr, aNewAreaLayer.Handle);
 
             if (aAreaProj != null)
             {
@@ -2687,11 +2683,9 @@ namespace GlobalMapper
             out GM_AreaStyle_t aAreaStyle            // The optional area style settings.  If NULL whatever the default area style will be used.
         )
         {
-            GM_Error_t32 error = GM_Error_t32.Error_None;
-
             IntPtr styleStorage = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_AreaStyle_um)));
             // The dialog result is read back even when the dialog reports an error.
-            error = GM_DLLImports.GM_SelectAreaStyle(styleStorage);
+            GM_Error_t32 error = GM_DLLImports.GM_SelectAreaStyle(styleStorage);
             GM_AreaStyle_um style = (GM_AreaStyle_um)Marshal.PtrToStructure(styleStorage, typeof(GM_AreaStyle_um));
             aAreaStyle = new GM_AreaStyle_t(style);
             Marshal.FreeCoTaskMem(styleStorage);
@@ -2708,7 +2702,7 @@ namespace GlobalMapper
             // A null style goes out as a null pointer. The default struct built here is never
             // sent.
             GM_AreaStyle_um style = aAreaStyle != null ? aAreaStyle.ToUMAreaStyle() : new GM_AreaStyle_um();
-            IntPtr stylePtr = new IntPtr(0);
+            IntPtr stylePtr = IntPtr.Zero;
             if (aAreaStyle != null)
             {
                 stylePtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(style));
@@ -2759,10 +2753,8 @@ namespace GlobalMapper
             out GM_LineStyle_t aLineStyle            // The optional line style settings.  If NULL whatever the default line style will be used.
         )
         {
-            GM_Error_t32 error = GM_Error_t32.Error_None;
-
             IntPtr styleStorage = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_LineStyle_um)));
-            error = GM_DLLImports.GM_SelectLineStyle(styleStorage);
+            GM_Error_t32 error = GM_DLLImports.GM_SelectLineStyle(styleStorage);
             GM_LineStyle_um style = (GM_LineStyle_um)Marshal.PtrToStructure(styleStorage, typeof(GM_LineStyle_um));
             aLineStyle = new GM_LineStyle_t(style);
             Marshal.FreeCoTaskMem(styleStorage);
@@ -2777,7 +2769,7 @@ namespace GlobalMapper
         )
         {
             GM_LineStyle_um style = aLineStyle != null ? aLineStyle.ToUMLineStyle() : new GM_LineStyle_um();
-            IntPtr stylePtr = new IntPtr(0);
+            IntPtr stylePtr = IntPtr.Zero;
             if (aLineStyle != null)
             {
                 stylePtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(style));
@@ -2865,8 +2857,8 @@ namespace GlobalMapper
 
             for (int i = 0; i < listSize; i++)
             {
-                IntPtr mI = Marshal.ReadIntPtr(arrayPtr, i * IntPtr.Size);
-                stringArray[i] = Marshal.PtrToStringAnsi(mI);
+                IntPtr namePtr = Marshal.ReadIntPtr(arrayPtr, i * IntPtr.Size);
+                stringArray[i] = Marshal.PtrToStringAnsi(namePtr);
             }
 
             return stringArray;
@@ -3194,9 +3186,8 @@ namespace GlobalMapper
                 Marshal.StructureToPtr(inProj, inProjPtr, false);
             }
 
-            IntPtr posPtr = IntPtr.Zero;
             // The dialog position is always sent and always freed.
-            posPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Point)));
+            IntPtr posPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Point)));
             Marshal.StructureToPtr(aDlgPos, posPtr, false);
 
             GM_Error_t32 result = GM_DLLImports.GM_SelectProjectionEx(out GM_Projection_um outProj, inProjPtr, posPtr, aFlags, IntPtr.Zero);

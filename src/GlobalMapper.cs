@@ -211,13 +211,13 @@ namespace GlobalMapper.Types
             // Entry i sits at i times the marshaled size of GM_FoundFeature_um from the list
             // start; with a 24-byte record, entry 3 starts at byte 72. The native list must hold
             // at least aFoundFeatureCnt entries.
-            GM_FoundFeature_um mFoundFeature = (GM_FoundFeature_um)Marshal.PtrToStructure(
+            GM_FoundFeature_um foundFeature = (GM_FoundFeature_um)Marshal.PtrToStructure(
                GM_Constants.PointerAdd(aFoundFeatureList, i * Marshal.SizeOf(typeof(GM_FoundFeature_um))),
                typeof(GM_FoundFeature_um));
 
             // Each native record is copied into a managed object, so the collection still reads
             // the same values after the native list is freed.
-            _foundFeatures[i] = new Types.GM_FoundFeature_t(mFoundFeature);
+            _foundFeatures[i] = new Types.GM_FoundFeature_t(foundFeature);
          }
       }
       #region Properties
@@ -575,7 +575,7 @@ namespace GlobalMapper.Types
          // Only the shader name, ambient light and exaggeration feed the hash, each float scaled
          // by ten and truncated; 1.25 adds 12. Fields the hash leaves out are still compared by
          // ==, so equal values always hash alike.
-         return 0 + (mShaderName != null ? mShaderName.GetHashCode() : 0) + (int)(mAmbientLight * 10.0) + (int)(mVertExag * 10.0);
+         return (mShaderName != null ? mShaderName.GetHashCode() : 0) + (int)(mAmbientLight * 10.0) + (int)(mVertExag * 10.0);
       }
 
       public static bool operator ==(GM_VerticalDisplayOptions_t lhs, GM_VerticalDisplayOptions_t rhs)
@@ -1095,20 +1095,18 @@ namespace GlobalMapper.Types
          }
          set
          {
-            Types.GM_Point_t[] points = value;
-
             // The buffer comes from AllocCoTaskMem, so whoever releases it must use FreeCoTaskMem.
-            _PointList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Types.GM_Point_t)) * points.Length);
+            _PointList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Types.GM_Point_t)) * value.Length);
 
-            for (int i = 0; i < points.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
                IntPtr point = GM_Constants.PointerAdd(_PointList, Marshal.SizeOf(typeof(Types.GM_Point_t)) * i);
 
-               Marshal.StructureToPtr(points[i], point, false);
+               Marshal.StructureToPtr(value[i], point, false);
             }
 
             // The count is set after the copy, so it always matches what was written.
-            umNumPoints = Convert.ToUInt32(points.Length);
+            umNumPoints = Convert.ToUInt32(value.Length);
          }
       }
 
@@ -1124,37 +1122,35 @@ namespace GlobalMapper.Types
             // instead of an empty array.
             if (_VertexElevList != IntPtr.Zero)
             {
-               float[] _elevs = new float[umNumPoints];
+               float[] elevs = new float[umNumPoints];
                for (int i = 0; i < umNumPoints; i++)
                {
                   // Floats are 4 bytes, so the elevation for vertex 5 is at byte 20.
-                  IntPtr _elevPtr = GM_Constants.PointerAdd(_VertexElevList, i * Marshal.SizeOf(typeof(float)));
+                  IntPtr elevPtr = GM_Constants.PointerAdd(_VertexElevList, i * Marshal.SizeOf(typeof(float)));
 
-                  _elevs[i] = (float)Marshal.PtrToStructure(_elevPtr, typeof(float));
+                  elevs[i] = (float)Marshal.PtrToStructure(elevPtr, typeof(float));
                }
 
-               return _elevs;
+               return elevs;
             }
             return null;
          }
          set
          {
-            float[] _elevs = value;
-
             // Assigning null clears the pointer, which makes the getter return null.
-            if (_elevs == null)
+            if (value == null)
             {
                _VertexElevList = IntPtr.Zero;
                return;
             }
 
-            _VertexElevList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * _elevs.Length);
+            _VertexElevList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * value.Length);
 
-            for (int i = 0; i < _elevs.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
-               IntPtr _elevPtr = GM_Constants.PointerAdd(_VertexElevList, Marshal.SizeOf(typeof(float)) * i);
+               IntPtr elevPtr = GM_Constants.PointerAdd(_VertexElevList, Marshal.SizeOf(typeof(float)) * i);
 
-               Marshal.StructureToPtr(_elevs[i], _elevPtr, false);
+               Marshal.StructureToPtr(value[i], elevPtr, false);
             }
          }
       }
@@ -1235,38 +1231,36 @@ namespace GlobalMapper.Types
             }
 
             // Sized from the point count, since each vertex carries one elevation.
-            float[] _elevs = new float[mNumPoints];
+            float[] elevs = new float[mNumPoints];
             for (int i = 0; i < mNumPoints; i++)
             {
-               IntPtr _elevPtr = GM_Constants.PointerAdd(_VertexElevList, i * Marshal.SizeOf(typeof(float)));
+               IntPtr elevPtr = GM_Constants.PointerAdd(_VertexElevList, i * Marshal.SizeOf(typeof(float)));
 
-               _elevs[i] = (float)Marshal.PtrToStructure(_elevPtr, typeof(float));
+               elevs[i] = (float)Marshal.PtrToStructure(elevPtr, typeof(float));
             }
 
-            return _elevs;
+            return elevs;
          }
          set
          {
-            float[] _elevs = value;
-
             // Any earlier buffer is released first, as in the mPoints setter; null leaves no list.
             if (_VertexElevList != IntPtr.Zero)
             {
                Marshal.FreeCoTaskMem(_VertexElevList);
                _VertexElevList = IntPtr.Zero;
             }
-            if (_elevs == null)
+            if (value == null)
             {
                return;
             }
 
-            _VertexElevList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * _elevs.Length);
+            _VertexElevList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * value.Length);
 
-            for (int i = 0; i < _elevs.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
-               IntPtr _elevPtr = GM_Constants.PointerAdd(_VertexElevList, Marshal.SizeOf(typeof(float)) * i);
+               IntPtr elevPtr = GM_Constants.PointerAdd(_VertexElevList, Marshal.SizeOf(typeof(float)) * i);
 
-               Marshal.StructureToPtr(_elevs[i], _elevPtr, false);
+               Marshal.StructureToPtr(value[i], elevPtr, false);
             }
          }
       }
@@ -1301,18 +1295,16 @@ namespace GlobalMapper.Types
          }
          set
          {
-            Types.GM_Point_t[] points = value;
+            _PointList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Types.GM_Point_t)) * value.Length);
 
-            _PointList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Types.GM_Point_t)) * points.Length);
-
-            for (int i = 0; i < points.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
                IntPtr point = GM_Constants.PointerAdd(_PointList, Marshal.SizeOf(typeof(Types.GM_Point_t)) * i);
 
-               Marshal.StructureToPtr(points[i], point, false);
+               Marshal.StructureToPtr(value[i], point, false);
             }
 
-            umNumPoints = Convert.ToUInt32(points.Length);
+            umNumPoints = Convert.ToUInt32(value.Length);
          }
       }
 
@@ -1338,20 +1330,18 @@ namespace GlobalMapper.Types
             // an empty array.
             if (value != null)
             {
-               GM_HoleInArea_t[] holeList = value;
-
                // The hole records are copied into one CoTaskMem block; the point lists they refer
                // to are not copied.
-               _HoleList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_HoleInArea_t)) * holeList.Length);
+               _HoleList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_HoleInArea_t)) * value.Length);
 
-               for (int i = 0; i < holeList.Length; i++)
+               for (int i = 0; i < value.Length; i++)
                {
                   IntPtr hole = GM_Constants.PointerAdd(_HoleList, Marshal.SizeOf(typeof(GM_HoleInArea_t)) * i);
 
-                  Marshal.StructureToPtr(holeList[i], hole, false);
+                  Marshal.StructureToPtr(value[i], hole, false);
                }
 
-               umNumHoles = Convert.ToUInt32(holeList.Length);
+               umNumHoles = Convert.ToUInt32(value.Length);
             }
             else
             {
@@ -1373,30 +1363,28 @@ namespace GlobalMapper.Types
 
             // Sized from umNumPoints, so the elevation buffer must hold one float per outer-ring
             // vertex.
-            float[] _elevs = new float[umNumPoints];
+            float[] elevs = new float[umNumPoints];
 
             for (int i = 0; i < umNumPoints; i++)
             {
-               IntPtr _elevPtr = GM_Constants.PointerAdd(_VertexElevList, i * Marshal.SizeOf(typeof(float)));
+               IntPtr elevPtr = GM_Constants.PointerAdd(_VertexElevList, i * Marshal.SizeOf(typeof(float)));
 
-               _elevs[i] = (float)Marshal.PtrToStructure(_elevPtr, typeof(float));
+               elevs[i] = (float)Marshal.PtrToStructure(elevPtr, typeof(float));
             }
 
-            return _elevs;
+            return elevs;
          }
          set
          {
             if (value != null)
             {
-               float[] _elevs = value;
+               _VertexElevList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * value.Length);
 
-               _VertexElevList = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * _elevs.Length);
-
-               for (int i = 0; i < _elevs.Length; i++)
+               for (int i = 0; i < value.Length; i++)
                {
-                  IntPtr _elevPtr = GM_Constants.PointerAdd(_VertexElevList, Marshal.SizeOf(typeof(float)) * i);
+                  IntPtr elevPtr = GM_Constants.PointerAdd(_VertexElevList, Marshal.SizeOf(typeof(float)) * i);
 
-                  Marshal.StructureToPtr(_elevs[i], _elevPtr, false);
+                  Marshal.StructureToPtr(value[i], elevPtr, false);
                }
             }
             else

@@ -138,12 +138,12 @@ namespace GlobalMapper.GPS
 
         public static GM_Error_t32 GPSGetTime(out DateTime aFixTime)
         {
-            long secondsSince1800;
+            long secondsSince1970;
             double fractionalSeconds;
-            GM_Error_t32 result = GM_DLLImports.GM_GPSGetTimeEx(out secondsSince1800, out fractionalSeconds);
+            GM_Error_t32 result = GM_DLLImports.GM_GPSGetTimeEx(out secondsSince1970, out fractionalSeconds);
             // Whole and fractional seconds are added together. For example, 100 and 0.25 give
             // 100.25 seconds, which is then added to the epoch below.
-            double totalSeconds = Convert.ToDouble(secondsSince1800) + fractionalSeconds;
+            double totalSeconds = Convert.ToDouble(secondsSince1970) + fractionalSeconds;
             aFixTime = new DateTime(1970, 1, 1).AddSeconds(totalSeconds);
             return result;
         }
