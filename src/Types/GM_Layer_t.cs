@@ -54,8 +54,8 @@ public class GM_Layer_t : IDisposable
 
             for (int i = 0; i < count; i++)
             {
-                IntPtr thisLayerPtr = GM_Constants.PointerAdd(gcpPtr, Marshal.SizeOf(typeof(GM_GroundControlPoint_t)) * i);
-                Marshal.StructureToPtr(aGCPList[i], thisLayerPtr, false);
+                IntPtr entryPtr = GM_Constants.PointerAdd(gcpPtr, Marshal.SizeOf(typeof(GM_GroundControlPoint_t)) * i);
+                Marshal.StructureToPtr(aGCPList[i], entryPtr, false);
             }
 
         }
@@ -220,9 +220,9 @@ public class GM_Layer_t : IDisposable
         if (aLatLonRect != null)
         {
 
-            GM_Rectangle_um aLatLonRectUM = aLatLonRect.ToUMRectangle();
-            latLonRectPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aLatLonRectUM));
-            Marshal.StructureToPtr(aLatLonRectUM, latLonRectPtr, false);
+            GM_Rectangle_um latLonRectUM = aLatLonRect.ToUMRectangle();
+            latLonRectPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(latLonRectUM));
+            Marshal.StructureToPtr(latLonRectUM, latLonRectPtr, false);
         }
         IntPtr layerHandle;
         err = GM_DLLImports.GM_LoadOnlineLayer(aSourceName, latLonRectPtr, out layerHandle, aExtraLoadOptions);
@@ -270,8 +270,8 @@ public class GM_Layer_t : IDisposable
 
             for (int i = 0; i < count; i++)
             {
-                IntPtr thisLayerPtr = GM_Constants.PointerAdd(gcpPtr, Marshal.SizeOf(typeof(GM_GroundControlPoint_t)) * i);
-                Marshal.StructureToPtr(aGCPList[i], thisLayerPtr, false);
+                IntPtr entryPtr = GM_Constants.PointerAdd(gcpPtr, Marshal.SizeOf(typeof(GM_GroundControlPoint_t)) * i);
+                Marshal.StructureToPtr(aGCPList[i], entryPtr, false);
             }
         }
 
@@ -299,8 +299,8 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_Projection_um pC = aProj.ToUMProj();
-        IntPtr handle = GM_DLLImports.GM_CreateCustomVectorLayer(aDescription, ref pC);
+        GM_Projection_um umProj = aProj.ToUMProj();
+        IntPtr handle = GM_DLLImports.GM_CreateCustomVectorLayer(aDescription, ref umProj);
 
         if (handle == IntPtr.Zero)
         {
@@ -321,7 +321,7 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_Projection_um pC = aProj.ToUMProj();
+        GM_Projection_um umProj = aProj.ToUMProj();
 
         if (aRasterLayout == null)
         {
@@ -330,7 +330,7 @@ public class GM_Layer_t : IDisposable
 
         GM_RasterLayout_um layoutUM = aRasterLayout.ToUMLayout();
 
-        IntPtr handle = GM_DLLImports.GM_CreateCustomRasterLayer(aDescription, ref pC, ref layoutUM, aDataBuf);
+        IntPtr handle = GM_DLLImports.GM_CreateCustomRasterLayer(aDescription, ref umProj, ref layoutUM, aDataBuf);
 
         // Free the memory allocated if the Color List
         if (layoutUM.umPalette != IntPtr.Zero)
@@ -358,9 +358,9 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_Projection_um pC = aProj.ToUMProj();
+        GM_Projection_um umProj = aProj.ToUMProj();
 
-        IntPtr handle = GM_DLLImports.GM_CreateCustomElevGridLayerEx(aDescription, ref pC, ref aGridLayout, aElevGrid, IntPtr.Zero);
+        IntPtr handle = GM_DLLImports.GM_CreateCustomElevGridLayerEx(aDescription, ref umProj, ref aGridLayout, aElevGrid, IntPtr.Zero);
 
         if (handle == IntPtr.Zero)
         {
@@ -377,11 +377,11 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_Projection_um pC = aProj.ToUMProj();
+        GM_Projection_um umProj = aProj.ToUMProj();
 
         GM_FoundFeatureResults_um resultUM = aResultList._results;
 
-        return new GM_Layer_t(GM_DLLImports.GM_CreateVectorLayerFromFindResults(aDescription, ref pC, ref resultUM), true);
+        return new GM_Layer_t(GM_DLLImports.GM_CreateVectorLayerFromFindResults(aDescription, ref umProj, ref resultUM), true);
     }
 
     /// <summary>
@@ -390,8 +390,6 @@ public class GM_Layer_t : IDisposable
     /// </summary>
     public static GM_Layer_t CombineTerrainLayers(GM_GridCombineSetup_t aSetup, object aReserved)
     {
-        GM_Layer_t ret = null;
-
         GM_Error_t32 err;
 
         IntPtr handle;
@@ -403,9 +401,7 @@ public class GM_Layer_t : IDisposable
             throw new GM_Exception(err);
         }
 
-        ret = new GM_Layer_t(handle, true);
-
-        return ret;
+        return new GM_Layer_t(handle, true);
     }
 
     /// <summary>
@@ -459,7 +455,7 @@ public class GM_Layer_t : IDisposable
 
     public GM_Error_t32 FlushCache()
     {
-        return (GM_Error_t32)GM_DLLImports.GM_FlushLayerCache(_handle);
+        return GM_DLLImports.GM_FlushLayerCache(_handle);
     }
 
     /// <summary>
@@ -491,23 +487,23 @@ public class GM_Layer_t : IDisposable
         // The native dialog takes a pointer to a list of layer handles plus a count. One
         // IntPtr-sized slot holding this handle is a list of length 1, which matches the count
         // passed on the next call.
-        IntPtr aLayerHandlePtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-        Marshal.StructureToPtr(_handle, aLayerHandlePtr, false);
+        IntPtr layerHandlePtr = Marshal.AllocCoTaskMem(IntPtr.Size);
+        Marshal.StructureToPtr(_handle, layerHandlePtr, false);
 
-        GM_Error_t32 err = GM_DLLImports.GM_ShowLayerOptionsDialog(aLayerHandlePtr, 1);
+        GM_Error_t32 err = GM_DLLImports.GM_ShowLayerOptionsDialog(layerHandlePtr, 1);
 
-        Marshal.FreeCoTaskMem(aLayerHandlePtr);
+        Marshal.FreeCoTaskMem(layerHandlePtr);
 
         return err;
     }
     public GM_Error_t32 SetLayerEnabled(bool aEnable)
     {
-        return (GM_Error_t32)GM_DLLImports.GM_SetLayerEnabled(_handle, Convert.ToByte(aEnable));
+        return GM_DLLImports.GM_SetLayerEnabled(_handle, Convert.ToByte(aEnable));
     }
 
     public GM_Error_t32 SetLayerDescription(string aDesc)
     {
-        return (GM_Error_t32)GM_DLLImports.GM_SetLayerDescription(_handle, aDesc);
+        return GM_DLLImports.GM_SetLayerDescription(_handle, aDesc);
     }
 
     public GM_Error_t32 AddPointToVectorLayer(GM_PointFeature_t aPoint, GM_AddFeatureFlags_t8 aFlags)
@@ -538,7 +534,7 @@ public class GM_Layer_t : IDisposable
     {
 
         GM_AreaFeature_um umArea = aArea.ToUMArea();
-        return GM_DLLImports.GM_AddAreaToVectorLayer(_handle, ref umArea, aFlags); ;
+        return GM_DLLImports.GM_AddAreaToVectorLayer(_handle, ref umArea, aFlags);
     }
 
     public GM_Error_t32 SetFeatureDescription(GM_FeatureClassType_t8 aFeatureClassType, UInt32 aFeatureIndex, string aDesc)
@@ -609,8 +605,8 @@ public class GM_Layer_t : IDisposable
 
         for (int i = 0; i < aAttrList.Length; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(attrList, i * Marshal.SizeOf(aAttrList[0]));
-            Marshal.StructureToPtr(aAttrList[i], thisLayerPtr, false);
+            IntPtr entryPtr = GM_Constants.PointerAdd(attrList, i * Marshal.SizeOf(aAttrList[0]));
+            Marshal.StructureToPtr(aAttrList[i], entryPtr, false);
         }
 
         GM_Error_t32 err = GM_DLLImports.GM_SetFeatureAttrList(_handle, aFeatureClassType, aFeatureIndex, attrList, Convert.ToUInt16(aAttrList.Length));
@@ -622,7 +618,7 @@ public class GM_Layer_t : IDisposable
 
     public GM_Error_t32 GetFeatureElevation(GM_FeatureClassType_t8 aFeatureClassType, uint aFeatureIndex, out float aElev)
     {
-        return (GM_Error_t32)GM_DLLImports.GM_GetFeatureElevation(_handle, aFeatureClassType, aFeatureIndex, out aElev);
+        return GM_DLLImports.GM_GetFeatureElevation(_handle, aFeatureClassType, aFeatureIndex, out aElev);
     }
 
     public GM_Error_t32 SetPointFeaturePosition(UInt32 aFeatureIndex, GM_Point_t aPosition, bool aPosInLayerCoords)
@@ -717,8 +713,8 @@ public class GM_Layer_t : IDisposable
         IntPtr points = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Point_t)) * aPointList.Length);
         for (int i = 0; i < aPointList.Length; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(typeof(GM_Point_t)));
-            Marshal.StructureToPtr(aPointList[i], thisLayerPtr, false);
+            IntPtr entryPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(typeof(GM_Point_t)));
+            Marshal.StructureToPtr(aPointList[i], entryPtr, false);
         }
 
         GM_Error_t32 err = GM_DLLImports.GM_SetLineFeaturePointListEx(_handle, aFeatureIndex, points, Convert.ToUInt32(aPointList.Length), Convert.ToByte(aPosInLayerCoords), IntPtr.Zero);
@@ -746,8 +742,8 @@ public class GM_Layer_t : IDisposable
         IntPtr points = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Point_t)) * aPointList.Length);
         for (int i = 0; i < aPointList.Length; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(typeof(GM_Point_t)));
-            Marshal.StructureToPtr(aPointList[i], thisLayerPtr, false);
+            IntPtr entryPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(typeof(GM_Point_t)));
+            Marshal.StructureToPtr(aPointList[i], entryPtr, false);
         }
 
         // Elevations are optional. When the list is null, a zero pointer tells the native call to
@@ -758,8 +754,8 @@ public class GM_Layer_t : IDisposable
             elevs = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * aPointList.Length);
             for (int i = 0; i < aPointList.Length; i++)
             {
-                IntPtr thisLayerPtr = GM_Constants.PointerAdd(elevs, i * Marshal.SizeOf(typeof(float)));
-                Marshal.StructureToPtr(aElevList[i], thisLayerPtr, false);
+                IntPtr entryPtr = GM_Constants.PointerAdd(elevs, i * Marshal.SizeOf(typeof(float)));
+                Marshal.StructureToPtr(aElevList[i], entryPtr, false);
             }
         }
 
@@ -785,8 +781,8 @@ public class GM_Layer_t : IDisposable
         IntPtr points = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Point_t)) * aPointList.Length);
         for (int i = 0; i < aPointList.Length; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(aPointList[0]));
-            Marshal.StructureToPtr(aPointList[i], thisLayerPtr, false);
+            IntPtr entryPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(aPointList[0]));
+            Marshal.StructureToPtr(aPointList[i], entryPtr, false);
         }
 
 
@@ -811,18 +807,18 @@ public class GM_Layer_t : IDisposable
         IntPtr points = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Point_t)) * aPointList.Length);
         for (int i = 0; i < aPointList.Length; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(aPointList[0]));
-            Marshal.StructureToPtr(aPointList[i], thisLayerPtr, false);
+            IntPtr entryPtr = GM_Constants.PointerAdd(points, i * Marshal.SizeOf(aPointList[0]));
+            Marshal.StructureToPtr(aPointList[i], entryPtr, false);
         }
 
         IntPtr elevs = IntPtr.Zero;
         if (aElevList != null)
         {
-            elevs = Marshal.AllocCoTaskMem(Marshal.SizeOf((float)0) * aPointList.Length);
+            elevs = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * aPointList.Length);
             for (int i = 0; i < aPointList.Length; i++)
             {
-                IntPtr thisLayerPtr = GM_Constants.PointerAdd(elevs, i * Marshal.SizeOf(typeof(float)));
-                Marshal.StructureToPtr(aElevList[i], thisLayerPtr, false);
+                IntPtr entryPtr = GM_Constants.PointerAdd(elevs, i * Marshal.SizeOf(typeof(float)));
+                Marshal.StructureToPtr(aElevList[i], entryPtr, false);
             }
         }
 
@@ -863,9 +859,7 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_LineFeature_t line = new GM_LineFeature_t(lineFeaturePtr);
-
-        return line;
+        return new GM_LineFeature_t(lineFeaturePtr);
     }
 
 
@@ -883,9 +877,7 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_LineFeature_t line = new GM_LineFeature_t(lineFeaturePtr);
-
-        return line;
+        return new GM_LineFeature_t(lineFeaturePtr);
     }
 
     public GM_PointFeature_t GetPointFeature(uint aIndex)
@@ -903,9 +895,7 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_PointFeature_t point = new GM_PointFeature_t(pointFeaturePtr);
-
-        return point;
+        return new GM_PointFeature_t(pointFeaturePtr);
     }
 
     public GM_PointFeature_t GetPointFeatureEx(uint aIndex, GM_GetFeatureFlags_t32 aFlags, object aReserved)
@@ -922,9 +912,7 @@ public class GM_Layer_t : IDisposable
             return null;
         }
 
-        GM_PointFeature_t point = new GM_PointFeature_t(pointFeaturePtr);
-
-        return point;
+        return new GM_PointFeature_t(pointFeaturePtr);
     }
 
     public GM_Error_t32 GetLidarPoint(UInt64 aPointIndex, out GM_LidarPoint_t aLidarPoint, GM_GetFeatureFlags_t32 aFlags, object aReserved)
@@ -954,7 +942,7 @@ public class GM_Layer_t : IDisposable
 
     public GM_Error_t32 SetCodePage(int aCodePage)
     {
-        return (GM_Error_t32)GM_DLLImports.GM_SetLayerCodePage(_handle, aCodePage);
+        return GM_DLLImports.GM_SetLayerCodePage(_handle, aCodePage);
     }
 
     public GM_Error_t32 SetLayerElevationAttribute(string aAttrName, uint aReserved)
@@ -994,27 +982,27 @@ public class GM_Layer_t : IDisposable
 
     public GM_Error_t32 SetLayerPalette(GM_PaletteEntry_t[] aNewPalette, object aReserved)
     {
-        IntPtr aNewPalettePtr = IntPtr.Zero;
+        IntPtr newPalettePtr = IntPtr.Zero;
 
-        UInt32 aNumEntries = 0;
+        UInt32 numEntries = 0;
         if (aNewPalette != null)
         {
-            aNumEntries = Convert.ToUInt32(aNewPalette.Length);
+            numEntries = Convert.ToUInt32(aNewPalette.Length);
 
-            aNewPalettePtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_PaletteEntry_t)) * aNewPalette.Length);
+            newPalettePtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_PaletteEntry_t)) * aNewPalette.Length);
 
             for (int i = 0; i < aNewPalette.Length; i++)
             {
-                IntPtr thisLayerPtr = GM_Constants.PointerAdd(aNewPalettePtr, Marshal.SizeOf(typeof(GM_PaletteEntry_t)) * i);
-                Marshal.StructureToPtr(aNewPalette[i], thisLayerPtr, false);
+                IntPtr entryPtr = GM_Constants.PointerAdd(newPalettePtr, Marshal.SizeOf(typeof(GM_PaletteEntry_t)) * i);
+                Marshal.StructureToPtr(aNewPalette[i], entryPtr, false);
             }
         }
 
-        GM_Error_t32 err = GM_DLLImports.GM_SetLayerPalette(Handle, aNewPalettePtr, aNumEntries, IntPtr.Zero);
+        GM_Error_t32 err = GM_DLLImports.GM_SetLayerPalette(Handle, newPalettePtr, numEntries, IntPtr.Zero);
 
         if (aNewPalette != null)
         {
-            Marshal.FreeCoTaskMem(aNewPalettePtr);
+            Marshal.FreeCoTaskMem(newPalettePtr);
         }
 
         return err;
@@ -1043,19 +1031,19 @@ public class GM_Layer_t : IDisposable
         UInt32 layerWidth = layerInfo.mPixelWidth;
         // For example, a width of 1000 pixels needs 4000 bytes. Convert.ToInt32 throws if the
         // width exceeds int.MaxValue.
-        IntPtr aColorRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UInt32)) * Convert.ToInt32(layerWidth));
+        IntPtr colorRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UInt32)) * Convert.ToInt32(layerWidth));
 
         // The invalid colour is packed to ABGR so that pixels with no data come back as that
         // value.
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelColorRow(Handle, aRow, aColorRowPtr, GM_Utility.ColorToAbgr(aInvalidVal, true));
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelColorRow(Handle, aRow, colorRowPtr, GM_Utility.ColorToAbgr(aInvalidVal, true));
 
         aColorRow = new Color[layerWidth];
         for (int i = 0; i < layerWidth; i++)
         {
-            aColorRow[i] = GM_Utility.AbgrToColor(Marshal.ReadInt32(aColorRowPtr, i * Marshal.SizeOf(typeof(UInt32))));
+            aColorRow[i] = GM_Utility.AbgrToColor(Marshal.ReadInt32(colorRowPtr, i * Marshal.SizeOf(typeof(UInt32))));
         }
 
-        Marshal.FreeCoTaskMem(aColorRowPtr);
+        Marshal.FreeCoTaskMem(colorRowPtr);
 
         return err;
     }
@@ -1076,21 +1064,21 @@ public class GM_Layer_t : IDisposable
     /// </summary>
     public GM_Error_t32 GetPixelBandValue(int aRow, int aCol, int aBand, out int aVal)
     {
-        IntPtr aValPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aBand));
+        IntPtr valPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aBand));
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelBandValue(Handle, aRow, aCol, aBand, aValPtr);
-        aVal = Marshal.ReadInt32(aValPtr);
-        Marshal.FreeCoTaskMem(aValPtr);
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelBandValue(Handle, aRow, aCol, aBand, valPtr);
+        aVal = Marshal.ReadInt32(valPtr);
+        Marshal.FreeCoTaskMem(valPtr);
         return err;
     }
 
     public GM_Error_t32 GetPixelElevation(int aRow, int aCol, out float aElev)
     {
-        IntPtr aElevPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)));
+        IntPtr elevPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)));
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevation(Handle, aRow, aCol, aElevPtr);
-        aElev = (float)(Marshal.PtrToStructure(aElevPtr, typeof(float)));
-        Marshal.FreeCoTaskMem(aElevPtr);
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevation(Handle, aRow, aCol, elevPtr);
+        aElev = (float)(Marshal.PtrToStructure(elevPtr, typeof(float)));
+        Marshal.FreeCoTaskMem(elevPtr);
         return err;
     }
 
@@ -1110,37 +1098,37 @@ public class GM_Layer_t : IDisposable
 
         // Start memory allocation and grab the elevation values
         uint layerWidth = layerInfo.mPixelWidth;
-        IntPtr aElevRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * Convert.ToInt32(layerWidth));
+        IntPtr elevRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * Convert.ToInt32(layerWidth));
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevationRow(Handle, aRow, aElevRowPtr, aInvalidVal);
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevationRow(Handle, aRow, elevRowPtr, aInvalidVal);
 
         aElevRow = new float[layerWidth];
         for (int i = 0; i < layerWidth; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(aElevRowPtr, i * Marshal.SizeOf(typeof(float)));
-            aElevRow[i] = (float)(Marshal.PtrToStructure(thisLayerPtr, typeof(float)));
+            IntPtr entryPtr = GM_Constants.PointerAdd(elevRowPtr, i * Marshal.SizeOf(typeof(float)));
+            aElevRow[i] = (float)(Marshal.PtrToStructure(entryPtr, typeof(float)));
         }
 
-        Marshal.FreeCoTaskMem(aElevRowPtr);
+        Marshal.FreeCoTaskMem(elevRowPtr);
 
         return err;
     }
 
     /// <summary>
-    /// The returned list is read from native memory and not freed here. aCount entries are copied,
+    /// The returned list is read from native memory and not freed here. count entries are copied,
     /// each spaced by the size of the unmanaged struct.
     /// </summary>
     public static GM_OnlineSourceInfo_t[] GetAvailableOnlineSourceList()
     {
-        uint aCount;
-        IntPtr infoListPtr = GM_DLLImports.GM_GetAvailableOnlineSourceList(out aCount);
+        uint count;
+        IntPtr infoListPtr = GM_DLLImports.GM_GetAvailableOnlineSourceList(out count);
 
-        GM_OnlineSourceInfo_t[] infoList = new GM_OnlineSourceInfo_t[aCount];
-        for (int i = 0; i < aCount; i++)
+        GM_OnlineSourceInfo_t[] infoList = new GM_OnlineSourceInfo_t[count];
+        for (int i = 0; i < count; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(infoListPtr, i * Marshal.SizeOf(typeof(GM_OnlineSourceInfo_um)));
+            IntPtr entryPtr = GM_Constants.PointerAdd(infoListPtr, i * Marshal.SizeOf(typeof(GM_OnlineSourceInfo_um)));
 
-            infoList[i] = new GM_OnlineSourceInfo_t((GM_OnlineSourceInfo_um)Marshal.PtrToStructure(thisLayerPtr, typeof(GM_OnlineSourceInfo_um)));
+            infoList[i] = new GM_OnlineSourceInfo_t((GM_OnlineSourceInfo_um)Marshal.PtrToStructure(entryPtr, typeof(GM_OnlineSourceInfo_um)));
         }
 
         return infoList;
@@ -1163,33 +1151,33 @@ public class GM_Layer_t : IDisposable
             return GM_Error_t32.Error_InvalidParam;
         }
 
-        IntPtr worldNewPtr = IntPtr.Zero;
+        IntPtr worldBoundsPtr = IntPtr.Zero;
         if (aWorldBounds != null)
         {
-            GM_Rectangle_um aWorldBoundsUM = aWorldBounds.ToUMRectangle();
-            worldNewPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aWorldBoundsUM));
-            Marshal.StructureToPtr(aWorldBoundsUM, worldNewPtr, false);
+            GM_Rectangle_um worldBoundsUM = aWorldBounds.ToUMRectangle();
+            worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(worldBoundsUM));
+            Marshal.StructureToPtr(worldBoundsUM, worldBoundsPtr, false);
         }
 
-        IntPtr pixelNewPtr = IntPtr.Zero;
+        IntPtr pixelRectPtr = IntPtr.Zero;
         if (aPixelRect != null)
         {
-            GM_PixelRect_um aPixelRectUM = new GM_PixelRect_t { mLeft = (int)aPixelRect.mMinX, mRight = (int)aPixelRect.mMaxX, mTop = (int)aPixelRect.mMinY, mBottom = (int)aPixelRect.mMaxY }.ToUMPixelRect();
-            pixelNewPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aPixelRectUM));
-            Marshal.StructureToPtr(aPixelRectUM, pixelNewPtr, false);
+            GM_PixelRect_um pixelRectUM = new GM_PixelRect_t { mLeft = (int)aPixelRect.mMinX, mRight = (int)aPixelRect.mMaxX, mTop = (int)aPixelRect.mMinY, mBottom = (int)aPixelRect.mMaxY }.ToUMPixelRect();
+            pixelRectPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(pixelRectUM));
+            Marshal.StructureToPtr(pixelRectUM, pixelRectPtr, false);
         }
 
-        byte aForExportUM = Convert.ToByte(aForExport);
+        byte forExportUM = Convert.ToByte(aForExport);
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetOnlineLayerZoomScale(aLayer.Handle, worldNewPtr, pixelNewPtr, aForExportUM, aExtraOpts, out aZoomScale, aReserved);
+        GM_Error_t32 err = GM_DLLImports.GM_GetOnlineLayerZoomScale(aLayer.Handle, worldBoundsPtr, pixelRectPtr, forExportUM, aExtraOpts, out aZoomScale, aReserved);
 
         if (aWorldBounds != null)
         {
-            Marshal.FreeCoTaskMem(worldNewPtr);
+            Marshal.FreeCoTaskMem(worldBoundsPtr);
         }
         if (aPixelRect != null)
         {
-            Marshal.FreeCoTaskMem(pixelNewPtr);
+            Marshal.FreeCoTaskMem(pixelRectPtr);
         }
 
         return err;
@@ -1224,17 +1212,17 @@ public class GM_Layer_t : IDisposable
 
         // Start memory allocation and grab the color
         UInt32 layerWidth = layerInfo.mPixelWidth;
-        IntPtr aColorRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UInt32)) * Convert.ToInt32(layerWidth));
+        IntPtr colorRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UInt32)) * Convert.ToInt32(layerWidth));
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelColorRow(aLayer.Handle, aRow, aColorRowPtr, GM_Utility.ColorToAbgr(aInvalidVal, true));
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelColorRow(aLayer.Handle, aRow, colorRowPtr, GM_Utility.ColorToAbgr(aInvalidVal, true));
 
         aColorRow = new Color[layerWidth];
         for (int i = 0; i < layerWidth; i++)
         {
-            aColorRow[i] = GM_Utility.AbgrToColor(Marshal.ReadInt32(aColorRowPtr, i * Marshal.SizeOf(typeof(UInt32))));
+            aColorRow[i] = GM_Utility.AbgrToColor(Marshal.ReadInt32(colorRowPtr, i * Marshal.SizeOf(typeof(UInt32))));
         }
 
-        Marshal.FreeCoTaskMem(aColorRowPtr);
+        Marshal.FreeCoTaskMem(colorRowPtr);
 
         return err;
     }
@@ -1290,11 +1278,11 @@ public class GM_Layer_t : IDisposable
             return GM_Error_t32.Error_InvalidParam;
         }
 
-        IntPtr aValPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aBand));
+        IntPtr valPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aBand));
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelBandValue(aLayer.Handle, aRow, aCol, aBand, aValPtr);
-        aVal = Marshal.ReadInt32(aValPtr);
-        Marshal.FreeCoTaskMem(aValPtr);
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelBandValue(aLayer.Handle, aRow, aCol, aBand, valPtr);
+        aVal = Marshal.ReadInt32(valPtr);
+        Marshal.FreeCoTaskMem(valPtr);
         return err;
     }
 
@@ -1306,12 +1294,12 @@ public class GM_Layer_t : IDisposable
             return GM_Error_t32.Error_InvalidParam;
         }
 
-        IntPtr aElevPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)));
+        IntPtr elevPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)));
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevation(aLayer.Handle, aRow, aCol, aElevPtr);
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevation(aLayer.Handle, aRow, aCol, elevPtr);
 
-        aElev = (float)(Marshal.PtrToStructure(aElevPtr, typeof(float)));
-        Marshal.FreeCoTaskMem(aElevPtr);
+        aElev = (float)(Marshal.PtrToStructure(elevPtr, typeof(float)));
+        Marshal.FreeCoTaskMem(elevPtr);
         return err;
     }
 
@@ -1333,18 +1321,18 @@ public class GM_Layer_t : IDisposable
 
         // Start memory allocation and grab the elevation values
         uint layerWidth = layerInfo.mPixelWidth;
-        IntPtr aElevRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * Convert.ToInt32(layerWidth));
+        IntPtr elevRowPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(float)) * Convert.ToInt32(layerWidth));
 
-        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevationRow(aLayer.Handle, aRow, aElevRowPtr, aInvalidVal);
+        GM_Error_t32 err = GM_DLLImports.GM_GetPixelElevationRow(aLayer.Handle, aRow, elevRowPtr, aInvalidVal);
 
         aElevRow = new float[layerWidth];
         for (int i = 0; i < layerWidth; i++)
         {
-            IntPtr thisLayerPtr = GM_Constants.PointerAdd(aElevRowPtr, i * Marshal.SizeOf(typeof(float)));
-            aElevRow[i] = (float)(Marshal.PtrToStructure(thisLayerPtr, typeof(float)));
+            IntPtr entryPtr = GM_Constants.PointerAdd(elevRowPtr, i * Marshal.SizeOf(typeof(float)));
+            aElevRow[i] = (float)(Marshal.PtrToStructure(entryPtr, typeof(float)));
         }
 
-        Marshal.FreeCoTaskMem(aElevRowPtr);
+        Marshal.FreeCoTaskMem(elevRowPtr);
 
         return err;
     }

@@ -59,7 +59,7 @@ namespace GlobalMapper.Types
 			{
 				uint i;
 				IntPtr attrOffset;
-				mAttrList = new GM_AttrValue_t[(int)umInfo.umAttrListSize];
+				mAttrList = new GM_AttrValue_t[umInfo.umAttrListSize];
 				for (i = 0; i < umInfo.umAttrListSize; i++)
 				{
 					// Each native attribute is a pair of string pointers, name then value. On

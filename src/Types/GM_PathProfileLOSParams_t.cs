@@ -96,7 +96,7 @@ namespace GlobalMapper.Types
 			}
 			if (umParams.umElevList != IntPtr.Zero)
 			{
-				mElevList = new float[(int)mListSize];
+				mElevList = new float[mListSize];
 				for (int i = 0; i < mListSize; i++)
 				{
 					IntPtr ptr = GM_Constants.PointerAdd(umParams.umElevList, i * Marshal.SizeOf(typeof(float)));
@@ -189,7 +189,7 @@ namespace GlobalMapper.Types
 			else
 			{
                 // The array length comes from the managed mListSize, not from umParams.umListSize.
-                mElevList = new float[(int) mListSize];
+                mElevList = new float[mListSize];
 				for (int i = 0; i < mListSize; i++)
 				{
 					IntPtr ptr = GM_Constants.PointerAdd(umParams.umElevList, i * Marshal.SizeOf(typeof(float)));

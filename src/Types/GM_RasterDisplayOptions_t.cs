@@ -138,7 +138,7 @@ namespace GlobalMapper.Types
 			{
 				// The array length comes from the native size field. Each entry is a 4-byte ABGR
 				// value.
-				mTransparentColorList = new Color[(int)umOpts.umTransparentColorListSize];
+				mTransparentColorList = new Color[umOpts.umTransparentColorListSize];
 				for (int i = 0; i < umOpts.umTransparentColorListSize; i++)
 				{
 					int color = Marshal.ReadInt32(umOpts.umTransparentColorList, i * Marshal.SizeOf(typeof(uint)));

@@ -24,20 +24,20 @@ namespace GlobalMapper.Types
 		{
 			GM_LayerList_t layerList = null;
 			IntPtr LayerListPtr;
-			uint num;
-			LayerListPtr = GM_DLLImports.GM_GetLoadedLayerList(out num);
-			if (num != 0)
+			uint layerCount;
+			LayerListPtr = GM_DLLImports.GM_GetLoadedLayerList(out layerCount);
+			if (layerCount != 0)
 			{
 				layerList = new GM_LayerList_t(8);
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < layerCount; i++)
 			{
 				// The native result is an array of pointer-sized handles; each slot is read at
 				// offset i * IntPtr.Size, e.g. slot 3 on a 64-bit process sits 24 bytes in.
-				IntPtr aLayerPtr = GM_Constants.PointerAdd(LayerListPtr, i * IntPtr.Size);
+				IntPtr layerPtr = GM_Constants.PointerAdd(LayerListPtr, i * IntPtr.Size);
 				// Layers are wrapped with true, the same flag LoadLayerList passes for
 				// engine-owned handles.
-				layerList.Add(new GM_Layer_t((IntPtr)Marshal.PtrToStructure(aLayerPtr, typeof(IntPtr)), true));
+				layerList.Add(new GM_Layer_t((IntPtr)Marshal.PtrToStructure(layerPtr, typeof(IntPtr)), true));
 			}
 			return layerList;
 		}
@@ -114,8 +114,8 @@ namespace GlobalMapper.Types
 			GM_LayerList_t LayerList = new GM_LayerList_t(Convert.ToInt32(NumLayers));
 			for (int i = 0; i < NumLayers; i++)
 			{
-				IntPtr aLayerPtr = (IntPtr)Marshal.PtrToStructure(GM_Constants.PointerAdd(umLayerList, i * IntPtr.Size), typeof(IntPtr));
-				LayerList.Add(new GM_Layer_t(aLayerPtr, true));
+				IntPtr layerPtr = (IntPtr)Marshal.PtrToStructure(GM_Constants.PointerAdd(umLayerList, i * IntPtr.Size), typeof(IntPtr));
+				LayerList.Add(new GM_Layer_t(layerPtr, true));
 			}
 			return LayerList;
 		}
@@ -140,19 +140,19 @@ namespace GlobalMapper.Types
 				return GM_Error_t32.Error_InvalidLayer;
 			}
 			GM_Error_t32 error = GM_Error_t32.Error_None;
-			IntPtr aLayerListPtr = IntPtr.Zero;
-			IntPtr aWorldBoundsPtr = IntPtr.Zero;
+			IntPtr layerListPtr = IntPtr.Zero;
+			IntPtr worldBoundsPtr = IntPtr.Zero;
 			try
 			{
-				aLayerListPtr = GetLayerListPtr();
+				layerListPtr = GetLayerListPtr();
 				// A null bounds rectangle is passed to the engine as a null pointer.
 				if (aWorldBounds != null)
 				{
 					GM_Rectangle_um umRect = aWorldBounds.ToUMRectangle();
-					aWorldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-					Marshal.StructureToPtr(umRect, aWorldBoundsPtr, false);
+					worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+					Marshal.StructureToPtr(umRect, worldBoundsPtr, false);
 				}
-				error = GM_DLLImports.GM_DrawLayerList(aDC, aLayerListPtr, Count, aDrawFlags, aWorldBoundsPtr, aLeftPixel, aTopPixel, aPixelWidth, aPixelHeight);
+				error = GM_DLLImports.GM_DrawLayerList(aDC, layerListPtr, Count, aDrawFlags, worldBoundsPtr, aLeftPixel, aTopPixel, aPixelWidth, aPixelHeight);
 			}
 			catch
 			{
@@ -160,13 +160,13 @@ namespace GlobalMapper.Types
 			}
 			finally
 			{
-				if (aLayerListPtr != IntPtr.Zero)
+				if (layerListPtr != IntPtr.Zero)
 				{
-					Marshal.FreeCoTaskMem(aLayerListPtr);
+					Marshal.FreeCoTaskMem(layerListPtr);
 				}
-				if (aWorldBoundsPtr != IntPtr.Zero)
+				if (worldBoundsPtr != IntPtr.Zero)
 				{
-					Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+					Marshal.FreeCoTaskMem(worldBoundsPtr);
 				}
 			}
 			return error;
@@ -179,19 +179,19 @@ namespace GlobalMapper.Types
 			}
 			// Unlike Draw, nothing here is guarded by try/finally, so an exception between
 			// allocation and the frees leaks the handle array and bounds block.
-			IntPtr aLayerlistPtr = GetLayerListPtr();
-			IntPtr aWorldBoundsPtr = IntPtr.Zero;
+			IntPtr layerListPtr = GetLayerListPtr();
+			IntPtr worldBoundsPtr = IntPtr.Zero;
 			if (aWorldBounds != null)
 			{
 				GM_Rectangle_um umRect = aWorldBounds.ToUMRectangle();
-				aWorldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-				Marshal.StructureToPtr(umRect, aWorldBoundsPtr, false);
+				worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+				Marshal.StructureToPtr(umRect, worldBoundsPtr, false);
 			}
-			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerListToMemory(aLayerlistPtr, Convert.ToUInt32(Count), aDrawFlags, aWorldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, aDataBuf, aRowWidthBytes);
-			Marshal.FreeCoTaskMem(aLayerlistPtr);
+			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerListToMemory(layerListPtr, Convert.ToUInt32(Count), aDrawFlags, worldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, aDataBuf, aRowWidthBytes);
+			Marshal.FreeCoTaskMem(layerListPtr);
 			if (aWorldBounds != null)
 			{
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 			}
 			return result;
 		}
@@ -199,45 +199,45 @@ namespace GlobalMapper.Types
 		{
 			// A null list is sent as a null pointer with a count of zero; the frees below are
 			// gated on the same null checks so IntPtr.Zero is never freed.
-			IntPtr aLayerlistPtr = IntPtr.Zero;
+			IntPtr layerListPtr = IntPtr.Zero;
 			uint NumLayers = 0u;
 			if (aLayerList != null)
 			{
 				NumLayers = Convert.ToUInt32(aLayerList.Count);
-				aLayerlistPtr = aLayerList.GetLayerListPtr();
+				layerListPtr = aLayerList.GetLayerListPtr();
 			}
-			IntPtr aWorldBoundsPtr = IntPtr.Zero;
+			IntPtr worldBoundsPtr = IntPtr.Zero;
 			if (aWorldBounds != null)
 			{
 				GM_Rectangle_um umRect = aWorldBounds.ToUMRectangle();
-				aWorldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-				Marshal.StructureToPtr(umRect, aWorldBoundsPtr, false);
+				worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+				Marshal.StructureToPtr(umRect, worldBoundsPtr, false);
 			}
-			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerListToMemory(aLayerlistPtr, NumLayers, aDrawFlags, aWorldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, aDataBuf, aRowWidthBytes);
+			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerListToMemory(layerListPtr, NumLayers, aDrawFlags, worldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, aDataBuf, aRowWidthBytes);
 			if (aLayerList != null)
 			{
-				Marshal.FreeCoTaskMem(aLayerlistPtr);
+				Marshal.FreeCoTaskMem(layerListPtr);
 			}
 			if (aWorldBounds != null)
 			{
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 			}
 			return result;
 		}
 		public MemoryStream DrawToMemory(GM_DrawFlags_t32 aDrawFlags, GM_Rectangle_t aWorldBounds, GM_ColorFormat_t32 aColorFormat, int aPixelWidth, int aPixelHeight, out byte[] aDataBuf, int aRowWidthBytes)
 		{
-			IntPtr aLayerlistPtr = IntPtr.Zero;
+			IntPtr layerListPtr = IntPtr.Zero;
 			if (Count == 0)
 			{
 				throw new GM_Exception(GM_Error_t32.Error_InvalidLayer);
 			}
-			aLayerlistPtr = GetLayerListPtr();
-			IntPtr aWorldBoundsPtr = IntPtr.Zero;
+			layerListPtr = GetLayerListPtr();
+			IntPtr worldBoundsPtr = IntPtr.Zero;
 			if (aWorldBounds != null)
 			{
 				GM_Rectangle_um umRect = aWorldBounds.ToUMRectangle();
-				aWorldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-				Marshal.StructureToPtr(umRect, aWorldBoundsPtr, false);
+				worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+				Marshal.StructureToPtr(umRect, worldBoundsPtr, false);
 			}
 			int bytesPerPixel;
 			switch (aColorFormat)
@@ -254,8 +254,8 @@ namespace GlobalMapper.Types
 				bytesPerPixel = 4;
 				break;
 			default:
-				Marshal.FreeCoTaskMem(aLayerlistPtr);
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(layerListPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 				throw new GM_Exception(GM_Error_t32.Error_InvalidParam);
 			}
 			// The buffer is sized from whichever row length is larger, the packed row or the
@@ -272,21 +272,21 @@ namespace GlobalMapper.Types
 			}
 			// The engine draws into a temporary unmanaged block that is copied into a new managed
 			// array, so the returned stream and aDataBuf share the same bytes.
-			IntPtr aBufferPtr = Marshal.AllocCoTaskMem(bufferSize);
-			GM_Error_t32 error = GM_DLLImports.GM_DrawLayerListToMemory(aLayerlistPtr, Convert.ToUInt32(Count), aDrawFlags, aWorldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, aBufferPtr, aRowWidthBytes);
+			IntPtr bufferPtr = Marshal.AllocCoTaskMem(bufferSize);
+			GM_Error_t32 error = GM_DLLImports.GM_DrawLayerListToMemory(layerListPtr, Convert.ToUInt32(Count), aDrawFlags, worldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, bufferPtr, aRowWidthBytes);
 			aDataBuf = new byte[bufferSize];
-			Marshal.Copy(aBufferPtr, aDataBuf, 0, bufferSize);
+			Marshal.Copy(bufferPtr, aDataBuf, 0, bufferSize);
 			MemoryStream result = new MemoryStream(aDataBuf);
-			Marshal.FreeCoTaskMem(aBufferPtr);
-			aBufferPtr = IntPtr.Zero;
-			Marshal.FreeCoTaskMem(aLayerlistPtr);
+			Marshal.FreeCoTaskMem(bufferPtr);
+			bufferPtr = IntPtr.Zero;
+			Marshal.FreeCoTaskMem(layerListPtr);
 			if (aWorldBounds != null)
 			{
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 			}
 			// The error is checked only after every unmanaged block is freed, so a failed draw
 			// throws without leaking; aDataBuf is still assigned by then.
-			if (error != 0)
+			if (error != GM_Error_t32.Error_None)
 			{
 				throw new GM_Exception(error);
 			}
@@ -294,19 +294,19 @@ namespace GlobalMapper.Types
 		}
 		public static MemoryStream DrawLayerListToMemory(GM_LayerList_t aLayerList, GM_DrawFlags_t32 aDrawFlags, GM_Rectangle_t aWorldBounds, GM_ColorFormat_t32 aColorFormat, int aPixelWidth, int aPixelHeight, out byte[] aDataBuf, int aRowWidthBytes)
 		{
-			IntPtr aLayerlistPtr = IntPtr.Zero;
+			IntPtr layerListPtr = IntPtr.Zero;
 			uint NumLayers = 0u;
 			if (aLayerList != null)
 			{
 				NumLayers = Convert.ToUInt32(aLayerList.Count);
-				aLayerlistPtr = aLayerList.GetLayerListPtr();
+				layerListPtr = aLayerList.GetLayerListPtr();
 			}
-			IntPtr aWorldBoundsPtr = IntPtr.Zero;
+			IntPtr worldBoundsPtr = IntPtr.Zero;
 			if (aWorldBounds != null)
 			{
 				GM_Rectangle_um umRect = aWorldBounds.ToUMRectangle();
-				aWorldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-				Marshal.StructureToPtr(umRect, aWorldBoundsPtr, false);
+				worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+				Marshal.StructureToPtr(umRect, worldBoundsPtr, false);
 			}
 			int bytesPerPixel;
 			switch (aColorFormat)
@@ -323,8 +323,8 @@ namespace GlobalMapper.Types
 				bytesPerPixel = 4;
 				break;
 			default:
-				Marshal.FreeCoTaskMem(aLayerlistPtr);
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(layerListPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 				throw new GM_Exception(GM_Error_t32.Error_InvalidParam);
 			}
 			int bufferSize = bytesPerPixel * aPixelWidth;
@@ -336,22 +336,22 @@ namespace GlobalMapper.Types
 			{
 				bufferSize *= aPixelHeight;
 			}
-			IntPtr aBufferPtr = Marshal.AllocCoTaskMem(bufferSize);
-			GM_Error_t32 error = GM_DLLImports.GM_DrawLayerListToMemory(aLayerlistPtr, NumLayers, aDrawFlags, aWorldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, aBufferPtr, aRowWidthBytes);
+			IntPtr bufferPtr = Marshal.AllocCoTaskMem(bufferSize);
+			GM_Error_t32 error = GM_DLLImports.GM_DrawLayerListToMemory(layerListPtr, NumLayers, aDrawFlags, worldBoundsPtr, aColorFormat, aPixelWidth, aPixelHeight, bufferPtr, aRowWidthBytes);
 			aDataBuf = new byte[bufferSize];
-			Marshal.Copy(aBufferPtr, aDataBuf, 0, bufferSize);
+			Marshal.Copy(bufferPtr, aDataBuf, 0, bufferSize);
 			MemoryStream result = new MemoryStream(aDataBuf);
-			Marshal.FreeCoTaskMem(aBufferPtr);
-			aBufferPtr = IntPtr.Zero;
+			Marshal.FreeCoTaskMem(bufferPtr);
+			bufferPtr = IntPtr.Zero;
 			if (aLayerList != null)
 			{
-				Marshal.FreeCoTaskMem(aLayerlistPtr);
+				Marshal.FreeCoTaskMem(layerListPtr);
 			}
 			if (aWorldBounds != null)
 			{
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 			}
-			if (error != 0)
+			if (error != GM_Error_t32.Error_None)
 			{
 				throw new GM_Exception(error);
 			}
@@ -360,11 +360,11 @@ namespace GlobalMapper.Types
 		public GM_Error_t32 ShowOptionsDialog()
 		{
 			GM_Error_t32 error = GM_Error_t32.Error_None;
-			IntPtr aLayerListPtr = GetLayerListPtr();
+			IntPtr layerListPtr = GetLayerListPtr();
 			// Uses _count directly, which equals Count; an empty list passes a zero-length
 			// allocation to the dialog.
-			error = GM_DLLImports.GM_ShowLayerOptionsDialog(aLayerListPtr, _count);
-			Marshal.FreeCoTaskMem(aLayerListPtr);
+			error = GM_DLLImports.GM_ShowLayerOptionsDialog(layerListPtr, _count);
+			Marshal.FreeCoTaskMem(layerListPtr);
 			return error;
 		}
 		public GM_Error_t32 GetLocationElevation(double aXCoord, double aYCoord, out float aElev)
@@ -373,8 +373,8 @@ namespace GlobalMapper.Types
 		}
 		public static GM_Error_t32 DrawLayerList(IntPtr aDC, GM_LayerList_t aLayerList, GM_DrawFlags_t32 aDrawFlags, GM_Rectangle_t aWorldBounds, int aLeftPixel, int aTopPixel, int aPixelWidth, int aPixelHeight)
 		{
-			IntPtr aLayerListPtr = IntPtr.Zero;
-			int PackageCount = 0;
+			IntPtr layerListPtr = IntPtr.Zero;
+			int layerCount = 0;
 			if (aLayerList != null)
 			{
 				// A non-null but empty list is rejected, while a null list is forwarded to the
@@ -383,55 +383,55 @@ namespace GlobalMapper.Types
 				{
 					return GM_Error_t32.Error_InvalidLayer;
 				}
-				PackageCount = aLayerList.Count;
-				aLayerListPtr = aLayerList.GetLayerListPtr();
+				layerCount = aLayerList.Count;
+				layerListPtr = aLayerList.GetLayerListPtr();
 			}
-			IntPtr aWorldBoundsPtr = IntPtr.Zero;
+			IntPtr worldBoundsPtr = IntPtr.Zero;
 			if (aWorldBounds != null)
 			{
 				GM_Rectangle_um umRect = aWorldBounds.ToUMRectangle();
-				aWorldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-				Marshal.StructureToPtr(umRect, aWorldBoundsPtr, false);
+				worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+				Marshal.StructureToPtr(umRect, worldBoundsPtr, false);
 			}
-			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerList(aDC, aLayerListPtr, PackageCount, aDrawFlags, aWorldBoundsPtr, aLeftPixel, aTopPixel, aPixelWidth, aPixelHeight);
+			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerList(aDC, layerListPtr, layerCount, aDrawFlags, worldBoundsPtr, aLeftPixel, aTopPixel, aPixelWidth, aPixelHeight);
 			if (aLayerList != null)
 			{
-				Marshal.FreeCoTaskMem(aLayerListPtr);
+				Marshal.FreeCoTaskMem(layerListPtr);
 			}
 			if (aWorldBounds != null)
 			{
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 			}
 			return result;
 		}
 		public static GM_Error_t32 DrawLayerListEx(IntPtr aDC, GM_LayerList_t aLayerList, GM_DrawFlags_t32 aDrawFlags, GM_Rectangle_t aWorldBounds, int aLeftPixel, int aTopPixel, int aPixelWidth, int aPixelHeight, string aExtraOpts)
 		{
-			IntPtr aLayerListPtr = IntPtr.Zero;
-			int PackageCount = 0;
+			IntPtr layerListPtr = IntPtr.Zero;
+			int layerCount = 0;
 			if (aLayerList != null)
 			{
 				if (aLayerList.Count == 0)
 				{
 					return GM_Error_t32.Error_InvalidLayer;
 				}
-				PackageCount = aLayerList.Count;
-				aLayerListPtr = aLayerList.GetLayerListPtr();
+				layerCount = aLayerList.Count;
+				layerListPtr = aLayerList.GetLayerListPtr();
 			}
-			IntPtr aWorldBoundsPtr = IntPtr.Zero;
+			IntPtr worldBoundsPtr = IntPtr.Zero;
 			if (aWorldBounds != null)
 			{
 				GM_Rectangle_um umRect = aWorldBounds.ToUMRectangle();
-				aWorldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
-				Marshal.StructureToPtr(umRect, aWorldBoundsPtr, false);
+				worldBoundsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_Rectangle_um)));
+				Marshal.StructureToPtr(umRect, worldBoundsPtr, false);
 			}
-			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerListEx(aDC, aLayerListPtr, PackageCount, aDrawFlags, aWorldBoundsPtr, aLeftPixel, aTopPixel, aPixelWidth, aPixelHeight, aExtraOpts);
+			GM_Error_t32 result = GM_DLLImports.GM_DrawLayerListEx(aDC, layerListPtr, layerCount, aDrawFlags, worldBoundsPtr, aLeftPixel, aTopPixel, aPixelWidth, aPixelHeight, aExtraOpts);
 			if (aLayerList != null)
 			{
-				Marshal.FreeCoTaskMem(aLayerListPtr);
+				Marshal.FreeCoTaskMem(layerListPtr);
 			}
 			if (aWorldBounds != null)
 			{
-				Marshal.FreeCoTaskMem(aWorldBoundsPtr);
+				Marshal.FreeCoTaskMem(worldBoundsPtr);
 			}
 			return result;
 		}
@@ -516,7 +516,7 @@ namespace GlobalMapper.Types
 			for (int i = 0; i < Count; i++)
 			{
 				// A null aLayer throws here, and a null entry inside the list throws as well.
-				if (_layerlist[i].Handle == (IntPtr)aLayer.Handle)
+				if (_layerlist[i].Handle == aLayer.Handle)
 				{
 					result = i;
 					break;
@@ -597,8 +597,8 @@ namespace GlobalMapper.Types
 			IntPtr listPtr = Marshal.AllocCoTaskMem(IntPtr.Size * Count);
 			for (int i = 0; i < Count; i++)
 			{
-				IntPtr aPointer = GM_Constants.PointerAdd(listPtr, IntPtr.Size * i);
-				Marshal.StructureToPtr(_layerlist[i].Handle, aPointer, false);
+				IntPtr pointer = GM_Constants.PointerAdd(listPtr, IntPtr.Size * i);
+				Marshal.StructureToPtr(_layerlist[i].Handle, pointer, false);
 			}
 			return listPtr;
 		}
