@@ -278,31 +278,31 @@ namespace GlobalMapper
             /// </summary>
             public Boolean IsClassEnabled(GM_LidarClass_t8 aClass)
             {
-                IntPtr b = Marshal.AllocCoTaskMem(Marshal.SizeOf(mClassFilter));
-                Marshal.StructureToPtr(mClassFilter, b, false);
-                Boolean enabled = Convert.ToBoolean(GM_DLLImports.GM_LidarClassFilter_IsClassEnabled(b, aClass));
+                IntPtr classFilterPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(mClassFilter));
+                Marshal.StructureToPtr(mClassFilter, classFilterPtr, false);
+                Boolean enabled = Convert.ToBoolean(GM_DLLImports.GM_LidarClassFilter_IsClassEnabled(classFilterPtr, aClass));
                 if (enabled)
                 {
-                    mClassFilter = (GM_LidarClassFilter_t)Marshal.PtrToStructure(b, typeof(GM_LidarClassFilter_t));
+                    mClassFilter = (GM_LidarClassFilter_t)Marshal.PtrToStructure(classFilterPtr, typeof(GM_LidarClassFilter_t));
                 }
-                Marshal.FreeCoTaskMem(b);
+                Marshal.FreeCoTaskMem(classFilterPtr);
                 return enabled;
             }
 
             /// <summary>
             /// The native side updates a copy of the class filter. The managed copy is replaced
-            /// only when the call returns NoError, so a failure leaves mClassFilter unchanged.
+            /// only when the call returns Error_None, so a failure leaves mClassFilter unchanged.
             /// </summary>
             public GM_Error_t32 SetClassEnabled(GM_LidarClass_t8 aClass, Boolean aEnable)
             {
-                IntPtr b = Marshal.AllocCoTaskMem(Marshal.SizeOf(mClassFilter));
-                Marshal.StructureToPtr(mClassFilter, b, false);
-                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_SetClassEnabled(b, aClass, Convert.ToByte(aEnable));
+                IntPtr classFilterPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(mClassFilter));
+                Marshal.StructureToPtr(mClassFilter, classFilterPtr, false);
+                GM_Error_t32 err = GM_DLLImports.GM_LidarClassFilter_SetClassEnabled(classFilterPtr, aClass, Convert.ToByte(aEnable));
                 if (err == GM_Error_t32.Error_None)
                 {
-                    mClassFilter = (GM_LidarClassFilter_t)Marshal.PtrToStructure(b, typeof(GM_LidarClassFilter_t));
+                    mClassFilter = (GM_LidarClassFilter_t)Marshal.PtrToStructure(classFilterPtr, typeof(GM_LidarClassFilter_t));
                 }
-                Marshal.FreeCoTaskMem(b);
+                Marshal.FreeCoTaskMem(classFilterPtr);
                 return err;
             }
         }
@@ -464,13 +464,12 @@ namespace GlobalMapper
             /// </summary>
             public static GM_Error_t32 SetLidarClassFilter(GM_LidarClassFilter_t aClassFilter)
             {
-                IntPtr b = IntPtr.Zero;
                 GM_LidarClassFilter_um umClassFilter = aClassFilter.ToUMLidarClassFilter();
-                b = Marshal.AllocCoTaskMem(Marshal.SizeOf(umClassFilter));
-                Marshal.StructureToPtr(umClassFilter, b, false);
+                IntPtr classFilterPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(umClassFilter));
+                Marshal.StructureToPtr(umClassFilter, classFilterPtr, false);
 
-                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_SetLidarClassFilter(b);
-                Marshal.FreeCoTaskMem(b);
+                GM_Error_t32 err = GM_DLLImports.GM_SetLidarClassFilter(classFilterPtr);
+                Marshal.FreeCoTaskMem(classFilterPtr);
                 return err;
             }
 
@@ -478,14 +477,13 @@ namespace GlobalMapper
             /// <param name="aClassFilter">the class filter</param>
             public static GM_Error_t32 GetLidarClassFilter(GM_LidarClassFilter_t aClassFilter)
             {
-                IntPtr b = IntPtr.Zero;
                 GM_LidarClassFilter_um umClassFilter = aClassFilter.ToUMLidarClassFilter();
-                b = Marshal.AllocCoTaskMem(Marshal.SizeOf(umClassFilter));
-                Marshal.StructureToPtr(umClassFilter, b, false);
+                IntPtr classFilterPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(umClassFilter));
+                Marshal.StructureToPtr(umClassFilter, classFilterPtr, false);
 
-                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_GetLidarClassFilter(b);
-                Marshal.PtrToStructure(b, aClassFilter);
-                Marshal.FreeCoTaskMem(b);
+                GM_Error_t32 err = GM_DLLImports.GM_GetLidarClassFilter(classFilterPtr);
+                Marshal.PtrToStructure(classFilterPtr, aClassFilter);
+                Marshal.FreeCoTaskMem(classFilterPtr);
                 return err;
             }
 
@@ -497,23 +495,23 @@ namespace GlobalMapper
             public static GM_Error_t32 SetLidarClassInfo(GM_LidarClass_t8 aLidarClass,
                 GM_LidarClassInfo_t aClassInfo)
             {
-                IntPtr b = IntPtr.Zero;
+                IntPtr classInfoPtr = IntPtr.Zero;
                 // A null aClassInfo is passed as a null pointer. The doc comment above says this
                 // clears any earlier customisation.
                 if (aClassInfo != null)
                 {
                     GM_LidarClassInfo_um umClassInfo = aClassInfo.ToUMLidarClassInfo();
-                    b = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_LidarClassInfo_um)));
-                    Marshal.StructureToPtr(umClassInfo, b, false);
+                    classInfoPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_LidarClassInfo_um)));
+                    Marshal.StructureToPtr(umClassInfo, classInfoPtr, false);
                 }
 
-                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_SetLidarClassInfo(aLidarClass, b);
+                GM_Error_t32 err = GM_DLLImports.GM_SetLidarClassInfo(aLidarClass, classInfoPtr);
 
                 if (aClassInfo != null)
                 {
                     // The name's native copy goes with the block.
-                    Marshal.DestroyStructure(b, typeof(GM_LidarClassInfo_um));
-                    Marshal.FreeCoTaskMem(b);
+                    Marshal.DestroyStructure(classInfoPtr, typeof(GM_LidarClassInfo_um));
+                    Marshal.FreeCoTaskMem(classInfoPtr);
                 }
 
                 return err;
@@ -523,23 +521,23 @@ namespace GlobalMapper
             /// <param name="aLidarClass">the lidar class to get information for</param>
             /// <param name="aClassInfo">a pointer to an object that will receive the class information</param>
             /// <param name="aGetDefault">true to get the default class information, false for the current class information</param>
-            /// <returns>GM_Error_t32.NoError if the operation was successful</returns>
+            /// <returns>GM_Error_t32.Error_None if the operation was successful</returns>
             public static GM_Error_t32 GetLidarClassInfo(GM_LidarClass_t8 aLidarClass,
                 out GM_LidarClassInfo_t aClassInfo, Boolean aGetDefault)
             {
                 // The buffer is allocated before the call and freed whatever error the call
                 // returns; it is converted only when the call filled it.
-                IntPtr b = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_LidarClassInfo_um)));
-                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_GetLidarClassInfo(aLidarClass, b, Convert.ToByte(aGetDefault));
+                IntPtr classInfoPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_LidarClassInfo_um)));
+                GM_Error_t32 err = GM_DLLImports.GM_GetLidarClassInfo(aLidarClass, classInfoPtr, Convert.ToByte(aGetDefault));
                 aClassInfo = null;
-                if (b != IntPtr.Zero)
+                if (classInfoPtr != IntPtr.Zero)
                 {
                     if (err == GM_Error_t32.Error_None)
                     {
-                        GM_LidarClassInfo_um aBuff = (GM_LidarClassInfo_um)Marshal.PtrToStructure(b, typeof(GM_LidarClassInfo_um));
-                        aClassInfo = new GM_LidarClassInfo_t(aBuff);
+                        GM_LidarClassInfo_um umClassInfo = (GM_LidarClassInfo_um)Marshal.PtrToStructure(classInfoPtr, typeof(GM_LidarClassInfo_um));
+                        aClassInfo = new GM_LidarClassInfo_t(umClassInfo);
                     }
-                    Marshal.FreeCoTaskMem(b);
+                    Marshal.FreeCoTaskMem(classInfoPtr);
                 }
 
                 return err;
@@ -695,41 +693,38 @@ namespace GlobalMapper
             /// </summary>
             public static GM_Error_t32 LidarClassFilter_EnableGroups(GM_LidarClassFilter_t aClassFilter, GM_LidarClassGroup_t16 aGroupMask, Boolean aMatchAny)
             {
-                return (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_EnableGroups(aClassFilter, aGroupMask, aMatchAny);
+                return GM_DLLImports.GM_LidarClassFilter_EnableGroups(aClassFilter, aGroupMask, aMatchAny);
             }
 
             /// <summary>On return, all classes are disabled, or all are enabled, depending on aEnableAll.</summary>
             /// <param name="aClassFilter">the class filter to manipulate</param>
             /// <param name="aEnableAll">true to enable all classes by default, false to disable all classes by default</param>
-            /// <returns>GM_Error_t32.NoError if the operation was successful</returns>
+            /// <returns>GM_Error_t32.Error_None if the operation was successful</returns>
             public static GM_Error_t32 LidarClassFilter_Init(GM_LidarClassFilter_t aClassFilter, Boolean aEnableAll)
             {
-                return (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_Init(aClassFilter, aEnableAll);
+                return GM_DLLImports.GM_LidarClassFilter_Init(aClassFilter, aEnableAll);
             }
 
             public static Boolean LidarClassFilter_IsClassEnabled(GM_LidarClassFilter_t aClassFilter, GM_LidarClass_t8 aClass)
             {
-                IntPtr b = IntPtr.Zero;
-                // The native buffer is freed straight after the query, and nothing is copied back.
-                b = Marshal.AllocCoTaskMem(Marshal.SizeOf(aClassFilter));
-                Marshal.StructureToPtr(aClassFilter, b, false);
-                byte aRes = GM_DLLImports.GM_LidarClassFilter_IsClassEnabled(b, aClass);
-                Marshal.FreeCoTaskMem(b);
-                return Convert.ToBoolean(aRes);
+                                // The native buffer is freed straight after the query, and nothing is copied back.
+                IntPtr classFilterPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aClassFilter));
+                Marshal.StructureToPtr(aClassFilter, classFilterPtr, false);
+                byte enabled = GM_DLLImports.GM_LidarClassFilter_IsClassEnabled(classFilterPtr, aClass);
+                Marshal.FreeCoTaskMem(classFilterPtr);
+                return Convert.ToBoolean(enabled);
             }
             public static GM_Error_t32 LidarClassFilter_SetClassEnabled(GM_LidarClassFilter_t aClassFilter, GM_LidarClass_t8 aClass,
             Boolean aEnable)
             {
-                IntPtr b = IntPtr.Zero;
-                b = Marshal.AllocCoTaskMem(Marshal.SizeOf(aClassFilter));
-                Marshal.StructureToPtr(aClassFilter, b, false);
-                byte tEnable = Convert.ToByte(aEnable);
-                GM_Error_t32 err = (GM_Error_t32)GM_DLLImports.GM_LidarClassFilter_SetClassEnabled(b, aClass, tEnable);
+                IntPtr classFilterPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aClassFilter));
+                Marshal.StructureToPtr(aClassFilter, classFilterPtr, false);
+                GM_Error_t32 err = GM_DLLImports.GM_LidarClassFilter_SetClassEnabled(classFilterPtr, aClass, Convert.ToByte(aEnable));
                 if (err == GM_Error_t32.Error_None)
                 {
-                    Marshal.PtrToStructure(b, aClassFilter);
+                    Marshal.PtrToStructure(classFilterPtr, aClassFilter);
                 }
-                Marshal.FreeCoTaskMem(b);
+                Marshal.FreeCoTaskMem(classFilterPtr);
                 return err;
             }
 

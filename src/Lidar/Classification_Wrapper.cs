@@ -136,11 +136,10 @@ namespace GlobalMapper.Lidar
                 /// </summary>
                 internal IntPtr AllocStatsPtr(bool aWriteMembers)
                 {
-                        IntPtr aRetPtr;
                         // Size equals the sum of every field's marshaled size, with the arrays
                         // counted by their current lengths. It must cover everything the write
                         // branch below stores.
-                        int aStructSize = Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) +
+                        int structSize = Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) +
                                                         Marshal.SizeOf(typeof(GM_LidarAttrInfo_t)) * _AttrStats.Length +
                                                         Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) * _ClassStats.Length +
                                                         Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) * _ReturnStats.Length +
@@ -148,10 +147,10 @@ namespace GlobalMapper.Lidar
                                                         Marshal.SizeOf(mAvgIntensity) + Marshal.SizeOf(mStdDevIntensity);
                         // When aWriteMembers is false the block is left uninitialized and is only
                         // fit to be filled by the callee.
-                        aRetPtr = Marshal.AllocCoTaskMem(aStructSize);
+                        IntPtr statsPtr = Marshal.AllocCoTaskMem(structSize);
                         if (aWriteMembers)
                         {
-                                IntPtr curPtr = aRetPtr;
+                                IntPtr curPtr = statsPtr;
                                 // fDeleteOld is false because the target memory is fresh and holds
                                 // no structure to release first.
                                 Marshal.StructureToPtr(mAllPointsStats, curPtr, false);
@@ -179,7 +178,7 @@ namespace GlobalMapper.Lidar
                                 curPtr = GM_Constants.PointerAdd(curPtr, Marshal.SizeOf(mAvgIntensity));
                                 Marshal.StructureToPtr(mStdDevIntensity, curPtr, false);
                         }
-                        return aRetPtr;
+                        return statsPtr;
                 }
                 /// <summary>
                 /// Static sizing for a block the native side fills. The counts 6, 256 and 9 are
@@ -190,13 +189,13 @@ namespace GlobalMapper.Lidar
                 /// </summary>
                 internal static IntPtr AllocStatsPtr()
                 {
-                        int aSizeCheck = Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) +
+                        int structSize = Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) +
                                                         Marshal.SizeOf(typeof(GM_LidarAttrInfo_t)) * 6 +
                                                         Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) * 256 +
                                                         Marshal.SizeOf(typeof(GM_LidarReturnInfo_t)) * 9 +
                                                         Marshal.SizeOf(typeof(double)) + Marshal.SizeOf(typeof(double)) +
                                                         Marshal.SizeOf(typeof(UInt32)) + Marshal.SizeOf(typeof(UInt32));
-                        return Marshal.AllocCoTaskMem(aSizeCheck);
+                        return Marshal.AllocCoTaskMem(structSize);
                 }
         };
 
@@ -730,15 +729,11 @@ namespace GlobalMapper.Lidar
                 /// </summary>
                 public static GM_Error_t32 LidarClassifyBuildingVegFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyNonGroundSetup_t aSettings = default(GM_ClassifyNonGroundSetup_t), IntPtr aReserved = new IntPtr())
                 {
-                        IntPtr queryPtrArr = IntPtr.Zero;
-
                         if (aLidarQuery == null)
                                 return GM_Error_t32.Error_InvalidParam;
 
-                        queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
-                        // Offset 0 means the single slot is the start of the block.
-                        IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
-                        Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
+                        IntPtr queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
+                        Marshal.StructureToPtr(aLidarQuery.Handle, queryPtrArr, false);
                         GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyBuildingVegFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
                         Marshal.FreeCoTaskMem(queryPtrArr);
                         return err;
@@ -763,14 +758,11 @@ namespace GlobalMapper.Lidar
                 }
                 public static GM_Error_t32 LidarClassifyGraphFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyGraphSetup_t aSettings = default(GM_ClassifyGraphSetup_t), IntPtr aReserved = new IntPtr())
                 {
-                        IntPtr queryPtrArr = IntPtr.Zero;
-
                         if (aLidarQuery == null)
                                 return GM_Error_t32.Error_InvalidParam;
 
-                        queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
-                        IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
-                        Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
+                        IntPtr queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
+                        Marshal.StructureToPtr(aLidarQuery.Handle, queryPtrArr, false);
                         GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyGraphFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
                         Marshal.FreeCoTaskMem(queryPtrArr);
                         return err;
@@ -799,14 +791,11 @@ namespace GlobalMapper.Lidar
                 }
                 public static GM_Error_t32 LidarClassifyGroundFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyGroundSetup_t aSettings, IntPtr aReserved = new IntPtr())
                 {
-                        IntPtr queryPtrArr = IntPtr.Zero;
-
                         if (aLidarQuery == null)
                                 return GM_Error_t32.Error_InvalidParam;
 
-                        queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
-                        IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
-                        Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
+                        IntPtr queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
+                        Marshal.StructureToPtr(aLidarQuery.Handle, queryPtrArr, false);
                         GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyGroundFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
                         Marshal.FreeCoTaskMem(queryPtrArr);
                         return err;
@@ -835,14 +824,11 @@ namespace GlobalMapper.Lidar
                 }
                 public static GM_Error_t32 LidarClassifyNoiseFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyNoiseSetup_t aSettings = default(GM_ClassifyNoiseSetup_t), IntPtr aReserved = new IntPtr())
                 {
-                        IntPtr queryPtrArr = IntPtr.Zero;
-
                         if (aLidarQuery == null)
                                 return GM_Error_t32.Error_InvalidParam;
 
-                        queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
-                        IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
-                        Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
+                        IntPtr queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
+                        Marshal.StructureToPtr(aLidarQuery.Handle, queryPtrArr, false);
                         GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyNoiseFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
                         Marshal.FreeCoTaskMem(queryPtrArr);
                         return err;
@@ -870,14 +856,11 @@ namespace GlobalMapper.Lidar
                 }
                 public static GM_Error_t32 LidarClassifyPolePowerFromQuery(GM_LidarQuery_t aLidarQuery, GM_ClassifyPolePowerSetup_t aSettings = default(GM_ClassifyPolePowerSetup_t), IntPtr aReserved = new IntPtr())
                 {
-                        IntPtr queryPtrArr = IntPtr.Zero;
-
                         if (aLidarQuery == null)
                                 return GM_Error_t32.Error_InvalidParam;
 
-                        queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
-                        IntPtr curLayerPtr = GM_Constants.PointerAdd(queryPtrArr, 0);
-                        Marshal.StructureToPtr(aLidarQuery.Handle, curLayerPtr, false);
+                        IntPtr queryPtrArr = Marshal.AllocCoTaskMem(IntPtr.Size);
+                        Marshal.StructureToPtr(aLidarQuery.Handle, queryPtrArr, false);
                         GM_Error_t32 err = GM_DLLImports.GM_LidarClassifyPolePowerFromQuery(queryPtrArr, ref aSettings, IntPtr.Zero);
                         Marshal.FreeCoTaskMem(queryPtrArr);
                         return err;

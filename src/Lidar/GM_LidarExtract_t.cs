@@ -43,7 +43,7 @@ namespace GlobalMapper.Lidar
             }
             // At least one feature type must be requested; this check runs after the handle array
             // is filled, so that array is freed before the method returns early here.
-            if (aExtractOpts.mTypes == 0) {
+            if (aExtractOpts.mTypes == GM_LidarExtractType_t32.LidarExtract_None) {
                 Marshal.FreeCoTaskMem(layerListIntPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
@@ -71,19 +71,17 @@ namespace GlobalMapper.Lidar
         {
             // The feature type check runs first, so an empty type mask is reported as an invalid
             // parameter even when the query is null.
-            if (aExtractOpts.mTypes == 0) {
+            if (aExtractOpts.mTypes == GM_LidarExtractType_t32.LidarExtract_None) {
                 return GM_Error_t32.Error_InvalidParam;
             }
-            IntPtr queryIntPtr = IntPtr.Zero;
             if (aLidarQuery == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
 
             // The query handle is handed over as a one-element pointer array, the same form the
             // layer list variant uses.
-            queryIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            IntPtr curIntPtr = GM_Constants.PointerAdd(queryIntPtr,0);
-            Marshal.StructureToPtr(aLidarQuery.Handle,curIntPtr,false);
+            IntPtr queryIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
+            Marshal.StructureToPtr(aLidarQuery.Handle,queryIntPtr,false);
 
             IntPtr[] outputLayers = new IntPtr[(int)GM_LidarExtractLayer_t32.LidarExtract_NumLayers];
             GM_Error_t32 retVal = GM_DLLImports.GM_LidarExtractFeaturesFromQuery(queryIntPtr,ref aExtractOpts,outputLayers,IntPtr.Zero);

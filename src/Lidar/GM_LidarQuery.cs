@@ -27,7 +27,7 @@ namespace GlobalMapper.Lidar
             if (umQueryInfo.umLayerCount > 0) {
                 mLayerList = new GM_LayerList_t(Convert.ToInt32(umQueryInfo.umLayerCount));
             }
-            for (int i=0;i<(int)umQueryInfo.umLayerCount;++i) {
+            for (int i=0;i<umQueryInfo.umLayerCount;++i) {
                 // Each handle is read from the native pointer array at offset i * IntPtr.Size; the
                 // second argument to the layer constructor is true.
                 mLayerList.Add(new GM_Layer_t(Marshal.ReadIntPtr(umQueryInfo.umLayerList,i*IntPtr.Size),true));
@@ -81,8 +81,7 @@ namespace GlobalMapper.Lidar
         {
             // Neither query is checked for null, so a null argument throws a
             // NullReferenceException rather than returning an error code.
-            GM_Error_t32 retVal = GM_DLLImports.GM_AddLidarQueryToQuery(aAddToLidarQuery.Handle,aAddFromLidarQuery.Handle,IntPtr.Zero);
-            return retVal;
+            return GM_DLLImports.GM_AddLidarQueryToQuery(aAddToLidarQuery.Handle,aAddFromLidarQuery.Handle,IntPtr.Zero);
         }
 
         /// <summary>
@@ -94,8 +93,7 @@ namespace GlobalMapper.Lidar
         public GM_Error_t32 AddLidarQuery(GM_LidarQuery_t aAddFromLidarQuery,
                                                 Object aReserved)
         {
-            GM_Error_t32 retVal = GM_DLLImports.GM_AddLidarQueryToQuery(this.Handle,aAddFromLidarQuery.Handle,IntPtr.Zero);
-            return retVal;
+            return GM_DLLImports.GM_AddLidarQueryToQuery(this.Handle,aAddFromLidarQuery.Handle,IntPtr.Zero);
         }
 
 
@@ -112,10 +110,9 @@ namespace GlobalMapper.Lidar
                                                 UInt64 aPointIndex,
                                                 bool aAddPoint)
         {
-            GM_Error_t32 retVal = GM_DLLImports.GM_AddRemovePointToLidarQuery(
+            return GM_DLLImports.GM_AddRemovePointToLidarQuery(
                                             aLidarQuery.Handle,aLayer.Handle, 
                                             aPointIndex, Convert.ToByte(aAddPoint));
-            return retVal;
         }
 
         /// <summary>
@@ -130,10 +127,9 @@ namespace GlobalMapper.Lidar
                                                 UInt64 aPointIndex,
                                                 bool aAddPoint)
         {
-            GM_Error_t32 retVal = GM_DLLImports.GM_AddRemovePointToLidarQuery(
+            return GM_DLLImports.GM_AddRemovePointToLidarQuery(
                                             this.Handle,aLayer.Handle, 
                                             aPointIndex, Convert.ToByte(aAddPoint));
-            return retVal;
         }
 
         /// <summary>
@@ -327,10 +323,9 @@ namespace GlobalMapper.Lidar
             if (aLidarQuery == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
-            GM_Error_t32 retVal = GM_DLLImports.GM_UpdateLidarQueryPoints( 
+            return GM_DLLImports.GM_UpdateLidarQueryPoints( 
                                             aLidarQuery.Handle, aValidFields, 
                                             ref aNewPointData, IntPtr.Zero);
-            return retVal;
         }
 
         /// <summary>
@@ -344,10 +339,9 @@ namespace GlobalMapper.Lidar
                                                 GM_LidarPoint_t aNewPointData,
                                                 object aReserved)
         {
-            GM_Error_t32 retVal = GM_DLLImports.GM_UpdateLidarQueryPoints( 
+            return GM_DLLImports.GM_UpdateLidarQueryPoints( 
                                             this.Handle, aValidFields, 
                                             ref aNewPointData, IntPtr.Zero);
-            return retVal;
         }
 
         /// <summary>

@@ -442,7 +442,6 @@ namespace GlobalMapper.Lidar
                                                               ref GM_Layer_t aOutputLayer,
                                                               IntPtr aReserved = default (IntPtr))
         {
-            IntPtr aSetupIntPtr = IntPtr.Zero;
             // A null setup is replaced with the defaults, so aSetup is never null after this
             // point.
             if (aSetup == null)
@@ -450,29 +449,22 @@ namespace GlobalMapper.Lidar
                 aSetup = new GM_SwathSeparationImageSetup_t();
             }
             GM_SwathSeparationImageSetup_um umSetup = aSetup.ToUMSwathSeparationImageSetup();
-            aSetupIntPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_SwathSeparationImageSetup_um)));
-            Marshal.StructureToPtr(umSetup, aSetupIntPtr, false);
+            IntPtr setupPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(GM_SwathSeparationImageSetup_um)));
+            Marshal.StructureToPtr(umSetup, setupPtr, false);
 
-            IntPtr aOutputLayerIntPtr = IntPtr.Zero;
-
-            aOutputLayerIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            IntPtr curIntPtr = GM_Constants.PointerAdd(aOutputLayerIntPtr,0);
+            IntPtr outputLayerPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
             // A null output layer goes in as a zero handle.
-            Marshal.StructureToPtr(aOutputLayer != null ? aOutputLayer.Handle : IntPtr.Zero,curIntPtr,false);
+            Marshal.StructureToPtr(aOutputLayer != null ? aOutputLayer.Handle : IntPtr.Zero,outputLayerPtr,false);
 
             // The native side writes the new image layer's handle into the block.
-            GM_Error_t32 retVal = GM_DLLImports.GM_CreateSwathSeparationImage(aOutputImageFilename, aSetupIntPtr, ref aOutputLayerIntPtr, IntPtr.Zero);
-            IntPtr outputHandle = Marshal.ReadIntPtr(aOutputLayerIntPtr);
+            GM_Error_t32 retVal = GM_DLLImports.GM_CreateSwathSeparationImage(aOutputImageFilename, setupPtr, ref outputLayerPtr, IntPtr.Zero);
+            IntPtr outputHandle = Marshal.ReadIntPtr(outputLayerPtr);
             if (outputHandle != IntPtr.Zero && (aOutputLayer == null || outputHandle != aOutputLayer.Handle))
                 aOutputLayer = new GM_Layer_t(outputHandle, true);
             Marshal.FreeCoTaskMem(umSetup.umPointCloudLayerList);
             Marshal.FreeCoTaskMem(umSetup.umBounds);
-            // aSetup is never null at this point, so the setup block is always freed.
-            if (aSetup != null)
-            {
-                Marshal.FreeCoTaskMem(aSetupIntPtr);
-            }
-            Marshal.FreeCoTaskMem(aOutputLayerIntPtr);
+            Marshal.FreeCoTaskMem(setupPtr);
+            Marshal.FreeCoTaskMem(outputLayerPtr);
             return retVal;
         }
 
@@ -493,34 +485,32 @@ namespace GlobalMapper.Lidar
                                                  GM_LidarColorizeSetup_t aSetup,
                                                  IntPtr aReserved = default (IntPtr))
         {
-            IntPtr aLidarLayerIntPtr = IntPtr.Zero;
             // A null lidar layer is rejected before any unmanaged memory is allocated.
             if (aLidarLayer == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
 
-            aLidarLayerIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            IntPtr curIntPtr = GM_Constants.PointerAdd(aLidarLayerIntPtr, 0);
-            Marshal.StructureToPtr(aLidarLayer.Handle,curIntPtr,false);
+            IntPtr lidarLayerPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
+            Marshal.StructureToPtr(aLidarLayer.Handle,lidarLayerPtr,false);
 
-            IntPtr aImageLayersIntPtr = IntPtr.Zero;
+            IntPtr imageLayersPtr = IntPtr.Zero;
             // This null check runs after the lidar layer block has been allocated, so that block
             // is freed when the method returns here.
             if (aImageLayers == null) {
-                Marshal.FreeCoTaskMem(aLidarLayerIntPtr);
+                Marshal.FreeCoTaskMem(lidarLayerPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
             // aNumImageLayers is passed to the native side separately from aImageLayers.Count, so
             // the two must agree or the native side will read the wrong number of handles.
-            aImageLayersIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size * aImageLayers.Count);
+            imageLayersPtr = Marshal.AllocCoTaskMem(IntPtr.Size * aImageLayers.Count);
             for (int i=0;i<aImageLayers.Count;++i) {
-                IntPtr ptrIter = GM_Constants.PointerAdd(aImageLayersIntPtr,i*IntPtr.Size);
+                IntPtr ptrIter = GM_Constants.PointerAdd(imageLayersPtr,i*IntPtr.Size);
                 Marshal.StructureToPtr(aImageLayers[i].Handle,ptrIter,false);
             }
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorize(aLidarLayerIntPtr,
-                                        aImageLayersIntPtr,aNumImageLayers,aSetup,IntPtr.Zero);
-            Marshal.FreeCoTaskMem(aLidarLayerIntPtr);
-            Marshal.FreeCoTaskMem(aImageLayersIntPtr);
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorize(lidarLayerPtr,
+                                        imageLayersPtr,aNumImageLayers,aSetup,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(lidarLayerPtr);
+            Marshal.FreeCoTaskMem(imageLayersPtr);
             return retVal;
         }
 
@@ -541,35 +531,32 @@ namespace GlobalMapper.Lidar
                                                  GM_LidarColorizeSetup_t aSetup,
                                                  IntPtr aReserved = default (IntPtr))
         {
-            IntPtr aLidarQueryIntPtr = IntPtr.Zero;
             // The query must exist; when it is null, no memory is allocated and no native call is
             // made.
             if (aLidarQuery == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
 
-            aLidarQueryIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            IntPtr curIntPtr = GM_Constants.PointerAdd(aLidarQueryIntPtr,0);
-            Marshal.StructureToPtr(aLidarQuery.Handle,curIntPtr,false);
+            IntPtr lidarQueryPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
+            Marshal.StructureToPtr(aLidarQuery.Handle,lidarQueryPtr,false);
 
-            IntPtr aImageLayersIntPtr = IntPtr.Zero;
+            IntPtr imageLayersPtr = IntPtr.Zero;
             if (aImageLayers == null) {
-                Marshal.FreeCoTaskMem(aLidarQueryIntPtr);
+                Marshal.FreeCoTaskMem(lidarQueryPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
             // As in LidarColorize, the count passed in must match the length of this array.
-            aImageLayersIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size * aImageLayers.Count);
+            imageLayersPtr = Marshal.AllocCoTaskMem(IntPtr.Size * aImageLayers.Count);
             for (int i=0;i<aImageLayers.Count;++i) {
-                IntPtr ptrIter = GM_Constants.PointerAdd(aImageLayersIntPtr,i*IntPtr.Size);
+                IntPtr ptrIter = GM_Constants.PointerAdd(imageLayersPtr,i*IntPtr.Size);
                 Marshal.StructureToPtr(aImageLayers[i].Handle,ptrIter,false);
             }
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorizeQuery(aLidarQueryIntPtr,
-                                        aImageLayersIntPtr,aNumImageLayers,aSetup,IntPtr.Zero);
-            Marshal.FreeCoTaskMem(aLidarQueryIntPtr);
-            Marshal.FreeCoTaskMem(aImageLayersIntPtr);
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarColorizeQuery(lidarQueryPtr,
+                                        imageLayersPtr,aNumImageLayers,aSetup,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(lidarQueryPtr);
+            Marshal.FreeCoTaskMem(imageLayersPtr);
             return retVal;
         }
-
 
         /// <summary>
         /// Performs a LiDAR comparison on sets of point cloud layers based on the specified parameters.
@@ -590,31 +577,27 @@ namespace GlobalMapper.Lidar
                                                   ref GM_LidarCompareSetup_t aSetup,
                                                   IntPtr aReserved = default (IntPtr))
         {
-            IntPtr aLayersToCompareToIntPtr = IntPtr.Zero;
-
             // Neither list is checked for null, so a null list throws on .Count; the count
             // arguments are passed as given rather than taken from the lists.
-            aLayersToCompareToIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size*aLayersToCompareTo.Count);
+            IntPtr layersToCompareToPtr = Marshal.AllocCoTaskMem(IntPtr.Size*aLayersToCompareTo.Count);
             for (int i=0;i<aLayersToCompareTo.Count;++i) {
-                IntPtr ptrIter = GM_Constants.PointerAdd(aLayersToCompareToIntPtr,i*IntPtr.Size);
+                IntPtr ptrIter = GM_Constants.PointerAdd(layersToCompareToPtr,i*IntPtr.Size);
                 Marshal.StructureToPtr(aLayersToCompareTo[i].Handle,ptrIter,false);
             }
 
-            IntPtr aLayersToCompareIntPtr = IntPtr.Zero;
-
-            aLayersToCompareIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size*aLayersToCompare.Count);
+            IntPtr layersToComparePtr = Marshal.AllocCoTaskMem(IntPtr.Size*aLayersToCompare.Count);
             for (int i=0;i<aLayersToCompare.Count;++i) {
-                IntPtr ptrIter = GM_Constants.PointerAdd(aLayersToCompareIntPtr,i*IntPtr.Size);
+                IntPtr ptrIter = GM_Constants.PointerAdd(layersToComparePtr,i*IntPtr.Size);
                 Marshal.StructureToPtr(aLayersToCompare[i].Handle,ptrIter,false);
             }
 
             GM_LidarCompareSetup_um umSetup = aSetup.ToUMCompareSetup();
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarCompare(aLayersToCompareToIntPtr,
-                aNumLayersToCompareTo,aLayersToCompareIntPtr,aNumLayersToCompare,
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarCompare(layersToCompareToPtr,
+                aNumLayersToCompareTo,layersToComparePtr,aNumLayersToCompare,
                 ref umSetup,IntPtr.Zero);
             aSetup.FromUMCompareSetup(umSetup);
-            Marshal.FreeCoTaskMem(aLayersToCompareToIntPtr);
-            Marshal.FreeCoTaskMem(aLayersToCompareIntPtr);
+            Marshal.FreeCoTaskMem(layersToCompareToPtr);
+            Marshal.FreeCoTaskMem(layersToComparePtr);
 
             return retVal;
         }
@@ -635,32 +618,27 @@ namespace GlobalMapper.Lidar
                                                     ref GM_LidarCompareSetup_t aSetup,
                                                     IntPtr aReserved = default (IntPtr))
         {
-            IntPtr aLidarQueryCompToIntPtr = IntPtr.Zero;
             // Both queries must be non-null; a null aQueryCompare is found only after the first
             // block has been allocated, which is then freed.
             if (aQueryCompareTo == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
-            aLidarQueryCompToIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            IntPtr curIntPtr = GM_Constants.PointerAdd(aLidarQueryCompToIntPtr,0);
-            Marshal.StructureToPtr(aQueryCompareTo.Handle,curIntPtr,false);
+            IntPtr queryCompareToPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
+            Marshal.StructureToPtr(aQueryCompareTo.Handle,queryCompareToPtr,false);
 
-
-            IntPtr aLidarQueryCompIntPtr = IntPtr.Zero;
             if (aQueryCompare == null) {
-                Marshal.FreeCoTaskMem(aLidarQueryCompToIntPtr);
+                Marshal.FreeCoTaskMem(queryCompareToPtr);
                 return GM_Error_t32.Error_InvalidParam;
             }
-            aLidarQueryCompIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            IntPtr curIntPtr2 = GM_Constants.PointerAdd(aLidarQueryCompIntPtr,0);
-            Marshal.StructureToPtr(aQueryCompare.Handle,curIntPtr2,false);
+            IntPtr queryComparePtr = Marshal.AllocCoTaskMem(IntPtr.Size);
+            Marshal.StructureToPtr(aQueryCompare.Handle,queryComparePtr,false);
 
             GM_LidarCompareSetup_um umSetup = aSetup.ToUMCompareSetup();
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarCompareQuery(aLidarQueryCompToIntPtr,
-                aLidarQueryCompIntPtr,ref umSetup,IntPtr.Zero);
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarCompareQuery(queryCompareToPtr,
+                queryComparePtr,ref umSetup,IntPtr.Zero);
             aSetup.FromUMCompareSetup(umSetup);
-            Marshal.FreeCoTaskMem(aLidarQueryCompToIntPtr);
-            Marshal.FreeCoTaskMem(aLidarQueryCompIntPtr);
+            Marshal.FreeCoTaskMem(queryCompareToPtr);
+            Marshal.FreeCoTaskMem(queryComparePtr);
 
             return retVal;
         }
@@ -677,20 +655,18 @@ namespace GlobalMapper.Lidar
                                                 ref GM_LidarSpatialThinSetup_t aSetup,
                                                 IntPtr aReserved = default (IntPtr))
         {
-            IntPtr aLayerIntPtr = IntPtr.Zero;
             // A null layer is rejected; the thinned layer handle and the deleted-point count come
             // back in aSetup.
             if (aLayer == null) {
                 return GM_Error_t32.Error_InvalidParam;
             }
 
-            aLayerIntPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
-            IntPtr curIntPtr = GM_Constants.PointerAdd(aLayerIntPtr,0);
-            Marshal.StructureToPtr(aLayer.Handle,curIntPtr,false);
+            IntPtr layerPtr = Marshal.AllocCoTaskMem(IntPtr.Size);
+            Marshal.StructureToPtr(aLayer.Handle,layerPtr,false);
 
             GM_LidarSpatialThinSetup_um umSetup = aSetup.ToUMThinSetup();
-            GM_Error_t32 retVal = GM_DLLImports.GM_LidarThin(aLayerIntPtr,ref umSetup,IntPtr.Zero);
-            Marshal.FreeCoTaskMem(aLayerIntPtr);
+            GM_Error_t32 retVal = GM_DLLImports.GM_LidarThin(layerPtr,ref umSetup,IntPtr.Zero);
+            Marshal.FreeCoTaskMem(layerPtr);
             aSetup.mDeletedCount = umSetup.umDeletedCount;
             if (umSetup.umThinnedLayer != IntPtr.Zero)
                 aSetup.mThinnedLayer = new GM_Layer_t(umSetup.umThinnedLayer, true);
