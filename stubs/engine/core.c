@@ -33,7 +33,7 @@ void *gm_grow(void *aPtr, size_t aCount, size_t aElemSize)
     return realloc(aPtr, (aCount ? aCount : 1) * aElemSize);
 }
 
-/* ---- J01 licence and registration ---- */
+/* ---- licence and registration ---- */
 
 EXPORT uint8_t GM_IsRegistered(void)
 {
@@ -91,7 +91,7 @@ EXPORT const char *GM_GetMACAddress(void)
     return sMacAddress;
 }
 
-/* ---- J02 version, settings, memory limit, logging ---- */
+/* ---- version, settings, memory limit, logging ---- */
 
 EXPORT uint32_t GM_GetSDKVersion(void)
 {

@@ -441,7 +441,7 @@ GM_Error_t32 draw_marker(void *aDC, const GM_Rectangle_t *aWorld, const GM_Pixel
     return err;
 }
 
-/* ---- J08 entry points ---- */
+/* ---- drawing entry points ---- */
 
 EXPORT GM_Error_t32 GM_DrawLayer(void *aDC, void *aLayer, const GM_Rectangle_t *aWorldBounds, int32_t aLeftPixel,
                                  int32_t aTopPixel, int32_t aPixelWidth, int32_t aPixelHeight)

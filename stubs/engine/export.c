@@ -188,7 +188,7 @@ int layers_bounds(void **aLayerList, uint32_t aLayerCount, GM_Rectangle_t *aOut)
     return 1;
 }
 
-/* ---- J23 raster and elevation ---- */
+/* ---- raster and elevation ---- */
 
 EXPORT GM_Error_t32 GM_ExportRasterEx(const char *aFilename, uint32_t aFormat, void **aLayerList, uint32_t aLayerCount,
                                       const GM_Rectangle_t *aWorldBounds, int32_t aPixelWidth, int32_t aPixelHeight,
@@ -299,7 +299,7 @@ EXPORT GM_Error_t32 GM_ExportElevationEx(const char *aFilename, uint32_t aFormat
     return Error_None;
 }
 
-/* ---- J24 vectors ---- */
+/* ---- vectors ---- */
 
 typedef struct { const char *CoordSep, *FeatureSep; uint8_t AddStyleAttrs, YCoordFirst, Reserved1, Reserved2; } SimpleTextOpts;
 

@@ -128,7 +128,7 @@ static GM_Error_t32 to_layer(Layer *aLayer, GM_Point_t *aPoints, uint32_t aCount
     return Error_None;
 }
 
-/* ---- J18 in-memory layers ---- */
+/* ---- in-memory layers ---- */
 
 EXPORT void *GM_CreateCustomVectorLayer(const char *aDescription, const GM_Projection_t *aProj)
 {
@@ -268,7 +268,7 @@ EXPORT void *GM_CreateCustomRasterLayer(const char *aDescription, const GM_Proje
     return layer;
 }
 
-/* ---- J19 adding and editing ---- */
+/* ---- adding and editing ---- */
 
 static Feature *new_feature(Layer *aLayer, int aType, const GM_VectorFeature_t *aInfo, const void *aStyle, uint8_t aFlags)
 {
@@ -505,7 +505,7 @@ EXPORT GM_Error_t32 GM_SetAreaFeatureDrawStyle(void *aLayer, uint32_t aAreaIndex
     return set_style(aLayer, FT_AREA, aAreaIndex, aAreaStyle);
 }
 
-/* ---- J20 reading: each block owns copies of everything, so it outlives the layer ---- */
+/* ---- reading: each block owns copies of everything, so it outlives the layer ---- */
 
 static void info_copy(GM_VectorFeature_t *aOut, const Feature *aFeature)
 {

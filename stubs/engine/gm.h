@@ -3,7 +3,7 @@
  *
  * The real engine is a proprietary host program that cannot be had here. This stand-in exports
  * the entry points that src/GM_DLLImports.cs calls, keeps what the caller sets and computes what
- * the caller asks for from it, plainly. See README.md and ../../shared/ENGINE.md for its scope.
+ * the caller asks for from it, plainly. See README.md for its scope.
  *
  * Error codes mirror GM_Error_t32 (declaration order, 0 = Error_None); each struct mirrors its
  * managed declaration field by field, with the um/m prefixes dropped.

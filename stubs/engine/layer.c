@@ -100,7 +100,7 @@ void layer_bounds(Layer *aLayer, GM_Rectangle_t *aRect)
     *aRect = r;
 }
 
-/* ---- J05 entry points ---- */
+/* ---- layer entry points ---- */
 
 void layer_hide(Layer *aLayer)
 {

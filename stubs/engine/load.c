@@ -389,7 +389,7 @@ GM_Error_t32 load_file(const char *aFilename, const GM_AsciiFormatInfo_t *aForma
     return Error_None;
 }
 
-/* ---- J05 entry points ---- */
+/* ---- loading entry points ---- */
 
 EXPORT GM_Error_t32 GM_LoadLayer(const char *aFilename, void **aLayer, uint32_t aLoadFlags)
 {

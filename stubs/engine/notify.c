@@ -71,7 +71,7 @@ void notify_child_layer(void *aChildLayer, uint8_t aOp, void *aParentLayer)
         sChildLayer(aChildLayer, aOp, aParentLayer, sChildLayerUserData, NULL);
 }
 
-/* ---- J04 entry points ---- */
+/* ---- notification entry points ---- */
 
 EXPORT void GM_SetProgressCallback(ProgressFunc aCallbackFunc)
 {

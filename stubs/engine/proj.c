@@ -333,7 +333,7 @@ GM_Error_t32 proj_convert_rect(const GM_Projection_t *aFrom, const GM_Projection
     return Error_None;
 }
 
-/* ---- J12 entry points ---- */
+/* ---- reprojection entry points ---- */
 
 EXPORT GM_Error_t32 GM_ProjectPointAtElev(double aXIn, double aYIn, double *aXOut, double *aYOut,
                                           const GM_Projection_t *aProjIn, const GM_Projection_t *aProjOut, double aElev)
@@ -487,7 +487,7 @@ EXPORT GM_Error_t32 GM_DecodeMGRSCoordinates(const char *aMgrsStr, double *aX, d
     return proj_from_wgs84(aLatLon ? NULL : &gCurProj, lon, lat, 0, aX, aY);
 }
 
-/* ---- J11 measuring ---- */
+/* ---- measuring ---- */
 
 static double great_circle(double aLon1, double aLat1, double aLon2, double aLat2)
 {
@@ -637,7 +637,7 @@ EXPORT GM_Error_t32 GM_CalcScaleRectangle(GM_Point_t *aCenterPoint, double aScal
     return Error_None;
 }
 
-/* ---- J14 datums and ellipsoids ---- */
+/* ---- datums and ellipsoids ---- */
 
 typedef struct {
     uint32_t Method;

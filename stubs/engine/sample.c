@@ -72,7 +72,7 @@ static GM_Color_t to_rgb(uint32_t aAbgr)
     if (layer == NULL) return Error_InvalidLayer; \
     if (layer->Width <= 0) return Error_NotRasterLayer
 
-/* ---- J15 entry points ---- */
+/* ---- sampling entry points ---- */
 
 EXPORT GM_Error_t32 GM_GetLocationElevation(void *aLayer, double aXCoord, double aYCoord, float *aElev)
 {

@@ -121,7 +121,7 @@ uint32_t shade_relief(uint32_t aColor, double aValue, double aDzDx, double aDzDy
     return aColor;
 }
 
-/* ---- J09 entry points ---- */
+/* ---- shader entry points ---- */
 
 static void shader_free(GM_CustomShader_t *aShader)
 {

@@ -221,7 +221,7 @@ static GM_Error_t32 result_layer(GM_SpatialOps_Params_t *aParams, const GM_Proje
     return *aOut ? Error_None : Error_Projection;
 }
 
-/* ---- J29 entry points ---- */
+/* ---- spatial operation entry points ---- */
 
 EXPORT void GM_SpatialOpsParameterInit(GM_SpatialOps_Params_t *aParams)
 {

@@ -239,7 +239,7 @@ void styles_reset(void)
     sNextBrush = FIRST_CUSTOM_BRUSH;
 }
 
-/* ---- J22 entry points ---- */
+/* ---- style entry points ---- */
 
 static GM_Error_t32 get_style(int aType, uint16_t aClass, void *aOut)
 {

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native mapping engine (not the engine itself): the mapping between ground
- * coordinates (current projection) and pixels, and the J10 conversion calls.
+ * coordinates (current projection) and pixels, and the conversion calls.
  *
  * The world bounds map affinely onto the inclusive pixel rectangle: MinX to Left, MaxX to Right,
  * MaxY to Top, MinY to Bottom. An orientation (degrees) turns the picture clockwise about the
@@ -54,7 +54,7 @@ void view_to_ground(const View *aView, double aPixelX, double aPixelY, double *a
     *aGroundY = w->MaxY - (aPixelY - p->Top) / (p->Bottom - p->Top) * (w->MaxY - w->MinY);
 }
 
-/* ---- J10 entry points ---- */
+/* ---- conversion entry points ---- */
 
 static GM_Error_t32 to_pixel(double aGroundX, double aGroundY, double *aPixelX, double *aPixelY,
                              const GM_Rectangle_t *aWorldBounds, const GM_PixelRect_t *aPixelRect, double aOrientation)

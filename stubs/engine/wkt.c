@@ -141,7 +141,7 @@ static GM_Error_t32 from_wkt(const char *aText, GM_Projection_t *aProj)
     return Error_None;
 }
 
-/* ---- J13 entry points ---- */
+/* ---- projection entry points ---- */
 
 EXPORT GM_Error_t32 GM_GetProjection(GM_Projection_t *aProj)
 {
