@@ -707,7 +707,7 @@ namespace GlobalMapper
 
             public static Boolean LidarClassFilter_IsClassEnabled(GM_LidarClassFilter_t aClassFilter, GM_LidarClass_t8 aClass)
             {
-                                // The native buffer is freed straight after the query, and nothing is copied back.
+                // The native buffer is freed straight after the query, and nothing is copied back.
                 IntPtr classFilterPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(aClassFilter));
                 Marshal.StructureToPtr(aClassFilter, classFilterPtr, false);
                 byte enabled = GM_DLLImports.GM_LidarClassFilter_IsClassEnabled(classFilterPtr, aClass);
